@@ -1,0 +1,28 @@
+using XT3000PrinterLibrary;
+using XT3000PrinterLibrary.Utils;
+using System.Text;
+
+namespace XT3000PrinterLibrary.Commands
+{
+    /// <summary>
+    /// Wraps the command name as {name|} in ASCII; the frame is built once, in the constructor.
+    /// </summary>
+    public class GeneralCommand : AbstractCommand
+    {
+        public GeneralCommand(string name)
+        {
+            Name = name;
+            Data = ConstructData(name);
+        }
+
+        private byte[] ConstructData(string name)
+        {
+            if (name == null)
+            {
+                throw new LanrotorException("Invalid command name");
+            }
+
+            return DataTransferHelper.MergeByteArray(Encoding.ASCII.GetBytes("{" + name + "|}"));
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace XT3000PrinterLibrary.Commands.ParameterData
+{
+    /// <summary>
+    /// Value is laid out as length bytes, a comma, then time bytes.
+    /// </summary>
+    public class DCParameterData : AbstractParameterData
+    {
+        public byte[] LengthBytes { get; set; }
+        public byte[] TimeBytes { get; set; }
+        public DCParameterData(byte[] lengthBytes, byte[] timeBytes)
+        {
+            LengthBytes = lengthBytes;
+            TimeBytes = timeBytes;
+            Name = "DC";
+            Value = Utils.DataTransferHelper.MergeByteArray(LengthBytes, System.Text.Encoding.ASCII.GetBytes(","), TimeBytes);
+        }
+    }
+}

@@ -1,0 +1,16 @@
+namespace XT3000PrinterLibrary.Commands.ParameterData
+{
+    /// <summary>
+    /// Value is the ASCII language code unchanged.
+    /// </summary>
+    public class DEParameterData : AbstractParameterData
+    {
+        public byte[] LanguageCode { get; set; }
+        public DEParameterData(byte[] languageCode)
+        {
+            LanguageCode = languageCode;
+            Name = "DE";
+            Value = languageCode;
+        }
+    }
+}

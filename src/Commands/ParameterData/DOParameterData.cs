@@ -1,0 +1,16 @@
+namespace XT3000PrinterLibrary.Commands.ParameterData
+{
+    /// <summary>
+    /// Value is the given bytes unchanged.
+    /// </summary>
+    public class DOParameterData : AbstractParameterData
+    {
+        public byte[] data { get; set; }
+        public DOParameterData(byte[] data)
+        {
+            this.data = data;
+            Name = "DO";
+            Value = data;
+        }
+    }
+}

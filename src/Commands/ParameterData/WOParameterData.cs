@@ -1,0 +1,26 @@
+namespace XT3000PrinterLibrary.Commands.ParameterData
+{
+    /// <summary>
+    /// Value is the high byte, a comma, then the low byte.
+    /// </summary>
+    public class WOParameterData : AbstractParameterData
+    {
+        public byte APP_REVH { get; set; }
+        public byte APP_REVL { get; set; }
+        public WOParameterData(byte lH, byte lL)
+        {
+            APP_REVH = lH;
+            APP_REVL = lL;
+            Name = "WO";
+            Value = Utils.DataTransferHelper.MergeByteArray(new byte[] { APP_REVH }, System.Text.Encoding.ASCII.GetBytes(","), new byte[] { APP_REVL });
+        }
+
+        /// <summary>
+        /// Joins H*255 and L as text. For example, H=1 and L=2 gives "2552".
+        /// </summary>
+        public string GetHumanAppRev()
+        {
+            return (APP_REVH * 255) + "" + APP_REVL;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace XT3000PrinterLibrary.Firmware
+{
+    public enum PrinterMode
+    {
+        App,
+        Boot,
+        Invalid
+    }
+}

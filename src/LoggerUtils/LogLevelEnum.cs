@@ -1,0 +1,10 @@
+namespace XT3000PrinterLibrary.LoggerUtils
+{
+    internal enum LogLevelEnum
+    {
+        Info,
+        Warn,
+        Error
+    };
+
+}

@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Concurrent;
+using XT3000PrinterLibrary.Printers.LowLevel;
+using XT3000PrinterLibrary.Status;
+
+namespace XT3000PrinterLibrary.Printers.BleAd
+{
+    /// <summary>
+    /// Base scanner that keeps the set of status nodes to be notified. Start and stop do nothing
+    /// here.
+    /// </summary>
+    public class AdScanner
+    {
+        public bool Scanning
+        {
+            get;
+            set;
+        }
+
+        public virtual void StartScan()
+        {
+        }
+
+        public virtual void StopScan()
+        {
+        }
+
+        public void UpdateNotifiableNodes(string id, StatusNodeBuilder node, bool notify, LanrotorAbstractStatus status, ConcurrentDictionary<string, StatusNodeBuilder> notifyNodes)
+        {
+            if (notify)
+            {
+                // "root" means every notifiable leaf.
+                if (id == "root")
+                {
+                    foreach (StatusNodeBuilder rootNode in status.LeafNodes)
+                    {
+                        if (rootNode.isNotifiable == true)
+                        {
+                            notifyNodes.TryAdd(rootNode.id, rootNode);
+                        }
+                    }
+                }
+                else
+                {
+                    // Map and array nodes are expanded to their leaves by substring match on id,
+                    // so "a.b" also takes in leaves of "a.bc".
+                    if (node.GetType() == typeof(StatusMapBuilder) || node.GetType() == typeof(StatusArrayBuilder))
+                    {
+                        foreach (StatusNodeBuilder tmp in status.LeafNodes)
+                        {
+                            if (tmp.id.Contains(node.id))
+                            {
+                                // Nodes that are not notifiable are skipped without any error.
+                                if (tmp.isNotifiable == true)
+                                {
+                                    notifyNodes.TryAdd(tmp.id, tmp);
+                                }
+                            }
+                        }
+                    }
+                    else
+                    {
+                        if (node.isNotifiable == true)
+                        {
+                            notifyNodes.TryAdd(node.id, node);
+                        }
+                    }
+                }
+            }
+            else
+            {
+                if (id == "root")
+                {
+                    // Turning off root removes every node, including ones added one at a time.
+                    notifyNodes.Clear();
+                }
+                else
+                {
+                    if (node.GetType() == typeof(StatusMapBuilder) || node.GetType() == typeof(StatusArrayBuilder))
+                    {
+                        foreach (StatusNodeBuilder tmp in status.LeafNodes)
+                        {
+                            if (tmp.id.Contains(node.id))
+                            {
+                                StatusNodeBuilder statusNodeBuilder = tmp;
+                                notifyNodes.TryRemove(tmp.id, out statusNodeBuilder);
+                            }
+                        }
+                    }
+                    else
+                    {
+                        StatusNodeBuilder statusNodeBuilder = node;
+                        // Removal uses the given id, whereas adding used node.id.
+                        notifyNodes.TryRemove(id, out statusNodeBuilder);
+
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace XT3000PrinterLibrary.Printers
+{
+    public delegate void CommandErrorCallback(object sender, object result);
+}

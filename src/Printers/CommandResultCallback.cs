@@ -1,0 +1,4 @@
+namespace XT3000PrinterLibrary.Printers
+{
+    public delegate void CommandResultCallback(object sender, object result);
+}

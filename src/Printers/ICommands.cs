@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace XT3000PrinterLibrary.Printers
+{
+    public interface ICommands
+    {
+        IReadOnlyDictionary<string, ICommand> Commands { get; }
+    }
+}

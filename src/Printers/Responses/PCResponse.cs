@@ -1,0 +1,22 @@
+namespace XT3000PrinterLibrary.Printers.Responses
+{
+    public class PCResponse
+    {
+        public string Year { get; set; }
+        public string Month { get; set; }
+        public string Day { get; set; }
+        /// <summary>
+        /// Plain concatenation with no separator: "2019", "07", "03" gives "20190703".
+        /// </summary>
+        public string GetFactoryTime()
+        {
+            // The extra semicolon is an empty statement and has no effect.
+            return Year + Month + Day; ;
+        }
+
+        public override string ToString()
+        {
+            return "{PC;" + Year + "," + Month + "," + Day + "|}";
+        }
+    }
+}
