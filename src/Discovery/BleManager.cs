@@ -163,6 +163,40 @@ namespace XT3000PrinterLibrary.Discovery
             }
             return response;
         }
+
+        /// <summary>
+        /// Writes the command, then waits until the S package that follows the acknowledgement
+        /// arrives. Returns null on timeout.
+        /// </summary>
+        public LanroTorResponse SendUpgradeFirmwareCommand(AbstractCommand command)
+        {
+            response = null;
+            eventWaitHandle.Reset();
+            SetValue(command.Data);
+            int timeout = bleModule.GetTimeoutValue(command);
+            long endTime = DataTransferHelper.GetTimeStampMills() + timeout;
+            while (eventWaitHandle.WaitOne((int)Math.Max(0, endTime - DataTransferHelper.GetTimeStampMills())))
+            {
+                LanroTorResponse current = response;
+                if (current?.ResponseByte != null && current.ResponseByte.Length > 7 && current.ResponseByte[7] == 'S')
+                {
+                    return current;
+                }
+            }
+            Logger.Info("[" + command.Name + "] timeout " + timeout + "!");
+            return null;
+        }
+
+        /// <summary>
+        /// Writes the command and gives the printer Global.BLE_DATA_SEND_INTERVAL ms; no reply is
+        /// read.
+        /// </summary>
+        public LanroTorResponse SendNoReadCommand(AbstractCommand command)
+        {
+            SetValue(command.Data);
+            Task.Delay(Global.BLE_DATA_SEND_INTERVAL).Wait();
+            return null;
+        }
         #endregion
 
         public static void DisposeBleManager()
@@ -280,6 +314,7 @@ namespace XT3000PrinterLibrary.Discovery
         {
             bleModule.ConnectedSate = false;
             bleModule.DisconnectedCallback?.Invoke(null, bleModule.Printer as LanrotorAbstractPrinter);
+            bleModule.OnDisConnected(new LanrotorConnectedEventArgs());
             bleModule.InnerDisconnectedCallback?.Invoke(null, null);
             Logger.Info("Disconnect from " + ((wclGattClient)Sender).Address + "Reason", "0x" + Reason.ToString("X8"));
             Cleanup();
@@ -615,6 +650,7 @@ namespace XT3000PrinterLibrary.Discovery
             }
 
             bleModule.ConnectedCallback?.Invoke(null, bleModule.Printer as LanrotorAbstractPrinter);
+            bleModule.OnConnected(new LanrotorConnectedEventArgs());
             // MTU is set only after ConnectedCallback has run, so code inside that callback still
             // sees the old value.
             bleModule.MTU = 185;

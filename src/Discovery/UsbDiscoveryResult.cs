@@ -1,6 +1,5 @@
 using System;
 using System.Text.RegularExpressions;
-using XT3000PrinterLibrary.Exceptions;
 
 namespace XT3000PrinterLibrary.Discovery
 {

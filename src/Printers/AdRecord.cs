@@ -157,7 +157,7 @@ namespace XT3000PrinterLibrary.Printers
                 }
                 // The data runs from just after the type byte up to index + length, so it holds
                 // length - 1 bytes.
-                byte[] data = Utils.DataTransferHelper.SubArray<byte>(scanRecord, (index + 1), (index + length));
+                byte[] data = Utils.DataTransferHelper.SubArray(scanRecord, (index + 1), (index + length));
                 records.Add(new AdRecord(length, type, data));
                 // Advancing by length skips the type byte and the data, which leaves index on the
                 // next length byte.

@@ -138,7 +138,7 @@ namespace XT3000PrinterLibrary.Printers
         /// Triggers when connected
         /// </summary>
         /// <param name="args"></param>
-        protected void OnConnected(LanrotorConnectedEventArgs args)
+        protected internal void OnConnected(LanrotorConnectedEventArgs args)
         {
             OnConnectionStatusChanged(args);
         }
@@ -147,7 +147,7 @@ namespace XT3000PrinterLibrary.Printers
         /// Triggers when disconnected
         /// </summary>
         /// <param name="args"></param>
-        protected void OnDisConnected(LanrotorConnectedEventArgs args)
+        protected internal void OnDisConnected(LanrotorConnectedEventArgs args)
         {
             OnConnectionStatusChanged(args);
         }

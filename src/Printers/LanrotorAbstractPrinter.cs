@@ -187,6 +187,11 @@ namespace XT3000PrinterLibrary.Printers
             return _status;
         }
 
+        public override ICommands GetGlobalCommands()
+        {
+            return new GlobalCommands(_connectionModule);
+        }
+
         /// <summary>
         /// XT3000 Test PC APP STARTSESSION
         /// </summary>
@@ -537,6 +542,15 @@ namespace XT3000PrinterLibrary.Printers
         public void CancelPrinting()
         {
             CancelEvent?.Invoke(this, null);
+        }
+
+        /// <summary>
+        /// Clears the pause and lets a suspended print go on.
+        /// </summary>
+        public void ContinuePrinting()
+        {
+            Suspended = false;
+            ContinueEvent?.Invoke(this, null);
         }
 
         /// <summary>

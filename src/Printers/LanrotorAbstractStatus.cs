@@ -7,6 +7,9 @@ using System.Collections.Generic;
 using XT3000PrinterLibrary.Printers.BleAd;
 using XT3000PrinterLibrary.LoggerUtils;
 using XT3000PrinterLibrary.Printers.BleAd.enums;
+using XT3000PrinterLibrary.Commands;
+using XT3000PrinterLibrary.Commands.ParameterData;
+using XT3000PrinterLibrary.Utils.Constants;
 
 namespace XT3000PrinterLibrary.Printers
 {
@@ -237,6 +240,8 @@ namespace XT3000PrinterLibrary.Printers
             return string.Join(".", ids);
         }
 
+        public abstract bool SetNotify(string id, bool notify);
+
         public bool CancelUpdate(string id)
         {
             return MarkRequestCanceled(id, true);
@@ -463,7 +468,54 @@ namespace XT3000PrinterLibrary.Printers
             if (RequestNodeCanceledMap.ContainsKey(leafNode.id))
             {
                 var isRequestCanceled = RequestNodeCanceledMap[leafNode.id];
+                if (isRequestCanceled)
+                {
+                    return;
+                }
+                int tries = Global.REQUEST_FAIL_RETRY_COUNT;
+                switch (leafNode.id)
+                {
+                    case IdMaterials + "." + IdLanrariaMaterial + "." + IdPaperType:
+                        RequestAndUpdate(MaterialTypeEnum.Invalid, MaterialTypeEnum.Invalid, tries, leafNode, IdPaperType, () => RequestDT()?.LabelType ?? MaterialTypeEnum.Invalid);
+                        break;
+                    case IdMaterials + "." + IdLanrariaMaterial + "." + IdPaperColor:
+                        RequestAndUpdate(MaterialColorEnum.Invalid, MaterialColorEnum.Invalid, tries, leafNode, IdPaperColor, () => RequestDT()?.PaperColor ?? MaterialColorEnum.Invalid);
+                        break;
+                    case IdMaterials + "." + IdLanrariaMaterial + "." + IdRibbonColor:
+                        RequestAndUpdate(MaterialColorEnum.Invalid, MaterialColorEnum.Invalid, tries, leafNode, IdRibbonColor, () => RequestDT()?.RibbColor ?? MaterialColorEnum.Invalid);
+                        break;
+                    case IdMaterials + "." + IdLanrariaMaterial + "." + IdPaperWidth:
+                        RequestAndUpdate(0f, 0f, tries, leafNode, IdPaperWidth, () => Request(new GeneralCommand(CommandConstant.COMMAND_DS))?.DSResponseParse().Width ?? 0f);
+                        break;
+                    case IdInfo + "." + IdModelName:
+                        RequestAndUpdate("", "", tries, leafNode, IdModelName, () => RequestWO()?.ModelName ?? "");
+                        break;
+                    case IdStatus + "." + IdFirmwareVersion:
+                        RequestAndUpdate("", "", tries, leafNode, IdFirmwareVersion, () => RequestWO()?.Version ?? "");
+                        break;
+                    case IdInfo + "." + IdSerialNumber:
+                        RequestAndUpdate("", "", tries, leafNode, IdSerialNumber, () => Request(new GeneralCommand(CommandConstant.COMMAND_PN))?.PNResponseParse().SerialNO ?? "");
+                        break;
+                }
             }
+        }
+
+        /// <summary>
+        /// Sends one command through the printer's connection module; null when no reply came.
+        /// </summary>
+        private LanroTorResponse Request(AbstractCommand command)
+        {
+            return command.execute(Printer.ConnectionModule);
+        }
+
+        private DTResponse RequestDT()
+        {
+            return Request(new GeneralCommand(CommandConstant.COMMAND_DT))?.DTResponseParse();
+        }
+
+        private WOResponse RequestWO()
+        {
+            return Request(new ParameterizedCommand(CommandConstant.COMMAND_WO, new WOParameterData(Global.WO_PARAMETER_HI, Global.WO_PARAMETER_LO)))?.WOResponseParse();
         }
 
         private void ExecuteUpdateLeafNode<T>(StatusNodeBuilder leafNode, T requestResult, T invalidResult)

@@ -2,7 +2,6 @@ using System;
 using UsbPrinterCLRLibrary;
 using XT3000PrinterLibrary.Commands;
 using XT3000PrinterLibrary.Firmware;
-using XT3000PrinterLibrary.Printers.Login;
 using XT3000PrinterLibrary.Utils;
 using static XT3000PrinterLibrary.Utils.DataTransferHelper;
 
@@ -94,6 +93,10 @@ namespace XT3000PrinterLibrary.Printers
 
             // Set after the callbacks run, so handlers still see the previous IsConnected value.
             _connectedSate = ReturnIsOK(r);
+            if (_connectedSate)
+            {
+                OnConnected(new LanrotorConnectedEventArgs());
+            }
         }
 
         public override void DisConnect()
@@ -105,6 +108,7 @@ namespace XT3000PrinterLibrary.Printers
                 DisconnectedCallback?.Invoke(null, Printer);
                 InnerDisconnectedCallback?.Invoke(null, null);
                 _connectedSate = false;
+                OnDisConnected(new LanrotorConnectedEventArgs());
             }
         }
 

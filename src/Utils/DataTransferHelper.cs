@@ -17,7 +17,7 @@ namespace XT3000PrinterLibrary.Utils
     {
         public static bool LastCutAfter { get; set; }
     }
-    public class DataTransferHelper
+    public static class DataTransferHelper
     {
         /// <summary>
         /// 将一个10进制数转换为4个字节的Byte[]
@@ -206,7 +206,7 @@ namespace XT3000PrinterLibrary.Utils
 
         public static AbstractBitmap HorizontalMirror(AbstractBitmap abstractBitmap) => abstractBitmap.HorizontalMirror();
 
-        public static String GetStringofBytes(byte[] bytes)
+        public static String GetStringofBytes(this byte[] bytes)
         {
             string result = "";
             for (int i = 0; i < bytes.Length; i++)

@@ -26,6 +26,10 @@ namespace XT3000PrinterLibrary.Printers.LowLevel
             get { return ConnectedSate; }
         }
 
+        public override bool IsConnectionStateChanging => throw new System.NotImplementedException();
+
+        public override bool IsBusy => throw new System.NotImplementedException();
+
         public BleScanner AdScanner { get; set; }
 
         public BleModule(BleDiscoveryResult bleDiscoveryResult, BleManager bleManager)
@@ -53,6 +57,22 @@ namespace XT3000PrinterLibrary.Printers.LowLevel
         public override LanroTorResponse SendParameterCommand(AbstractCommand command)
         {
             return bleManager?.SendParameterCommand(command);
+        }
+
+        /// <summary>
+        /// Returns the printer's second reply, the S package that follows the acknowledgement.
+        /// </summary>
+        public override LanroTorResponse SendUpgradeFirmwareCommand(AbstractCommand command)
+        {
+            return bleManager?.SendUpgradeFirmwareCommand(command);
+        }
+
+        /// <summary>
+        /// Writes without waiting for a reply; always null.
+        /// </summary>
+        public override LanroTorResponse SendNoReadCommand(AbstractCommand command)
+        {
+            return bleManager?.SendNoReadCommand(command);
         }
 
         /// <summary>

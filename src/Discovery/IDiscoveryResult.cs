@@ -1,0 +1,9 @@
+namespace XT3000PrinterLibrary.Discovery
+{
+    /// <summary>
+    /// Marks what a discovery method found.
+    /// </summary>
+    public interface IDiscoveryResult
+    {
+    }
+}
