@@ -98,6 +98,8 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
             {
                 this.bitmap = bm;
             }
+            calculateValueTAndValueW();
+            createCommand();
         }
 
         /// <summary>
@@ -143,14 +145,33 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
             return sb.ToString();
         }
 
+        /// <summary>
+        /// Splits the image hex into packages of at most onePackageSize characters; none when the
+        /// size is 0 or less.
+        /// </summary>
         public List<string> transformBitmapToPackages(int onePackageSize)
         {
-            return new List<string>();
+            List<string> packages = new List<string>();
+            if (onePackageSize <= 0)
+            {
+                return packages;
+            }
+            for (int start = 0; start < data.Length; start += onePackageSize)
+            {
+                packages.Add(data.Substring(start, System.Math.Min(onePackageSize, data.Length - start)));
+            }
+            return packages;
         }
 
+        /// <summary>
+        /// T, W and the data as CommandGF computes its B, D and hex for the same image.
+        /// </summary>
         public void calculateValueTAndValueW()
         {
-
+            CommandGF commandGF = new CommandGF(bitmap, "A");
+            valueT = commandGF.TotalBytes;
+            valueW = commandGF.BytesPerRow;
+            data = commandGF.Data;
         }
     }
 }

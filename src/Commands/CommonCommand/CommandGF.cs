@@ -24,6 +24,13 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
         private string filePath = null;
         private String compression = "A";//默认压缩方式A
 
+        /// <summary>
+        /// Bytes of the image (B), bytes per row (D) and the image as ASCII hex.
+        /// </summary>
+        internal int TotalBytes => valueB;
+        internal int BytesPerRow => valueD;
+        internal string Data => data;
+
         public CommandGF(string filePath, string compression)
         {
             this.compression = compression;
