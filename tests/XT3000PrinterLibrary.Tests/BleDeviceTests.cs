@@ -121,17 +121,17 @@ namespace XT3000PrinterLibrary.Tests
         }
 
         [Fact]
-        public void GlobalCommand_OverUsb_GetsNoReply_AndTheErrorCallbackGetsCommandTimeout()
+        public void GlobalCommand_OverUsb_GetsNoReply_IsTriedAgain_AndTheErrorCallbackGetsCommandTimeout()
         {
             LanrotorAbstractPrinter printer = ConnectedUsbPrinter(new Recorder());
             object error = null;
 
-            printer.GetGlobalCommands().Commands["ST"].Execute().SetParameter("time", 30).SetErrorCallback((s, e) => error = e).Start();
-            Assert.True(WaitUntil(() => error != null, 15000));
+            printer.GetGlobalCommands().Commands["ST"].Execute().SetParameter("time", 30).SetRetryCount(1).SetErrorCallback((s, e) => error = e).Start();
+            Assert.True(WaitUntil(() => error != null, 20000));
             printer.Disconnect();
 
             Assert.Equal(LanrotorException.COMMAND_TIMEOUT, ((LanrotorException)error).Message);
-            Assert.Equal("{ST;0030|}", Encoding.ASCII.GetString(Device.ReceivedFrames.Single()));
+            Assert.Equal(new[] { "{ST;0030|}", "{ST;0030|}" }, Device.ReceivedFrames.Select(f => Encoding.ASCII.GetString(f)));
         }
 
         private static IStatusField Field(IStatusMap root, params string[] path)

@@ -30,8 +30,6 @@ namespace XT3000PrinterLibrary.Tests
             Add(call);
         }
 
-        public bool WaitFor(string call, int timeoutMs = 10000) => Support.WaitUntil(() => Calls.Contains(call), timeoutMs);
-
         public void PrintStart() => Add("PrintStart");
         public void PrintProgressUpdate(int progress) => Add("Progress:" + progress);
         public void PrintOver(bool success, Exception exception) => Add("PrintOver:" + success + ":" + (exception == null ? "null" : exception.GetType().Name));
