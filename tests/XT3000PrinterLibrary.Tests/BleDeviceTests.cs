@@ -35,6 +35,7 @@ namespace XT3000PrinterLibrary.Tests
             manager.StartDiscovery();
             manager.StopDiscovery();
             Assert.True(stopped);
+            System.Threading.Thread.Sleep(300);
         }
 
         [Fact]
