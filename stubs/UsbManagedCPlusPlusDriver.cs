@@ -43,12 +43,24 @@ namespace UsbPrinterCLRLibrary
             return OK;
         }
 
+        /// <summary>
+        /// True when the device is open and still attached; otherwise sets the error code.
+        /// </summary>
+        private bool IsReachable(ref uint errorCode)
+        {
+            if (openedPath != null && Printer.UsbAttached)
+            {
+                return true;
+            }
+            errorCode = openedPath == null ? ErrorInvalidHandle : ErrorDeviceNotConnected;
+            return false;
+        }
+
         public int WriteData(byte[] data, uint timeout, out uint errorCode)
         {
             errorCode = 0;
-            if (openedPath == null || !Printer.UsbAttached)
+            if (!IsReachable(ref errorCode))
             {
-                errorCode = openedPath == null ? ErrorInvalidHandle : ErrorDeviceNotConnected;
                 return Failed;
             }
             Printer.Write(PrinterLink.Usb, data);
@@ -60,9 +72,8 @@ namespace UsbPrinterCLRLibrary
         /// </summary>
         public int ReadData(ref byte[] buffer, uint timeout, ref uint errorCode)
         {
-            if (openedPath == null || !Printer.UsbAttached)
+            if (!IsReachable(ref errorCode))
             {
-                errorCode = openedPath == null ? ErrorInvalidHandle : ErrorDeviceNotConnected;
                 return Failed;
             }
             byte[] reply = Printer.TakeReply(PrinterLink.Usb, (int)timeout);
