@@ -38,6 +38,18 @@ namespace XT3000PrinterLibrary.Tests
         }
 
         [Fact]
+        public void SingleLabel_RunsLongerThan254Dots_TakeOneBytePer127Dots()
+        {
+            // Row 0: 384 white dots; row 1: 255 black dots then 129 white.
+            byte[] data = new byte[48].Concat(Enumerable.Repeat((byte)0xFF, 31)).Concat(new byte[] { 0xFE }).Concat(new byte[16]).ToArray();
+
+            var label = new SingleLabel(0, 0, 384, 2, data);
+
+            byte[] expected = { 0xAA, 0x55, 0x7F, 0x7F, 0x7F, 0x03, 0xAA, 0x55, 0xFF, 0xFF, 0x81, 0x7F, 0x02 };
+            Assert.Equal(expected, Sg(label.CommandQueue.Single()).Value.Skip(22).Take(expected.Length).ToArray());
+        }
+
+        [Fact]
         public void GuaranteeMinimumLength_PadsAShortLabelTo56RowsOnBothSides()
         {
             var label = new SingleLabel(0, 0, 8, 50, Enumerable.Repeat((byte)0xFF, 50).ToArray());

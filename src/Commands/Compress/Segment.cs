@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using XT3000PrinterLibrary.Utils;
 
 namespace XT3000PrinterLibrary.Commands.Compress
@@ -20,8 +21,9 @@ namespace XT3000PrinterLibrary.Commands.Compress
 
         /// <summary>
         /// Runs of 127 or less take one byte: the run length, with the high bit set for ones.
-        /// Longer runs take two bytes: 0x7F or 0xFF, then the remainder. For example, 200 zeros
-        /// gives 0x7F,0x49.
+        /// A longer run takes one 0x7F (zeros) or 0xFF (ones) byte per 127 dots, then the rest as
+        /// one run byte. For example, 200 zeros gives 0x7F,0x49, 200 ones 0xFF,0xC9, and 384
+        /// zeros 0x7F,0x7F,0x7F,0x03.
         /// </summary>
         public byte[] Compress()
         {
@@ -31,36 +33,21 @@ namespace XT3000PrinterLibrary.Commands.Compress
                 throw new LanrotorException("Data error, not permit values except 0 and 1");
             }
             int length = End - Start;
-            if (length > 127)
+            List<byte> result = new List<byte>();
+            while (length > 127)
             {
-                byte[] result = new byte[2];
-                if (Value == 0)
-                {
-                    result[0] = 0x7f;
-                    result[1] = (byte)(length - 127);
-                }
-                else
-                {
-                    result[0] = 0xff;
-                    // The second byte carries the high bit for ones. For example, 200 ones gives
-                    // 0xFF,0xC9.
-                    result[1] = (byte)(length - 127 + 128);
-                }
-                return result;
+                result.Add(Value == 0 ? (byte)0x7f : (byte)0xff);
+                length -= 127;
+            }
+            if (Value == 0)
+            {
+                result.Add((byte)length);
             }
             else
             {
-                byte[] result = new byte[1];
-                if (Value == 0)
-                {
-                    result[0] = (byte)length;
-                }
-                else
-                {
-                    result[0] = (byte)(0x80 + length);
-                }
-                return result;
+                result.Add((byte)(0x80 + length));
             }
+            return result.ToArray();
         }
     }
 }
