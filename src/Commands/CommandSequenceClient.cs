@@ -44,8 +44,8 @@ namespace XT3000PrinterLibrary.Commands
         private int _commandTotalCount { get; set; }
         private readonly ConcurrentQueue<AbstractCommand> _commandQueue = new ConcurrentQueue<AbstractCommand>();
         /// <summary>
-        /// Auto-reset, so each Set releases exactly one wait; a Set that arrives before the wait
-        /// starts is kept and lets the next suspension pass at once.
+        /// Auto-reset, so each Set releases exactly one wait; it is reset before each suspension,
+        /// so a Set from an earlier resume does not let a later suspension pass.
         /// </summary>
         private readonly EventWaitHandle _suspendWait = new AutoResetEvent(false);
         private readonly CancellationToken _token = CancellationToken.None;
@@ -202,13 +202,15 @@ namespace XT3000PrinterLibrary.Commands
 
 
                             Logger.Info("Suspend the printing.");
-                            // Subscribes on every suspension but unsubscribes only once in
-                            // finally, so after several pauses ContinuePrint runs more than once
-                            // per resume event.
+                            // Subscribed only while this suspension waits, so each resume event
+                            // runs ContinuePrint once.
+                            _suspendWait.Reset();
                             lanrotorAbstractPrinter.ContinueEvent += ContinuePrint;
-                            // Blocks this worker thread until ContinuePrint sets the event; a
-                            // cancel during the wait does not wake it.
-                            _suspendWait.WaitOne();
+                            // Blocks this worker thread until ContinuePrint sets the event or the
+                            // job is cancelled.
+                            WaitHandle.WaitAny(new[] { _suspendWait, _token.WaitHandle });
+                            lanrotorAbstractPrinter.ContinueEvent -= ContinuePrint;
+                            CheckAndCancelPrint();
                         }
                         // currentCmd already has this type, so the check only excludes a null
                         // entry from the queue.
@@ -253,6 +255,7 @@ namespace XT3000PrinterLibrary.Commands
                 {
                     Logger.Error("Printing Occurs Error, exit print:" + ex);
                     lanrotorAbstractPrinter.PrinterCallback?.PrintOver(false, ex);
+                    return;
                 }
                 catch (TimeoutException ex)
                 {
@@ -276,9 +279,10 @@ namespace XT3000PrinterLibrary.Commands
                 catch (Exception ex)
                 {
                     Logger.Error("Other Error in Printing, exit print:" + ex);
-                    // Errors that are not cancellation fall through to the success lines after
-                    // finally, so PrintOver(false) is followed by PrintOver(true).
+                    // Like a null response, the return still runs finally and skips the success
+                    // report after it.
                     lanrotorAbstractPrinter.PrinterCallback?.PrintOver(false, ex);
+                    return;
                 }
                 finally
                 {
@@ -355,8 +359,11 @@ namespace XT3000PrinterLibrary.Commands
 
 
                             Logger.Info("Suspend the printing.");
+                            _suspendWait.Reset();
                             lanrotorAbstractPrinter.ContinueEvent += ContinuePrint;
-                            _suspendWait.WaitOne();
+                            WaitHandle.WaitAny(new[] { _suspendWait, _token.WaitHandle });
+                            lanrotorAbstractPrinter.ContinueEvent -= ContinuePrint;
+                            CheckAndCancelPrint();
                         }
                         var typed = currentCmd as AbstractCommand;
 
@@ -434,6 +441,7 @@ namespace XT3000PrinterLibrary.Commands
                 {
                     Logger.Error("Printing Occurs Error, exit print:" + ex);
                     lanrotorAbstractPrinter.PrinterCallback?.PrintOver(false, ex);
+                    return;
                 }
                 catch (TimeoutException ex)
                 {
@@ -453,6 +461,7 @@ namespace XT3000PrinterLibrary.Commands
                 {
                     Logger.Error("Other Error in Printing, exit print:" + ex);
                     lanrotorAbstractPrinter.PrinterCallback?.PrintOver(false, ex);
+                    return;
                 }
                 finally
                 {
@@ -524,8 +533,11 @@ namespace XT3000PrinterLibrary.Commands
 
 
                             Logger.Info("Suspend the printing.");
+                            _suspendWait.Reset();
                             lanrotorAbstractPrinter.ContinueEvent += ContinuePrint;
-                            _suspendWait.WaitOne();
+                            WaitHandle.WaitAny(new[] { _suspendWait, _token.WaitHandle });
+                            lanrotorAbstractPrinter.ContinueEvent -= ContinuePrint;
+                            CheckAndCancelPrint();
                         }
                         var typed = currentCmd as AbstractCommand;
 
@@ -551,6 +563,7 @@ namespace XT3000PrinterLibrary.Commands
                 {
                     Logger.Error("Printing Occurs Error, exit print:" + ex);
                     lanrotorAbstractPrinter.PrinterCallback?.PrintOver(false, ex);
+                    return;
                 }
                 catch (TimeoutException)
                 {
@@ -567,6 +580,7 @@ namespace XT3000PrinterLibrary.Commands
                 {
                     Logger.Error("Other Error in Printing, exit print:" + ex);
                     lanrotorAbstractPrinter.PrinterCallback?.PrintOver(false, ex);
+                    return;
                 }
                 finally
                 {
@@ -643,8 +657,7 @@ namespace XT3000PrinterLibrary.Commands
         /// <param name="eventArgs"></param>
         private void ContinuePrint(object sender, EventArgs eventArgs)
         {
-            // Releases one waiting loop; with no loop waiting, the signal stays set until the next
-            // suspension.
+            // Releases the waiting loop; it is subscribed only while a suspension waits.
             _suspendWait.Set();
             Logger.Info("Continue the printing.");
         }

@@ -35,6 +35,10 @@ namespace XT3000PrinterLibrary.Commands
         {
             this.duType = type;
             this.filePath = filePath;
+            if (string.IsNullOrEmpty(filePath))
+            {
+                throw new CommandUDCreateException(ExceptionTypeDefinition.COMMAND_DU_FILE_PATH_IS_NULL_MESSAGE, ExceptionTypeDefinition.COMMAND_DU_FILE_PATH_IS_NULL_CODE);
+            }
             FileInfo finfo = new FileInfo(filePath);
             // FileInfo.Length throws FileNotFoundException for a missing file, so this check
             // rejects an existing empty file, not an absent one.
@@ -43,12 +47,6 @@ namespace XT3000PrinterLibrary.Commands
                 throw new CommandUDCreateException(ExceptionTypeDefinition.RESPONSE_SIZE_INVALID_MESSAGE, ExceptionTypeDefinition.RESPONSE_SIZE_INVALID_CODE);
             }
             this.duLen = finfo.Length;
-            // This check runs after FileInfo, which throws first on an empty path, so this
-            // exception is not reached with an empty path.
-            if (string.IsNullOrEmpty(filePath))
-            {
-                throw new CommandUDCreateException(ExceptionTypeDefinition.COMMAND_DU_FILE_PATH_IS_NULL_MESSAGE, ExceptionTypeDefinition.COMMAND_DU_FILE_PATH_IS_NULL_CODE);
-            }
             this.filePath = filePath;
             this.createCommand();
         }
@@ -133,6 +131,8 @@ namespace XT3000PrinterLibrary.Commands
             }
             catch (IOException)
             {
+                // A file that cannot be read to its end is not sent in part.
+                throw new CommandUDCreateException(ExceptionTypeDefinition.RESPONSE_SIZE_INVALID_MESSAGE, ExceptionTypeDefinition.RESPONSE_SIZE_INVALID_CODE);
             }
             finally    //不管任何情况下都关闭打开的文件
             {

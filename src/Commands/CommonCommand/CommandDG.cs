@@ -99,6 +99,8 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
                 this.bitmap = bm;
             }
             calculateValueTAndValueW();
+            // The bitmap opened here is needed only for its data, so the file is released now.
+            bm.Dispose();
             createCommand();
         }
 

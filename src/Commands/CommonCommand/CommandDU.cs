@@ -80,8 +80,8 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
         /// <returns>转换后的十六进制字符串列表</returns>
         public List<String> transformFileDataToPackages(int packageSize)
         {
-            // Returns an empty list when packageSize is 0 or less, and a partial list when an
-            // IOException is swallowed during the read.
+            // Returns an empty list when packageSize is 0 or less; a read error throws, so a
+            // partial file is never sent under the full declared size.
             List<String> packageList = new List<String>();
             FileStream mFileStream = null;
 
@@ -150,6 +150,7 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
             }
             catch (IOException)
             {
+                throw new CommandDUCreateException(ExceptionTypeDefinition.COMMAND_DU_CREATE_ERROR_MESSAGE, ExceptionTypeDefinition.COMMAND_DU_CREATE_ERROR_CODE);
             }
             finally
             {

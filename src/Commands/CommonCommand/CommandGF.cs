@@ -57,6 +57,8 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
             // bitmapToData also sets valueB, valueC and valueD, so it must run before
             // createCommand.
             this.data = bitmapToData(this.bitmap);
+            // The bitmap opened here is needed only for its data, so the file is released now.
+            bitmap.Dispose();
             createCommand();
 
         }

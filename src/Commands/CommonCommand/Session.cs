@@ -149,14 +149,14 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
                 // An escape pair can be split across two frames.
                 byte[] format = tempCommandFormat.ToList().GetRange(start, end - start).ToArray();
                 seq = nextSeq();
-                // Every frame is given the 'E' type, so marking the last one again below changes
-                // nothing.
-                mTransactPackages.Add(new SessionPrintTransactionPackage(DST, SRC, TransactionPackage.SESSION_LABEL_END_TYPE, seq, format, true));
+                // Every frame is a print frame; only the last one is marked as the label end below.
+                mTransactPackages.Add(new SessionPrintTransactionPackage(DST, SRC, TransactionPackage.SESSION_PRINT_TYPE, seq, format, true));
                 start = end;
             } while (start < tempCommandFormat.Length);
 
             //标记最后一个数据包
             mTransactPackages[mTransactPackages.Count - 1].setType(TransactionPackage.SESSION_LABEL_END_TYPE);
+            mTransactPackages[mTransactPackages.Count - 1].setCrc(mTransactPackages[mTransactPackages.Count - 1].computeCRC());
             return mTransactPackages;
         }
 

@@ -16,11 +16,12 @@ namespace XT3000PrinterLibrary.Commands.ParameterData
         }
 
         /// <summary>
-        /// Joins H*255 and L as text. For example, H=1 and L=2 gives "2552".
+        /// The two-byte revision H*256+L as text, as the WO reply's version is read. For example,
+        /// H=1 and L=2 gives "258".
         /// </summary>
         public string GetHumanAppRev()
         {
-            return (APP_REVH * 255) + "" + APP_REVL;
+            return (APP_REVH * 256 + APP_REVL) + "";
         }
     }
 }
