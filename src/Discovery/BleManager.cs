@@ -54,7 +54,8 @@ namespace XT3000PrinterLibrary.Discovery
         /// <summary>
         /// The instance is assigned only after OnCreate has opened the manager, so other callers
         /// never see a half-built one. The null check is not locked, so two first calls racing can
-        /// each build a manager.
+        /// each build a manager. A disposed instance is opened again in place, so whoever holds it
+        /// can go on using it.
         /// </summary>
         public static BleManager InitBleManager()
         {
@@ -63,6 +64,10 @@ namespace XT3000PrinterLibrary.Discovery
                 BleManager m = new BleManager();
                 m.OnCreate();
                 Instance = m;
+            }
+            else if (Instance.Manager == null)
+            {
+                Instance.OnCreate();
             }
 
             return Instance;
@@ -387,6 +392,7 @@ namespace XT3000PrinterLibrary.Discovery
             if (printerList.Count == 0)
             {
                 Logger.Error("No BLE devices were found.");
+                bleDiscovery.callback.OnDiscoveryCompleted(new List<LanrotorAbstractPrinter>(), PrinterConnectionTypeEnum.Ble);
             }
             else
             {
@@ -455,8 +461,8 @@ namespace XT3000PrinterLibrary.Discovery
         #region Dispose
 
         /// <summary>
-        /// Sets Client and Manager to null, so any later call on this instance that uses them will
-        /// throw. Instance itself stays set.
+        /// Sets Client and Manager to null; Instance itself stays set, and InitBleManager or
+        /// StartMonitor opens it again.
         /// </summary>
         public void Dispose()
         {
@@ -538,7 +544,11 @@ namespace XT3000PrinterLibrary.Discovery
                     Logger.Info("Found Lanraria Service");
                     this.service = service1;
                     Task.Delay(500).Wait();
-                    GetCharacteristics();
+                    // A failed read has already reported the failure and disconnected.
+                    if (!GetCharacteristics())
+                    {
+                        return;
+                    }
                     Task.Delay(500).Wait();
                     Subscribe();
                     return;
@@ -554,7 +564,7 @@ namespace XT3000PrinterLibrary.Discovery
             return wclGattOperationFlag.goNone;
         }
 
-        private void GetCharacteristics()
+        private bool GetCharacteristics()
         {
             FCharacteristics = null;
             wclGattService srvc = service;
@@ -563,13 +573,13 @@ namespace XT3000PrinterLibrary.Discovery
             {
                 Logger.Error("Get Characteristics Error: 0x" + Error.ToString("X8"));
                 ConnectFailedTodo();
-                return;
+                return false;
             }
 
             if (FCharacteristics == null)
             {
                 ConnectFailedTodo();
-                return;
+                return false;
             }
 
             // found becomes true if either characteristic is present, so a service missing one of
@@ -610,6 +620,7 @@ namespace XT3000PrinterLibrary.Discovery
                 Logger.Info("Not Found Lanraria Valid Character");
                 ConnectFailedTodo();
             }
+            return found;
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using XT3000PrinterLibrary.Printers;
 using XT3000PrinterLibrary.Printers.LowLevel;
@@ -68,13 +69,14 @@ namespace XT3000PrinterLibrary.Discovery
         }
 
         /// <summary>
-        /// The list is cleared and then filled again, and the same list object is handed to the
-        /// completion callback. A later run clears what earlier receivers hold.
+        /// Runs one at a time, and each run fills a new list that it hands to the completion
+        /// callback, so a later run leaves what earlier receivers hold as it was.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private void DiscoveryProcess()
         {
             var deviceNameArray = new UsbManagedCPlusPlusDriver().GetAllDeviceName();
-            _printers?.Clear();
+            _printers = new List<LanrotorAbstractPrinter>();
             foreach (var deviceName in deviceNameArray)
             {
                 OnDiscovery(new UsbDiscoveryResult(deviceName));

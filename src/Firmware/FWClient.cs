@@ -135,6 +135,8 @@ namespace XT3000PrinterLibrary.Firmware
             else
             {
                 Logger.Info("FW: firmware invalid and first two bytes are：" + first + "," + second);
+                updateData = null;
+                return;
             }
             updateParameterContent = new byte[6];
             updateParameterContent[0] = firmware_version_2;
@@ -161,6 +163,7 @@ namespace XT3000PrinterLibrary.Firmware
                 updatePackageSentOK = 0;
                 updatePackageCount = packageQueue.Count;
                 burnFirmwareSuccess = false;
+                binaryContentSum = 0;
                 Logger.Info("FW: firmware data packages have been parepared successfully, update package count is :" + updatePackageCount);
             }
         }
@@ -187,6 +190,8 @@ namespace XT3000PrinterLibrary.Firmware
                     if (PrinterMode.Invalid == FWUtils.CurrentMode(resHandShake))
                     {
                         Logger.Info("FW: Handshake response error.");
+                        if (null != UpdateFailedHandler)
+                            UpdateFailedHandler(null, this);
                         return;
                     }
 

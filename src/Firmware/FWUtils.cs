@@ -61,7 +61,10 @@ namespace XT3000PrinterLibrary.Firmware
                 (start = resStr.IndexOf("BOOT1V")) > -1 ||
                 (start = resStr.IndexOf("BOOT2V")) > -1)
             {
-                return DataTransferHelper.SubArray(resHandShake.ucSourceData, start + 6, start + 6 + 12);
+                // The serial follows the model tag, which is five characters for GT100 and six for
+                // the others.
+                int serialStart = start + (resStr.IndexOf("GT100") == start ? 5 : 6);
+                return DataTransferHelper.SubArray(resHandShake.ucSourceData, serialStart, serialStart + 12);
             }
             else
             {

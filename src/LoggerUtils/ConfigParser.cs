@@ -55,14 +55,14 @@ namespace XT3000PrinterLibrary.LoggerUtils
             catch (Exception e)
             {
             }
-            int length = 0;
+            long length = 0;
 
             try
             {
                 // The cast applies before the multiply, so "2.7" becomes 2 MB = 2097152. The value
-                // is clamped to between 1 MB and 100 MB. A missing value throws and gives the 10
-                // MB default.
-                length = (int)double.Parse(fileMaxSize) * minLogSize * minLogSize;
+                // is clamped to between 1 MB and 100 MB, multiplied as a long so that a large value
+                // does not wrap. A missing value throws and gives the 10 MB default.
+                length = (int)double.Parse(fileMaxSize) * (long)minLogSize * minLogSize;
                 if (length > (maxLogSize * minLogSize))
                 {
                     length = maxLogSize * minLogSize;
@@ -89,9 +89,10 @@ namespace XT3000PrinterLibrary.LoggerUtils
                 }
                 catch (Exception e)
                 {
-                    // If the configured file cannot be created, the default path is used. That
-                    // path is neither checked nor created here.
+                    // If the configured file cannot be created, the default path is used and
+                    // created when missing; a failure there is swallowed by WriteFile.
                     outputFilepath = dataFolder + "\\ZALLEDEX\\ZALLEDEX-PC.log";
+                    FileUtils.WriteFile(outputFilepath, "", System.IO.FileMode.Append);
                 }
             }
             if (logLevel == null || logLevel == "")
@@ -114,7 +115,7 @@ namespace XT3000PrinterLibrary.LoggerUtils
                     configParamInstance.LogLevel = LogLevelEnum.Info;
                     break;
             }
-            configParamInstance.FileMaxSize = length;
+            configParamInstance.FileMaxSize = (int)length;
             configParamInstance.OutputFilePath = outputFilepath;
             return configParamInstance;
         }
