@@ -48,6 +48,12 @@ namespace SimulatedDevice
         /// </summary>
         public bool Silent { get; set; }
 
+        /// <summary>
+        /// The next this many session frames are refused with an 'N' acknowledgement and no other
+        /// reply.
+        /// </summary>
+        public int RejectFrames { get; set; }
+
         public bool BootMode { get; private set; }
 
         public string UsbPath => @"\\?\usb#vid_1b93&pid_101a#" + SerialNumber + "#{28d78fad-5a12-11d1-ae5b-0000f803a8c2}";
@@ -235,6 +241,12 @@ namespace SimulatedDevice
 
             byte[] dst = frame.Skip(4).Take(3).ToArray();
             byte[] src = frame.Skip(1).Take(3).ToArray();
+            if (RejectFrames > 0)
+            {
+                RejectFrames--;
+                answers.Add(SessionFrame(dst, src, (byte)'N', seq, ""));
+                return answers;
+            }
             answers.Add(SessionFrame(dst, src, (byte)'A', seq, ""));
             if (format.Contains("^UDD"))
             {

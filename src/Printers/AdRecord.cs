@@ -145,8 +145,8 @@ namespace XT3000PrinterLibrary.Printers
             {
                 int length = scanRecord[index++];
                 // A zero length or a zero type ends parsing early, so any padding after it is
-                // ignored.
-                if (length == 0)
+                // ignored; so does a length byte that is the last byte of the record.
+                if (length == 0 || index >= scanRecord.Length)
                 {
                     break;
                 }

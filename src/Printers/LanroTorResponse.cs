@@ -47,10 +47,10 @@ namespace XT3000PrinterLibrary.Printers
         public string GetFirmwareUpgradeResult()
         {
             string result = "";
-            if (ResponseByte != null && ResponseByte.Length > 0)
+            if (ResponseByte != null && ResponseByte.Length > 10)
             {
-                // Guards only on a non-empty reply, yet reads from offset 10 up to the last byte,
-                // which is dropped as the closing character.
+                // Reads from offset 10 up to the last byte, which is dropped as the closing
+                // character; a shorter reply gives an empty result.
                 result = Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 10, ResponseByte.Length - 1));
             }
             return result;
@@ -570,11 +570,12 @@ namespace XT3000PrinterLibrary.Printers
         public WOResponse WOResponseParse()
         {
             var response = new WOResponse();
-            if (IsResponseBytesLengthValid(15))
+            if (IsResponseBytesLengthValid(11))
             {
                 // Reply length picks the layout: 16 bytes has a seven-character name, 15 bytes has
                 // a six-character one. The version is built from bytes 11 and 13, or 10 and 12,
-                // with the byte between them skipped.
+                // with the byte between them skipped. An 11 or 12 byte reply comes from old
+                // firmware and carries neither.
                 if (ResponseByte.Length == 16)
                 {
                     byte[] modelNameBytes = DataTransferHelper.SubArray(ResponseByte, 4, 10);

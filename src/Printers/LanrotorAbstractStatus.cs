@@ -276,9 +276,8 @@ namespace XT3000PrinterLibrary.Printers
                         // all children nodes
                         foreach (var item in RequestNodeCanceledMap)
                         {
-                            // This is a substring test, so "power" selects
-                            // "power.battery_percentage" and every other id that contains it.
-                            if (item.Key.Contains(node.id))
+                            // "power" selects "power.battery_percentage" and every other id under it.
+                            if (item.Key.StartsWith(node.id + "."))
                             {
                                 RequestNodeCanceledMap.TryUpdate(item.Key, isCanceled, !isCanceled);
                             }
@@ -414,7 +413,7 @@ namespace XT3000PrinterLibrary.Printers
             {
                 foreach (var leafNode in LeafNodes)
                 {
-                    if (leafNode.id.Contains(node.id) && leafNode.isNotifiable == false)
+                    if (leafNode.id.StartsWith(node.id + ".") && leafNode.isNotifiable == false)
                     {
                         UpdateLeafNodeByRequest(leafNode);
                     }

@@ -31,14 +31,16 @@ namespace XT3000PrinterLibrary.Printers
 
         IntPtr hWnd = new IntPtr(0);
         /// <summary>
-        /// Message id posted to the test tool window; lParam points to an ANSI string allocated
-        /// with StringToHGlobalAnsi.
+        /// Message id sent to the test tool window; lParam points to an ANSI string allocated
+        /// with StringToHGlobalAnsi and freed once SendMessage returns.
         /// </summary>
         const int WM_TXT = 0x0060;
         const string timeFormat = "MM/dd/yyyy HH:mm:ss:fff";
 
         [System.Runtime.InteropServices.DllImport("User32.dll", EntryPoint = "PostMessage")]
         private static extern int PostMessage(int hWnd, int Msg, IntPtr wParam, IntPtr lParam);
+        [System.Runtime.InteropServices.DllImport("User32.dll", EntryPoint = "SendMessage")]
+        private static extern int SendMessage(int hWnd, int Msg, IntPtr wParam, IntPtr lParam);
         [System.Runtime.InteropServices.DllImport("User32.dll", EntryPoint = "FindWindow")]
         static extern IntPtr FindWindow(string lpClassName, string lpWindowName);
 
@@ -142,9 +144,10 @@ namespace XT3000PrinterLibrary.Printers
             }
             if (ReturnIsOK(res))
             {
-                // The HGlobal string is never freed, so every post allocates unmanaged memory.
-                IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateTime.Now.ToString(timeFormat) + " [" + command.Name + "] Write Data OK, bytes written:" + CommandBytes.Length);          //这段代码任然有内存泄漏无法释放 20210623
-                PostMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                // The window reads the string while SendMessage waits, so it is freed right after.
+                IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateTime.Now.ToString(timeFormat) + " [" + command.Name + "] Write Data OK, bytes written:" + CommandBytes.Length);
+                SendMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(ip);
                 var data = ReadSync(command);
 
                 if (data != null)
@@ -181,8 +184,9 @@ namespace XT3000PrinterLibrary.Printers
                             if (lpInbuff[offset_number] == 0x03) break;
                             lpOutbuff[offset_number - 10] = lpInbuff[offset_number];
                         }
-                        ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi("*****" + System.Text.Encoding.ASCII.GetString(lpOutbuff));          //这段代码任然有内存泄漏无法释放 20210623
-                        PostMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                        ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi("*****" + System.Text.Encoding.ASCII.GetString(lpOutbuff));
+                        SendMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                        System.Runtime.InteropServices.Marshal.FreeHGlobal(ip);
                     }
                 }
 
@@ -244,8 +248,9 @@ namespace XT3000PrinterLibrary.Printers
             res = _driver.WriteData(CommandBytes, 3000, out lpErrCode);
             if (ReturnIsOK(res))
             {
-                IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateTime.Now.ToString(timeFormat) + " [" + command.Name + "] Write Data OK, bytes written:" + CommandBytes.Length);          //这段代码任然有内存泄漏无法释放 20210623
-                PostMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateTime.Now.ToString(timeFormat) + " [" + command.Name + "] Write Data OK, bytes written:" + CommandBytes.Length);
+                SendMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(ip);
 
                 var data = ReadSyncForUpgradeFirmware(command);
 
@@ -291,8 +296,9 @@ namespace XT3000PrinterLibrary.Printers
             res = _driver.WriteData(CommandBytes, 3000, out lpErrCode);
             if (ReturnIsOK(res))
             {
-                IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateTime.Now.ToString(timeFormat) + " [" + command.Name + "] Write Data OK, bytes written:" + CommandBytes.Length);          //这段代码任然有内存泄漏无法释放 20210623
-                PostMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateTime.Now.ToString(timeFormat) + " [" + command.Name + "] Write Data OK, bytes written:" + CommandBytes.Length);
+                SendMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(ip);
                 LoggerUtils.Logger.Info($"[" + command.Name + "] " + $"Read timeout time: 30 ms");
                 System.Threading.Tasks.Task.Delay(30).Wait();
             }
@@ -375,9 +381,9 @@ namespace XT3000PrinterLibrary.Printers
 
         /// <summary>
         /// Reads one reply of up to 2048 bytes, using a timeout that depends on the command and
-        /// retrying a timeout once.
+        /// retrying a timeout once. A refused command is written and read once more.
         /// </summary>
-        private byte[] ReadSync(AbstractCommand command)
+        private byte[] ReadSync(AbstractCommand command, bool resent = false)
         {
             byte[] readData = null;
             uint timeout = (uint)GetTimeoutValueOfUSB(command);
@@ -408,25 +414,32 @@ namespace XT3000PrinterLibrary.Printers
                     // Byte 7 is the package type; 'A' means the printer accepted the command.
                     if (data[7] == 'A')
                     {
-                        IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateTime.Now.ToString(timeFormat) + " Read Data: A");                                            //这段代码任然有内存泄漏无法释放 20210623
-                        PostMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                        IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateTime.Now.ToString(timeFormat) + " Read Data: A");
+                        SendMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                        System.Runtime.InteropServices.Marshal.FreeHGlobal(ip);
 
                     }
                     else
                     {
-                        IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateTime.Now.ToString(timeFormat) + " Read Data fail, retry");                                       //这段代码任然有内存泄漏无法释放 20210623
-                        PostMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
-                        // On a non-'A' reply the whole command is sent again, which can recurse;
-                        // the first reply is still returned here.
-                        SendCommand(command);
+                        IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateTime.Now.ToString(timeFormat) + " Read Data fail, retry");
+                        SendMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                        System.Runtime.InteropServices.Marshal.FreeHGlobal(ip);
+                        // On a non-'A' reply the command is written once more, in the same chunks
+                        // as before, and the reply to that write is returned.
+                        if (!resent && (command is ParameterizedCommand ? WriteSync(command) : command is FWDataPackage ? WriteSyncFW(command)
+                            : ReturnIsOK(_driver.WriteData(command.Data, 3000, out lpErrCode))))
+                        {
+                            return ReadSync(command, true);
+                        }
                     }
                     readData = data;
                 }
                 else
                 {
                     string strLog = DateTime.Now.ToString(timeFormat) + " Read Data Empty";
-                    IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(strLog);                                            //这段代码任然有内存泄漏无法释放 20210623
-                    PostMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                    IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(strLog);
+                    SendMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                    System.Runtime.InteropServices.Marshal.FreeHGlobal(ip);
                     throw new LanrotorException(strLog);
                 };
             }
@@ -436,7 +449,8 @@ namespace XT3000PrinterLibrary.Printers
                 {
                     string strLog = DateTime.Now.ToString(timeFormat) + " [" + command.Name + "] Read Data Tiemout over";
                     IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(strLog);
-                    PostMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                    SendMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                    System.Runtime.InteropServices.Marshal.FreeHGlobal(ip);
                     // A timeout throws, but any other read failure returns null.
                     throw new TimeoutException(strLog);
                 }
@@ -444,7 +458,8 @@ namespace XT3000PrinterLibrary.Printers
                 {
                     string strLog = DateTime.Now.ToString(timeFormat) + " [" + command.Name + "] Read Data failed, Error Code is " + lpErrCode;
                     IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(strLog);
-                    PostMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                    SendMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                    System.Runtime.InteropServices.Marshal.FreeHGlobal(ip);
                 }
             }
             return readData;
@@ -454,7 +469,7 @@ namespace XT3000PrinterLibrary.Printers
         /// Reads the 'A' acknowledgement, then the 'S' package; the 'S' package, not the
         /// acknowledgement, is returned.
         /// </summary>
-        private byte[] ReadSyncForUpgradeFirmware(AbstractCommand command)
+        private byte[] ReadSyncForUpgradeFirmware(AbstractCommand command, bool resent = false)
         {
             byte[] readData = null;
             uint timeout = (uint)GetTimeoutValueOfUSB(command);
@@ -472,25 +487,31 @@ namespace XT3000PrinterLibrary.Printers
                 {
                     if (data[7] == 'A')
                     {
-                        IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateTime.Now.ToString(timeFormat) + " Read Data: A");                                            //这段代码任然有内存泄漏无法释放 20210623
-                        PostMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                        IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateTime.Now.ToString(timeFormat) + " Read Data: A");
+                        SendMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                        System.Runtime.InteropServices.Marshal.FreeHGlobal(ip);
                         readDataS = ReadSyncForSCmd(command);
                     }
                     else
                     {
-                        IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateTime.Now.ToString(timeFormat) + " Read Data fail, retry");                                       //这段代码任然有内存泄漏无法释放 20210623
-                        PostMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
-                        // A resend through SendUpgradeFirmwareCommand leaves readDataS null, so
-                        // this call returns null.
-                        SendUpgradeFirmwareCommand(command);
+                        IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateTime.Now.ToString(timeFormat) + " Read Data fail, retry");
+                        SendMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                        System.Runtime.InteropServices.Marshal.FreeHGlobal(ip);
+                        // The command is written once more and the 'S' package answering it is
+                        // returned; a second refusal leaves readDataS null.
+                        if (!resent && ReturnIsOK(_driver.WriteData(command.Data, 3000, out lpErrCode)))
+                        {
+                            readDataS = ReadSyncForUpgradeFirmware(command, true);
+                        }
                     }
                     readData = readDataS;
                 }
                 else
                 {
                     string strLog = DateTime.Now.ToString(timeFormat) + " Read Data Empty";
-                    IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(strLog);                                            //这段代码任然有内存泄漏无法释放 20210623
-                    PostMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                    IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(strLog);
+                    SendMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                    System.Runtime.InteropServices.Marshal.FreeHGlobal(ip);
                     throw new LanrotorException(strLog);
                 };
             }
@@ -500,14 +521,16 @@ namespace XT3000PrinterLibrary.Printers
                 {
                     string strLog = DateTime.Now.ToString(timeFormat) + " [" + command.Name + "] Read Data Tiemout over";
                     IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(strLog);
-                    PostMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                    SendMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                    System.Runtime.InteropServices.Marshal.FreeHGlobal(ip);
                     throw new TimeoutException(strLog);
                 }
                 else
                 {
                     string strLog = DateTime.Now.ToString(timeFormat) + " [" + command.Name + "] Read Data failed, Error Code is " + lpErrCode;
                     IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(strLog);
-                    PostMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                    SendMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                    System.Runtime.InteropServices.Marshal.FreeHGlobal(ip);
                 }
             }
             return readData;
@@ -531,21 +554,24 @@ namespace XT3000PrinterLibrary.Printers
                 {
                     if (data[7] == 'S')
                     {
-                        IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateTime.Now.ToString(timeFormat) + " Read Data: S");          //这段代码任然有内存泄漏无法释放 20210623
-                        PostMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                        IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateTime.Now.ToString(timeFormat) + " Read Data: S");
+                        SendMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                        System.Runtime.InteropServices.Marshal.FreeHGlobal(ip);
                     }
                     else
                     {
                         string dat = System.Text.Encoding.ASCII.GetString(data);
-                        IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateTime.Now.ToString(timeFormat) + " Read Data: S fail, package's TYPE is not 'S'. package: " + dat);          //这段代码任然有内存泄漏无法释放 20210623
-                        PostMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                        IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateTime.Now.ToString(timeFormat) + " Read Data: S fail, package's TYPE is not 'S'. package: " + dat);
+                        SendMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                        System.Runtime.InteropServices.Marshal.FreeHGlobal(ip);
                     }
                     readData = data;
                 }
                 else
                 {
-                    IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateTime.Now.ToString(timeFormat) + " Read Data Empty");          //这段代码任然有内存泄漏无法释放 20210623
-                    PostMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                    IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateTime.Now.ToString(timeFormat) + " Read Data Empty");
+                    SendMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                    System.Runtime.InteropServices.Marshal.FreeHGlobal(ip);
                 };
             }
             else
@@ -554,13 +580,15 @@ namespace XT3000PrinterLibrary.Printers
                 // throwing.
                 if (ReturnTimeout(res))
                 {
-                    IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateTime.Now.ToString(timeFormat) + " [" + command.Name + "] Read Data Tiemout over");          //这段代码任然有内存泄漏无法释放 20210623
-                    PostMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                    IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateTime.Now.ToString(timeFormat) + " [" + command.Name + "] Read Data Tiemout over");
+                    SendMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                    System.Runtime.InteropServices.Marshal.FreeHGlobal(ip);
                 }
                 else
                 {
-                    IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateTime.Now.ToString(timeFormat) + " [" + command.Name + "] Read Data failed, Error Code is " + lpErrCode);          //这段代码任然有内存泄漏无法释放 20210623
-                    PostMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                    IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateTime.Now.ToString(timeFormat) + " [" + command.Name + "] Read Data failed, Error Code is " + lpErrCode);
+                    SendMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
+                    System.Runtime.InteropServices.Marshal.FreeHGlobal(ip);
                 }
             }
             return readData;

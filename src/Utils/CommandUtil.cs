@@ -226,7 +226,15 @@ namespace XT3000PrinterLibrary.Utils
             try
             {
                 int stride = 0;
-                return BitmapToArray(ConvertImageTo2Value(bmp), out stride);
+                // The thresholded copy is only read here; an indexed input comes back as itself
+                // and stays the caller's.
+                Bitmap converted = ConvertImageTo2Value(bmp);
+                byte[] array = BitmapToArray(converted, out stride);
+                if (converted != bmp)
+                {
+                    converted.Dispose();
+                }
+                return array;
             }
             catch (Exception ex)
             {
@@ -259,7 +267,7 @@ namespace XT3000PrinterLibrary.Utils
         /// </summary>
         public static Bitmap ConvertTo2Value(Bitmap bmp)
         {
-            int tmpValue = 0;
+            long tmpValue = 0;
 
             for (int i = 0; i < bmp.Width; i++)
             {

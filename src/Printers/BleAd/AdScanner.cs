@@ -42,13 +42,12 @@ namespace XT3000PrinterLibrary.Printers.BleAd
                 }
                 else
                 {
-                    // Map and array nodes are expanded to their leaves by substring match on id,
-                    // so "a.b" also takes in leaves of "a.bc".
+                    // Map and array nodes are expanded to the leaves whose id lies under theirs.
                     if (node.GetType() == typeof(StatusMapBuilder) || node.GetType() == typeof(StatusArrayBuilder))
                     {
                         foreach (StatusNodeBuilder tmp in status.LeafNodes)
                         {
-                            if (tmp.id.Contains(node.id))
+                            if (tmp.id.StartsWith(node.id + "."))
                             {
                                 // Nodes that are not notifiable are skipped without any error.
                                 if (tmp.isNotifiable == true)
@@ -80,7 +79,7 @@ namespace XT3000PrinterLibrary.Printers.BleAd
                     {
                         foreach (StatusNodeBuilder tmp in status.LeafNodes)
                         {
-                            if (tmp.id.Contains(node.id))
+                            if (tmp.id.StartsWith(node.id + "."))
                             {
                                 StatusNodeBuilder statusNodeBuilder = tmp;
                                 notifyNodes.TryRemove(tmp.id, out statusNodeBuilder);

@@ -38,6 +38,8 @@ namespace XT3000PrinterLibrary.Printers.LowLevel
                 g.Clear(Color.White);
                 g.DrawImage(addBitmap, 0, 0);
                 g.DrawImage(this.bitmap, whiteColumnsLeftAdd, 0);
+                g.Dispose();
+                addBitmap.Dispose();
                 this.bitmap = newBitmap;
             }
         }
@@ -113,6 +115,7 @@ namespace XT3000PrinterLibrary.Printers.LowLevel
                 g.Clear(Color.White);
                 g.DrawImage(this.bitmap, 0, 0);
                 g.DrawImage(lanrotorWindowsBitmap.bitmap, this.Width, 0);
+                g.Dispose();
                 this.bitmap = newBitMap;
                 this.Width = newWidth;
             }
@@ -124,7 +127,8 @@ namespace XT3000PrinterLibrary.Printers.LowLevel
         /// </summary>
         public override void AddWhiteFromBottom(int xoffset)
         {
-            var addBitmap = new Bitmap(Width, xoffset, PixelFormat.Format32bppArgb);
+            // No blank bitmap can be zero rows high, so none is made for an offset of zero or less.
+            var addBitmap = xoffset > 0 ? new Bitmap(Width, xoffset, PixelFormat.Format32bppArgb) : null;
 
             if (addBitmap != null && xoffset > 0)
             {
@@ -135,6 +139,8 @@ namespace XT3000PrinterLibrary.Printers.LowLevel
                 g.Clear(Color.White);
                 g.DrawImage(this.bitmap, 0, 0);
                 g.DrawImage(addBitmap, 0, this.Height);
+                g.Dispose();
+                addBitmap.Dispose();
                 this.bitmap = newBitmap;
 
                 // Cannot be reached, because the outer check requires xoffset > 0.
@@ -180,6 +186,8 @@ namespace XT3000PrinterLibrary.Printers.LowLevel
                 g.Clear(Color.White);
                 g.DrawImage(addBitmap, 0, 0);
                 g.DrawImage(this.bitmap, 0, addBitmap.Height);
+                g.Dispose();
+                addBitmap.Dispose();
                 this.bitmap = newBitmap;
             }
         }
