@@ -66,6 +66,8 @@ namespace XT3000PrinterLibrary.Tests
             Assert.Equal(3, bitmap.Width);
             Assert.Equal(9, bitmap.Height);
             Assert.Equal(Black, bitmap.GetPixel(2, 5));
+            bitmap.AddWhiteFromBottom(0);
+            Assert.Equal(9, bitmap.Height);
             Assert.Equal(2, DataTransferHelper.CalculateWhiteColumnsLeft(bitmap));
             bitmap.ReviseHeight();
             Assert.Equal(16, bitmap.Height);

@@ -30,12 +30,24 @@ namespace XT3000PrinterLibrary.Tests
             Assert.Equal(PrinterConnectionTypeEnum.Ble, completed.Single().ConnectionType);
 
             bool stopped = false;
+            List<LanrotorAbstractPrinter> none = null;
             var manager = new DiscoveryManager(DiscoveryManager.DiscoverMode.BLE);
             manager.OnDiscoveryStop += (s, m) => stopped = true;
+            manager.OnDiscoveredCompleted += (s, e) => none = e.PrinterList;
             manager.StartDiscovery();
             manager.StopDiscovery();
             Assert.True(stopped);
-            System.Threading.Thread.Sleep(300);
+            // Stopped before any device was found, the discovery still completes, with no printer.
+            Assert.True(WaitUntil(() => none != null), "discovery did not complete");
+            Assert.Empty(none);
+        }
+
+        [Fact]
+        public void BleDiscovery_AfterDisposeBleManager_FindsThePrinterAgain()
+        {
+            BleManager.DisposeBleManager();
+
+            Assert.Equal(Device.BleName, Discover(DiscoveryManager.DiscoverMode.BLE).Single().Name);
         }
 
         [Fact]

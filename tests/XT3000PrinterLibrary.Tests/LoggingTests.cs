@@ -42,6 +42,24 @@ namespace XT3000PrinterLibrary.Tests
             Assert.True(File.Exists(output));
         }
 
+        [Fact]
+        public void ConfigParser_WhenTheConfiguredFileCannotBeCreated_CreatesTheFallbackFile()
+        {
+            string config = Path.Combine(folder, "Log.config");
+            File.WriteAllText(config, "<config><log-output-path>" + Path.Combine(folder, "missing", "printer.log") + "</log-output-path></config>");
+            string fallback = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\ZALLEDEX\\ZALLEDEX-PC.log";
+            bool existed = File.Exists(fallback);
+
+            ConfigObject parsed = new ConfigParser(config).Parse();
+
+            Assert.Equal(fallback, parsed.OutputFilePath);
+            Assert.True(File.Exists(fallback));
+            if (!existed)
+            {
+                File.Delete(fallback);
+            }
+        }
+
         private class Lines : ILogger
         {
             public readonly List<string> Written = new List<string>();

@@ -5,6 +5,7 @@ using Xunit;
 using XT3000PrinterLibrary.Commands;
 using XT3000PrinterLibrary.Commands.CommonCommand;
 using XT3000PrinterLibrary.Commands.Exceptions;
+using XT3000PrinterLibrary.Firmware;
 using XT3000PrinterLibrary.Printers;
 using XT3000PrinterLibrary.Printers.BleAd;
 using XT3000PrinterLibrary.Printers.Responses;
@@ -34,6 +35,7 @@ namespace XT3000PrinterLibrary.Tests
             WOResponse wo16 = Reply("{WO;TMGO01,", new byte[] { 1 }, ",", new byte[] { 3 }, "|}").WOResponseParse();
             WOResponse wo15 = Reply("{WO;TMGO1,", new byte[] { 2 }, ",", new byte[] { 0 }, "|}").WOResponseParse();
             Assert.Equal(("TMGO01", "259", "TMGO1", "512"), (wo16.ModelName, wo16.Version, wo15.ModelName, wo15.Version));
+            Assert.Null(Reply("{WO;TMGO1|}").WOResponseParse().ModelName);
 
             Assert.Equal("TG24120001", Reply("{PN;TG24,1200,01,0|}").PNResponseParse().SerialNO);
             Assert.Equal("4012345", Reply("{GA;4012345|}").GAResponseParse().ArticleNumber);
@@ -71,7 +73,8 @@ namespace XT3000PrinterLibrary.Tests
             Assert.Equal(new[] { 2032, 470 }, frames.Select(f => f.getFormat().Length));
             Assert.Equal(new byte[] { 0x1A, 0x41, (byte)'A' }, frames[0].getFormat().Take(3));
             Assert.Equal("12", string.Concat(frames.Select(f => (char)f.getSeq())));
-            Assert.All(frames, f => Assert.Equal(TransactionPackage.SESSION_LABEL_END_TYPE, f.getType()));
+            Assert.Equal("PE", string.Concat(frames.Select(f => (char)f.getType())));
+            Assert.Equal(frames[1].computeCRC(), frames[1].getCrc());
             string seqs = string.Concat(Enumerable.Range(0, 9).Select(i => (char)session.createOnePackage("^XA", TransactionPackage.SESSION_PRINT_TYPE).getSeq()));
             Assert.Equal("345678901", seqs);
             Assert.Throws<FormatSizeTooLargeException>(() => session.createOnePackage(new string('A', 2033), TransactionPackage.SESSION_PRINT_TYPE));
@@ -102,6 +105,17 @@ namespace XT3000PrinterLibrary.Tests
             Assert.True(records[0].IsFlagsRecord());
             Assert.Equal("TMGO", records[1].GetName());
             Assert.Equal(new byte[] { 1, 2, 3 }, records[2].GetCustomData());
+            Assert.Equal(2, AdRecord.ParseScanRecord(new byte[] { 2, 0x01, 0x06, 5, 0x09, (byte)'T', (byte)'M', (byte)'G', (byte)'O', 4 }).Count);
+        }
+
+        [Fact]
+        public void FWUtils_GetSerial_TakesTheTwelveBytesAfterTheModelTag()
+        {
+            var app = new FWDataPackage(0x00, Encoding.ASCII.GetBytes("GT3000TG2412000100,259"));
+            var older = new FWDataPackage(0x00, Encoding.ASCII.GetBytes("GT100TG2412000100,259"));
+
+            Assert.Equal("TG2412000100", Encoding.ASCII.GetString(FWUtils.GetSerial(app)));
+            Assert.Equal("TG2412000100", Encoding.ASCII.GetString(FWUtils.GetSerial(older)));
         }
 
         [Fact]

@@ -22,7 +22,16 @@ namespace XT3000PrinterLibrary.Tests
         public readonly ConcurrentQueue<string> Calls = new ConcurrentQueue<string>();
         public readonly ConcurrentQueue<LanroTorResponse> Responses = new ConcurrentQueue<LanroTorResponse>();
 
-        private void Add(string call) => Calls.Enqueue(call);
+        /// <summary>
+        /// Runs on the job's thread after each call is recorded, as a caller's own code would.
+        /// </summary>
+        public Action<string> OnCall;
+
+        private void Add(string call)
+        {
+            Calls.Enqueue(call);
+            OnCall?.Invoke(call);
+        }
 
         private void Add(string call, LanroTorResponse response)
         {

@@ -35,6 +35,13 @@ namespace XT3000PrinterLibrary.Tests
             Assert.True(WaitUntil(() => events.Contains("stop")));
             Assert.Equal(new[] { "start", "found TMGO_0001", "completed usb", "stop" }, events);
             Assert.Equal(Device.UsbPath, completed.Single().Address);
+
+            // A second run hands over a list of its own and leaves the first one as it was.
+            List<LanrotorAbstractPrinter> first = completed;
+            LanrotorAbstractPrinter firstPrinter = first.Single();
+            manager.StartDiscovery();
+            Assert.True(WaitUntil(() => completed != first));
+            Assert.Same(firstPrinter, first.Single());
         }
 
         [Fact]
@@ -84,7 +91,18 @@ namespace XT3000PrinterLibrary.Tests
             Assert.Equal(new[] { ('I', ""), ('E', "^XA^FO10,10^FDHello^FS^XZ"), ('O', "") }, SessionFrames());
             Assert.Equal(new[] { "PrintStart", "Progress:33", "Progress:66", "Progress:100", "PrintOver:True:null" }, recorder.Calls);
             await Assert.ThrowsAsync<FormatIsNullException>(() => printer.XTPrintZPLCommand(""));
+
+            // Text longer than one frame: only the last frame ends the label.
+            Device.ClearReceivedFrames();
+            await printer.XTPrintZPLCommand("^XA^FD" + new string('A', 2100) + "^FS^XZ");
+            Assert.Equal("IPEO", string.Concat(SessionFrames().Select(f => f.Type)));
+
+            // A frame the printer refuses is sent once more, and only once.
+            Device.ClearReceivedFrames();
+            Device.RejectFrames = 2;
+            await printer.XTPrintZPLCommand("^XA^XZ");
             printer.Disconnect();
+            Assert.Equal("IIEO", string.Concat(SessionFrames().Select(f => f.Type)));
         }
 
         [Fact]
@@ -141,6 +159,12 @@ namespace XT3000PrinterLibrary.Tests
             try
             {
                 await printer.DownloadUnlimitedTrueType("ARIAL", ".TTF", path);
+                using (new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                {
+                    int sent = Device.ReceivedFrames.Count;
+                    await Assert.ThrowsAsync<CommandDUCreateException>(() => printer.DownloadUnlimitedTrueType("ARIAL", ".TTF", path));
+                    Assert.Equal(sent, Device.ReceivedFrames.Count);
+                }
             }
             finally
             {
@@ -162,6 +186,8 @@ namespace XT3000PrinterLibrary.Tests
             LanrotorAbstractPrinter printer = ConnectedUsbPrinter(recorder);
             string path = Path.GetTempFileName();
             File.WriteAllBytes(path, new byte[] { 1, 2, 3, 4, 5 });
+            // The printer refuses the ^UD frame of each job once; it is sent again and answered.
+            recorder.OnCall = call => Device.RejectFrames = call == "Progress:33" ? 1 : Device.RejectFrames;
             try
             {
                 await printer.GetFirmwareVersion();
@@ -170,6 +196,10 @@ namespace XT3000PrinterLibrary.Tests
                 await printer.CheckFirmwareUpgrade();
                 Assert.Equal("Y", recorder.Responses.Last().GetFirmwareCheckResult());
                 await printer.RestartFirmware();
+                using (new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                {
+                    await Assert.ThrowsAsync<CommandUDCreateException>(() => printer.SendFirmwareData(path));
+                }
             }
             finally
             {
@@ -201,18 +231,24 @@ namespace XT3000PrinterLibrary.Tests
             client.UpdateProgressHandler += (s, p) => events.Add("progress " + p);
             client.UpdateFailedHandler += (s, c) => events.Add("failed");
             client.ParseBin(image);
-            client.ConstructUpdateQueue();
 
-            client.StartUpdate();
-            Assert.Equal(new[] { "boot" }, events);
-            printer.Disconnect();
-            printer.StartConnect();
-            client.ConstructUpdateQueue();
-            client.StartUpdate();
-            printer.Disconnect();
+            // The second update on the same client must send the same check bytes as the first.
+            for (int run = 0; run < 2; run++)
+            {
+                events.Clear();
+                Device.FirmwareVersion = 0x0103;
+                client.ConstructUpdateQueue();
+                client.StartUpdate();
+                Assert.Equal(new[] { "boot" }, events);
+                printer.Disconnect();
+                printer.StartConnect();
+                client.ConstructUpdateQueue();
+                client.StartUpdate();
 
-            Assert.Equal(new[] { "boot", "progress 33", "progress 66", "progress 100", "app" }, events);
-            Assert.Equal(0x0205, Device.FirmwareVersion);
+                Assert.Equal(new[] { "boot", "progress 33", "progress 66", "progress 100", "app" }, events);
+                Assert.Equal(0x0205, Device.FirmwareVersion);
+            }
+            printer.Disconnect();
             Device.FirmwareVersion = 0x0103;
         }
 
@@ -232,9 +268,21 @@ namespace XT3000PrinterLibrary.Tests
             finally
             {
                 Device.UsbAttached = true;
-                printer.Disconnect();
             }
             Assert.Equal(new[] { "failed" }, events);
+
+            // An image whose first two bytes are not 00 01 is not burned.
+            events.Clear();
+            client.ParseBin(new byte[48 + 100]);
+            client.ConstructUpdateQueue();
+            client.StartUpdate();
+            printer.Disconnect();
+            printer.StartConnect();
+            client.StartUpdate();
+            client.FWSwitchAppMode();
+            printer.Disconnect();
+            Assert.Equal(new[] { "boot", "failed" }, events);
+            Assert.Equal(0x0103, Device.FirmwareVersion);
         }
 
         [Fact]
@@ -243,11 +291,24 @@ namespace XT3000PrinterLibrary.Tests
             var recorder = new Recorder();
             LanrotorAbstractPrinter printer = ConnectedUsbPrinter(recorder);
             printer.Suspended = true;
+            // After the first frame the caller resumes once more, though nothing waits, and pauses.
+            recorder.OnCall = call =>
+            {
+                if (call == "Progress:33")
+                {
+                    printer.ContinuePrinting();
+                    printer.Suspended = true;
+                }
+            };
 
             Task print = printer.XTPrintZPLCommand("^XA^XZ");
             Thread.Sleep(500);
             Assert.Equal(new[] { "PrintStart" }, recorder.Calls);
             Assert.Empty(Device.ReceivedFrames);
+            printer.ContinuePrinting();
+            Assert.True(WaitUntil(() => recorder.Calls.Contains("Progress:33")));
+            Thread.Sleep(300);
+            Assert.Single(Device.ReceivedFrames);
             printer.ContinuePrinting();
             await print;
             printer.Disconnect();
@@ -271,6 +332,67 @@ namespace XT3000PrinterLibrary.Tests
             printer.Disconnect();
 
             Assert.Equal("PrintCanceled", recorder.Calls.Last());
+            Assert.DoesNotContain("PrintOver:True:null", recorder.Calls);
+        }
+
+        /// <summary>
+        /// A job of each kind: a label print, a firmware version read and a font download.
+        /// </summary>
+        private static Task RunJob(LanrotorAbstractPrinter printer, string job)
+        {
+            if (job == "print")
+            {
+                return printer.XTPrintZPLCommand("^XA^XZ");
+            }
+            if (job == "firmware")
+            {
+                return printer.GetFirmwareVersion();
+            }
+            string path = Path.Combine(Path.GetTempPath(), "xt-font.ttf");
+            File.WriteAllBytes(path, new byte[] { 1, 2, 3 });
+            return printer.DownloadUnlimitedTrueType("ARIAL", ".TTF", path);
+        }
+
+        [Theory]
+        [InlineData("print")]
+        [InlineData("firmware")]
+        [InlineData("font")]
+        public async Task CancelWhilePaused_EndsTheJobWithoutAResume(string job)
+        {
+            var recorder = new Recorder();
+            LanrotorAbstractPrinter printer = ConnectedUsbPrinter(recorder);
+            printer.Suspended = true;
+
+            Task run = RunJob(printer, job);
+            Thread.Sleep(300);
+            printer.CancelPrinting();
+            bool ended = await Task.WhenAny(run, Task.Delay(5000)) == run;
+            printer.Disconnect();
+
+            Assert.True(ended, "the paused job did not end on cancel");
+            Assert.Equal("PrintCanceled", recorder.Calls.Last());
+        }
+
+        [Theory]
+        [InlineData("print")]
+        [InlineData("firmware")]
+        [InlineData("font")]
+        public async Task AnErrorDuringAJob_EndsInPrintOverFalseOnly(string job)
+        {
+            var recorder = new Recorder();
+            LanrotorAbstractPrinter printer = ConnectedUsbPrinter(recorder);
+            recorder.OnCall = call =>
+            {
+                if (call.StartsWith("Progress:"))
+                {
+                    throw new InvalidOperationException("the caller's callback failed");
+                }
+            };
+
+            await RunJob(printer, job);
+            printer.Disconnect();
+
+            Assert.Equal("PrintOver:False:InvalidOperationException", recorder.Calls.Last());
             Assert.DoesNotContain("PrintOver:True:null", recorder.Calls);
         }
     }
