@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
@@ -302,7 +303,7 @@ namespace XT3000PrinterLibrary.Tests
             };
 
             Task print = printer.XTPrintZPLCommand("^XA^XZ");
-            Thread.Sleep(500);
+            Assert.True(WaitUntil(() => IsPaused(printer)));
             Assert.Equal(new[] { "PrintStart" }, recorder.Calls);
             Assert.Empty(Device.ReceivedFrames);
             printer.ContinuePrinting();
@@ -325,7 +326,7 @@ namespace XT3000PrinterLibrary.Tests
             printer.Suspended = true;
 
             Task print = printer.XTPrintZPLCommand("^XA^XZ");
-            Thread.Sleep(300);
+            Assert.True(WaitUntil(() => IsPaused(printer)));
             printer.CancelPrinting();
             printer.ContinuePrinting();
             await print;
@@ -333,6 +334,16 @@ namespace XT3000PrinterLibrary.Tests
 
             Assert.Equal("PrintCanceled", recorder.Calls.Last());
             Assert.DoesNotContain("PrintOver:True:null", recorder.Calls);
+        }
+
+        /// <summary>
+        /// True while a job waits in a pause, the only time it listens for a resume.
+        /// </summary>
+        private static bool IsPaused(LanrotorAbstractPrinter printer)
+        {
+            return typeof(LanrotorAbstractPrinter)
+                .GetField("ContinueEvent", BindingFlags.Instance | BindingFlags.NonPublic)
+                .GetValue(printer) != null;
         }
 
         /// <summary>
@@ -364,7 +375,7 @@ namespace XT3000PrinterLibrary.Tests
             printer.Suspended = true;
 
             Task run = RunJob(printer, job);
-            Thread.Sleep(300);
+            Assert.True(WaitUntil(() => IsPaused(printer)));
             printer.CancelPrinting();
             bool ended = await Task.WhenAny(run, Task.Delay(5000)) == run;
             printer.Disconnect();
