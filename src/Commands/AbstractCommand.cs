@@ -8,7 +8,7 @@ namespace XT3000PrinterLibrary.Commands
 {
     public abstract class AbstractCommand
     {
-        //commond name
+        //command name
         public string Name { get; set; }
         //command bytes
         public byte[] Data { get; set; }

@@ -1,13 +1,10 @@
 namespace XT3000PrinterLibrary.Commands.Exceptions
 {
     /// <summary>
-    /// Traduz uma exceção de enumeração Enum para uma exceção DU.
+    /// Thrown when a DU command cannot be created.
     /// </summary>
     public class CommandDUCreateException : BaseException
     {
-        /// <summary>
-        /// Método construtor.
-        /// </summary>
         public CommandDUCreateException(string message, string code) : base(message, code)
         {}
     }

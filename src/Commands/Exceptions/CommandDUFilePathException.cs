@@ -1,13 +1,10 @@
 namespace XT3000PrinterLibrary.Commands.Exceptions
 {
     /// <summary>
-    /// Traduz uma exceção de Path para uma exceção DU.
+    /// Thrown when a DU command is given no file path.
     /// </summary>
     public class CommandDUFilePathException : BaseException
     {
-        /// <summary>
-        /// Método construtor.
-        /// </summary>
         public CommandDUFilePathException(string message, string code) : base(message, code)
         {}
     }

@@ -1,13 +1,10 @@
 namespace XT3000PrinterLibrary.Commands.Exceptions
 {
     /// <summary>
-    /// Traduz uma exceção de enumeração Enum para uma exceção GF.
+    /// Thrown when a GF command cannot be created.
     /// </summary>
     public class CommandGFCreateException : BaseException
     {
-        /// <summary>
-        /// Método construtor.
-        /// </summary>
         public CommandGFCreateException(string message, string code) : base(message, code)
         {}
     }

@@ -1,13 +1,10 @@
 namespace XT3000PrinterLibrary.Commands.Exceptions
 {
     /// <summary>
-    /// Traduz uma exceção de Path para uma exceção GF.
+    /// Thrown when a GF command is given no file path.
     /// </summary>
     public class CommandGFFilePathException : BaseException
     {
-        /// <summary>
-        /// Método construtor.
-        /// </summary>
         public CommandGFFilePathException(string message, string code) : base(message, code)
         {}
     }

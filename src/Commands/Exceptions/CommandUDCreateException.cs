@@ -1,13 +1,10 @@
 namespace XT3000PrinterLibrary.Commands.Exceptions
 {
     /// <summary>
-    /// Traduz uma exceção de enumeração Enum para uma exceção UD.
+    /// Thrown when a UD command cannot be created.
     /// </summary>
     public class CommandUDCreateException : BaseException
     {
-        /// <summary>
-        /// Método construtor.
-        /// </summary>
         public CommandUDCreateException(string message, string code) : base(message, code)
         {}
     }

@@ -1,13 +1,10 @@
 namespace XT3000PrinterLibrary.Commands.Exceptions
 {
     /// <summary>
-    /// Traduz uma exceção de valores nulos.
+    /// Thrown when a label format is null or empty.
     /// </summary>
     public class FormatIsNullException : BaseException
     {
-        /// <summary>
-        /// Método construtor.
-        /// </summary>
         public FormatIsNullException(string message, string code) : base(message, code)
         {}
     }

@@ -1,13 +1,10 @@
 namespace XT3000PrinterLibrary.Commands.Exceptions
 {
     /// <summary>
-    /// Traduz uma exceção de tamanho excedido.
+    /// Thrown when a label format is longer than a frame allows.
     /// </summary>
     public class FormatSizeTooLargeException : BaseException
     {
-        /// <summary>
-        /// Método construtor.
-        /// </summary>
         public FormatSizeTooLargeException(string message, string code) : base(message, code)
         {}
     }

@@ -1,13 +1,10 @@
 namespace XT3000PrinterLibrary.Commands.Exceptions
 {
     /// <summary>
-    /// Traduz uma exceção de tamanho de resposta inválida.
+    /// Thrown when a reply is shorter than its frame.
     /// </summary>
     public class ResponseSizeInvalidException : BaseException
     {
-        /// <summary>
-        /// Método construtor.
-        /// </summary>
         public ResponseSizeInvalidException(string message, string code) : base(message, code)
         {}
     }
