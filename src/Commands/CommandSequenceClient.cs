@@ -181,7 +181,6 @@ namespace XT3000PrinterLibrary.Commands
                     }
                     int count = commandsList.Count;
                     Logger.Info("Command Total Count:" + count);
-                    byte remainder = 0;
                     for (int i = 0; i < count; i++)
                     {
                         Logger.Info(string.Format("Start to send {0} th request to printer", i + 1));
@@ -190,11 +189,6 @@ namespace XT3000PrinterLibrary.Commands
                         CheckAndCancelPrint();
 
 
-                        // remainder is never incremented, so this reset has no effect.
-                        if (remainder == 99)
-                        {
-                            remainder = 0;
-                        }
                         // The pause is checked only between commands, so a command that is already
                         // sending finishes before the loop stops.
                         if (lanrotorAbstractPrinter.Suspended)
@@ -212,13 +206,10 @@ namespace XT3000PrinterLibrary.Commands
                             lanrotorAbstractPrinter.ContinueEvent -= ContinuePrint;
                             CheckAndCancelPrint();
                         }
-                        // currentCmd already has this type, so the check only excludes a null
-                        // entry from the queue.
-                        var typed = currentCmd as AbstractCommand;
-
-                        if (typed != null)
+                        // Only a null entry from the queue is skipped.
+                        if (currentCmd != null)
                         {
-                            LanroTorResponse ret = typed.execute(lanrotorAbstractConnectionModule);
+                            LanroTorResponse ret = currentCmd.execute(lanrotorAbstractConnectionModule);
                             CheckAndCancelPrint();
                             if (ret == null)
                             {
@@ -342,7 +333,6 @@ namespace XT3000PrinterLibrary.Commands
                     }
                     int count = commandsList.Count;
                     Logger.Info("Command Total Count:" + count);
-                    byte remainder = 0;
                     for (int i = 0; i < count; i++)
                     {
                         Logger.Info(string.Format("Start to send {0} th request to printer", i + 1));
@@ -350,10 +340,6 @@ namespace XT3000PrinterLibrary.Commands
                         AbstractCommand currentCmd = commandsList[i];
                         CheckAndCancelPrint();
 
-                        if (remainder == 99)
-                        {
-                            remainder = 0;
-                        }
                         if (lanrotorAbstractPrinter.Suspended)
                         {
 
@@ -365,9 +351,7 @@ namespace XT3000PrinterLibrary.Commands
                             lanrotorAbstractPrinter.ContinueEvent -= ContinuePrint;
                             CheckAndCancelPrint();
                         }
-                        var typed = currentCmd as AbstractCommand;
-
-                        if (typed != null)
+                        if (currentCmd != null)
                         {
 
                             LanroTorResponse ret = null;
@@ -375,12 +359,12 @@ namespace XT3000PrinterLibrary.Commands
                             // every other command, package data included, uses the normal execute.
                             if (currentCmd.Name == "ZPL_UDR" || currentCmd.Name == "ZPL_UDI")
                             {
-                                ret = typed.executeForUpgradeFirmware(lanrotorAbstractConnectionModule);
+                                ret = currentCmd.executeForUpgradeFirmware(lanrotorAbstractConnectionModule);
 
                             }
                             else
                             {
-                                ret = typed.execute(lanrotorAbstractConnectionModule);
+                                ret = currentCmd.execute(lanrotorAbstractConnectionModule);
                             }
                             
                             CheckAndCancelPrint();
@@ -516,7 +500,6 @@ namespace XT3000PrinterLibrary.Commands
                     }
                     int count = commandsList.Count;
                     Logger.Info("Command Total Count:" + count);
-                    byte remainder = 0;
                     for (int i = 0; i < count; i++)
                     {
                         Logger.Info(string.Format("Start to send {0} th request to printer", i + 1));
@@ -524,10 +507,6 @@ namespace XT3000PrinterLibrary.Commands
                         AbstractCommand currentCmd = commandsList[i];
                         CheckAndCancelPrint();
 
-                        if (remainder == 99)
-                        {
-                            remainder = 0;
-                        }
                         if (lanrotorAbstractPrinter.Suspended)
                         {
 
@@ -539,11 +518,9 @@ namespace XT3000PrinterLibrary.Commands
                             lanrotorAbstractPrinter.ContinueEvent -= ContinuePrint;
                             CheckAndCancelPrint();
                         }
-                        var typed = currentCmd as AbstractCommand;
-
-                        if (typed != null)
+                        if (currentCmd != null)
                         {
-                            typed.executeForNoRead(lanrotorAbstractConnectionModule);
+                            currentCmd.executeForNoRead(lanrotorAbstractConnectionModule);
                             CheckAndCancelPrint();
                             lock (lanrotorAbstractPrinter)
                             {
@@ -631,12 +608,9 @@ namespace XT3000PrinterLibrary.Commands
         /// </summary>
         private void CheckAndCancelPrint()
         {
-            CancellationToken token = _token;
+            if (_token.IsCancellationRequested)
             {
-                if (_token.IsCancellationRequested)
-                {
-                    _token.ThrowIfCancellationRequested();
-                }
+                _token.ThrowIfCancellationRequested();
             }
         }
         /// <summary>

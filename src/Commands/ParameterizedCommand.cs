@@ -47,9 +47,7 @@ namespace XT3000PrinterLibrary.Commands
             {
                 // The end index runs past the array on the last chunk, so SubArray must clip it to
                 // the length for the short last chunk.
-                byte[] temp = DataTransferHelper.SubArray(data, index, index + dataOneTime);
-                dataChunks[index / dataOneTime] = new byte[temp.Length];
-                temp.CopyTo(dataChunks[index / dataOneTime], 0);
+                dataChunks[index / dataOneTime] = DataTransferHelper.SubArray(data, index, index + dataOneTime);
             }
 
             return dataChunks;
@@ -62,9 +60,9 @@ namespace XT3000PrinterLibrary.Commands
                 throw new LanrotorException("Invalid command name");
             }
 
-            return Cosntruct(name, parameterData);
+            return Construct(name, parameterData);
         }
-        private byte[] Cosntruct(string name, AbstractParameterData parameterData)
+        private byte[] Construct(string name, AbstractParameterData parameterData)
         {
             byte[] start = System.Text.Encoding.ASCII.GetBytes("{" + name + ";");
             byte[] end = System.Text.Encoding.ASCII.GetBytes("|}");

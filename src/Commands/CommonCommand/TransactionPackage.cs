@@ -25,11 +25,11 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
 
         public static byte SESSION_OVER_TYPE = (byte)'O';
 
-        public static int RESPONSE_YES_TYPE = (int)'A';
+        public static int RESPONSE_YES_TYPE = 'A';
 
-        public static int RESPONSE_NO_TYPE = (int)'N';
+        public static int RESPONSE_NO_TYPE = 'N';
 
-        public static int RESPONSE_HS_TYPE = (int)'S';
+        public static int RESPONSE_HS_TYPE = 'S';
 
         /// <summary>
         /// Size of a frame with no format data: 1+3+3+1+1+1+1+4+1 = 16, which assumes DST and SRC
@@ -46,11 +46,11 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
         protected byte[] src;
         protected byte type;
         protected byte seq;
-        protected byte stx = (byte)0x02;
+        protected byte stx = 0x02;
         protected byte[] format;
-        protected byte etx = (byte)0x03;
+        protected byte etx = 0x03;
         protected byte[] crc;
-        protected byte eot = (byte)0x04;
+        protected byte eot = 0x04;
 
         public byte[] getBytes()
         {
