@@ -14,26 +14,26 @@ namespace XT3000PrinterLibrary.Commands
     public class CommandUD : CommandAbstract
     {
         private const string commandType = "UD";
-        private string duType = "";
-        private long duLen;
+        private string udType = "";
+        private long udLen;
         private string filePath;
 
         public CommandUD(string type)
         {
-            this.duType = type;
+            this.udType = type;
             this.createCommand();
         }
 
         public CommandUD(string type, long len)
         {
-            this.duType = type;
-            this.duLen = len;
+            this.udType = type;
+            this.udLen = len;
             this.createCommand();
         }
 
         public CommandUD(string type, string filePath)
         {
-            this.duType = type;
+            this.udType = type;
             this.filePath = filePath;
             if (string.IsNullOrEmpty(filePath))
             {
@@ -46,7 +46,7 @@ namespace XT3000PrinterLibrary.Commands
             {
                 throw new CommandUDCreateException(ExceptionTypeDefinition.RESPONSE_SIZE_INVALID_MESSAGE, ExceptionTypeDefinition.RESPONSE_SIZE_INVALID_CODE);
             }
-            this.duLen = finfo.Length;
+            this.udLen = finfo.Length;
             this.filePath = filePath;
             this.createCommand();
         }
@@ -55,17 +55,17 @@ namespace XT3000PrinterLibrary.Commands
         {
             StringBuilder sb = new StringBuilder();
             // Any type other than R, I, S or D leaves the command value empty.
-            switch (duType)
+            switch (udType)
             {
                 case "R":
                 case "I":
                 case "S":
-                    sb.Append(this.commandPrefix + commandType + duType);
+                    sb.Append(this.commandPrefix + commandType + udType);
                     break;
                 case "D":
                     // Example: a 1024-byte file gives ^UD D,1024, with the trailing comma kept as
                     // written.
-                    sb.Append(this.commandPrefix + commandType + duType + "," + duLen.ToString() + ",");
+                    sb.Append(this.commandPrefix + commandType + udType + "," + udLen.ToString() + ",");
                     break;
             }
             this.commandValue = sb.ToString();
@@ -81,8 +81,6 @@ namespace XT3000PrinterLibrary.Commands
         public List<string> transformFileDataToPackages(int packageSize)
         {
             List<string> packages = new List<string>();
-            //ASCII格式的数据，所以这里直接除以2
-            int UDTransferBlocksSize = packageSize / 2;
             FileStream fs = null;
             if (packageSize <= 0)
             {
@@ -92,7 +90,8 @@ namespace XT3000PrinterLibrary.Commands
             {
                 fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
                 long totalLen = fs.Length;
-                int readLen = UDTransferBlocksSize;
+                //ASCII格式的数据，所以这里直接除以2
+                int readLen = packageSize / 2;
                 int totalReadLen = 0;
                 int readSum = 0;
                 // totalLen is the number of bytes not yet read; the last package can be shorter

@@ -41,35 +41,35 @@ namespace XT3000PrinterLibrary.Commands
                 case "STARTSESSION":
 
                     result = new byte[]
-                    {(byte) 0x01, (byte) 0x30, (byte) 0x30, (byte) 0x31, (byte) 0x39, (byte) 0x32, (byte) 0x31, (byte) 0x49, (byte) 0x30, (byte) 0x02, (byte) 0x03, (byte) 0x66, (byte) 0x35, (byte) 0x34, (byte) 0x63, (byte) 0x04};
+                    {0x01, 0x30, 0x30, 0x31, 0x39, 0x32, 0x31, 0x49, 0x30, 0x02, 0x03, 0x66, 0x35, 0x34, 0x63, 0x04};
                     break;
                 case "RECTANGLE":
-                    var frameCheckMax = new byte[10];
-                    frameCheckMax[0] = (byte) 0x01;
-                    frameCheckMax[1] = (byte) 0x30;
-                    frameCheckMax[2] = (byte) 0x30;
-                    frameCheckMax[3] = (byte) 0x31;
-                    frameCheckMax[4] = (byte) 0x39;
-                    frameCheckMax[5] = (byte) 0x32;
-                    frameCheckMax[6] = (byte) 0x31;
-                    frameCheckMax[7] = (byte) 0x45;
-                    frameCheckMax[8] = (byte) 0x31;
-                    frameCheckMax[9] = (byte) 0x02;
+                    var frameHeader = new byte[10];
+                    frameHeader[0] = 0x01;
+                    frameHeader[1] = 0x30;
+                    frameHeader[2] = 0x30;
+                    frameHeader[3] = 0x31;
+                    frameHeader[4] = 0x39;
+                    frameHeader[5] = 0x32;
+                    frameHeader[6] = 0x31;
+                    frameHeader[7] = 0x45;
+                    frameHeader[8] = 0x31;
+                    frameHeader[9] = 0x02;
 
-                    var cmdFrameMax = new byte[] {(byte) 0x03, (byte) 0x31, (byte) 0x31, (byte) 0x39, (byte) 0x39, (byte) 0x04};
+                    var frameTrailer = new byte[] {0x03, 0x31, 0x31, 0x39, 0x39, 0x04};
                     // Test label: 720 by 720 dots with a 240-dot square box at 0,240 and a 12-dot
                     // border.
                     string strCmdLoadTestRec = "^XA^LL720^PW720^FO0,240^GB240,240,12,B,0^FS^XZ";
                     var commandBytes = DataTransferHelper.MergeByteArray(Encoding.ASCII.GetBytes(strCmdLoadTestRec));
                     // The payload is the header, then the label text, then the trailer, copied in
                     // that order.
-                    result = new byte[frameCheckMax.Length + commandBytes.Length + cmdFrameMax.Length];
-                    Array.Copy(frameCheckMax, 0, result, 0, frameCheckMax.Length);
-                    Array.Copy(commandBytes, 0, result, frameCheckMax.Length, commandBytes.Length);
-                    Array.Copy(cmdFrameMax, 0, result, frameCheckMax.Length + commandBytes.Length, cmdFrameMax.Length);
+                    result = new byte[frameHeader.Length + commandBytes.Length + frameTrailer.Length];
+                    Array.Copy(frameHeader, 0, result, 0, frameHeader.Length);
+                    Array.Copy(commandBytes, 0, result, frameHeader.Length, commandBytes.Length);
+                    Array.Copy(frameTrailer, 0, result, frameHeader.Length + commandBytes.Length, frameTrailer.Length);
                     break;
                 case "ENDSESSION":
-                    result = new byte[] {(byte) 0x01, (byte) 0x30, (byte) 0x30, (byte) 0x31, (byte) 0x39, (byte) 0x32, (byte) 0x31, (byte) 0x4F, (byte) 0x32, (byte) 0x02, (byte) 0x03, (byte) 0x30, (byte) 0x62, (byte) 0x36, (byte) 0x65, (byte) 0x04};
+                    result = new byte[] {0x01, 0x30, 0x30, 0x31, 0x39, 0x32, 0x31, 0x4F, 0x32, 0x02, 0x03, 0x30, 0x62, 0x36, 0x65, 0x04};
                     break;
                 case "ZPLCOMMAND":
                     break;

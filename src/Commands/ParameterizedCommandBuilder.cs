@@ -24,9 +24,9 @@ namespace XT3000PrinterLibrary.Commands
             // The four bytes are split into halves. Bytes 0-1 are passed as the first argument and
             // bytes 2-3 as the second, and MPParameterData writes its first argument first.
             byte[] lengthBytes = DataTransferHelper.ConvertDecimalToFourASCIIBytes(length * 8);
-            byte[] lengthLH = { lengthBytes[2], lengthBytes[3] };
-            byte[] lengthLL = { lengthBytes[0], lengthBytes[1] };
-            AbstractParameterData data = new MPParameterData(lengthLL, lengthLH);
+            byte[] lengthLH = { lengthBytes[0], lengthBytes[1] };
+            byte[] lengthLL = { lengthBytes[2], lengthBytes[3] };
+            AbstractParameterData data = new MPParameterData(lengthLH, lengthLL);
             return new ParameterizedCommand("MP", data);
         }
 
@@ -297,8 +297,8 @@ namespace XT3000PrinterLibrary.Commands
         public static ParameterizedCommand DOCommandBuilder(int length)
         {
             byte[] lengthBytes = DataTransferHelper.ConvertDecimalToFourASCIIBytes(length);
-            byte[] hightBytes = { lengthBytes[2], lengthBytes[3] };
-            AbstractParameterData paramData = new DOParameterData(hightBytes);
+            byte[] lowBytes = { lengthBytes[2], lengthBytes[3] };
+            AbstractParameterData paramData = new DOParameterData(lowBytes);
 
             return new ParameterizedCommand("DO", paramData);
         }

@@ -83,7 +83,7 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
             // Returns an empty list when packageSize is 0 or less; a read error throws, so a
             // partial file is never sent under the full declared size.
             List<String> packageList = new List<String>();
-            FileStream mFileStream = null;
+            FileStream fileStream = null;
 
             if (packageSize <= 0)
                 return new List<String>();
@@ -92,46 +92,45 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
             {
                 // packageSize counts hex characters, and each byte becomes two, so 4096 means 2048
                 // bytes are read per chunk.
-                int REAL_PACKAGE_SIZE = packageSize / 2;
+                int chunkSize = packageSize / 2;
 
-                mFileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
+                fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
 
-                long fileSize = mFileStream.Length;
-                int mPackageSize = REAL_PACKAGE_SIZE;
+                long fileSize = fileStream.Length;
 
-                int mReadResult = 0;
-                int mOffset = 0;
+                int readCount = 0;
+                int offset = 0;
 
                 while (fileSize > 0)
                 {
-                    byte[] mByte = null;
-                    mFileStream.Position = mOffset;
+                    byte[] bytes = null;
+                    fileStream.Position = offset;
 
                     // The last chunk is cut to the bytes that are left: a 5000-byte file with
                     // 2048-byte chunks gives 2048, 2048 and 904.
-                    if (fileSize < mPackageSize)
+                    if (fileSize < chunkSize)
                     {
-                        mByte = new byte[fileSize];
-                        mReadResult = mFileStream.Read(mByte, 0, Convert.ToInt32(fileSize));
+                        bytes = new byte[fileSize];
+                        readCount = fileStream.Read(bytes, 0, Convert.ToInt32(fileSize));
                     }
                     else
                     {
-                        mByte = new byte[mPackageSize];
-                        mReadResult = mFileStream.Read(mByte, 0, mPackageSize);
+                        bytes = new byte[chunkSize];
+                        readCount = fileStream.Read(bytes, 0, chunkSize);
                     }
 
 
                     // A zero-byte read stops the loop so it cannot spin when the file is shorter
                     // than its reported length.
-                    if (mReadResult == 0)
+                    if (readCount == 0)
                     {
                         break;
                     }
 
-                    mOffset = mOffset + mReadResult;
-                    fileSize = fileSize - mReadResult;
+                    offset = offset + readCount;
+                    fileSize = fileSize - readCount;
 
-                    if (mByte == null || mByte.Length == 0)
+                    if (bytes == null || bytes.Length == 0)
                     {
                         continue;
                     }
@@ -139,10 +138,10 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
 
                     StringBuilder str = new StringBuilder();
 
-                    for (int i = 0; i < mByte.Length; i++)
+                    for (int i = 0; i < bytes.Length; i++)
                     {
                         // Uppercase hex, two digits per byte.
-                        str.Append(string.Format("{0:X2}", mByte[i]));
+                        str.Append(string.Format("{0:X2}", bytes[i]));
                     }
 
                     packageList.Add(str.ToString());
@@ -154,9 +153,9 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
             }
             finally
             {
-                if (mFileStream != null)
+                if (fileStream != null)
                 {
-                    mFileStream.Close();
+                    fileStream.Close();
                 }
             }
 

@@ -71,8 +71,7 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
                 throw new FormatIsNullException(ExceptionTypeDefinition.FORMAT_IS_NULL_MASSAGE, ExceptionTypeDefinition.FORMAT_IS_NULL_CODE);
             }
             byte[] commandFormat = BoxUtil.boxedByteArray(UTF_8.GetBytes(commandData.Replace("\\s*", "")));
-            List<SessionPrintTransactionPackage> mTransactPackages = createPrintImagePackages(commandFormat);
-            return mTransactPackages;
+            return createPrintImagePackages(commandFormat);
         }
 
         public SessionPrintTransactionPackage createOnePackage(String commandData, byte packageType)
@@ -93,7 +92,7 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
                 throw new FormatSizeTooLargeException(ExceptionTypeDefinition.FORMAT_LENGTH_TOO_LARGE_MASSAGE, ExceptionTypeDefinition.FORMAT_LENGTH_TOO_LARGE_CODE);
             }
 
-            // isFaked=true stops the frame from escaping the bytes a second time.
+            // isEscaped=true stops the frame from escaping the bytes a second time.
             return new SessionPrintTransactionPackage(DST, SRC, packageType, nextSeq(), tempCommandFormat, true);
 
         }
@@ -140,7 +139,7 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
             byte seq;
             byte[] tempCommandFormat =filterCommandByte(commandFormat);
 
-            List<SessionPrintTransactionPackage> mTransactPackages = new List<SessionPrintTransactionPackage>();
+            List<SessionPrintTransactionPackage> packages = new List<SessionPrintTransactionPackage>();
             do
             {
                 // Each frame takes up to 2032 escaped bytes, so 5000 bytes give frames of 2032,
@@ -150,14 +149,14 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
                 byte[] format = tempCommandFormat.ToList().GetRange(start, end - start).ToArray();
                 seq = nextSeq();
                 // Every frame is a print frame; only the last one is marked as the label end below.
-                mTransactPackages.Add(new SessionPrintTransactionPackage(DST, SRC, TransactionPackage.SESSION_PRINT_TYPE, seq, format, true));
+                packages.Add(new SessionPrintTransactionPackage(DST, SRC, TransactionPackage.SESSION_PRINT_TYPE, seq, format, true));
                 start = end;
             } while (start < tempCommandFormat.Length);
 
             //标记最后一个数据包
-            mTransactPackages[mTransactPackages.Count - 1].setType(TransactionPackage.SESSION_LABEL_END_TYPE);
-            mTransactPackages[mTransactPackages.Count - 1].setCrc(mTransactPackages[mTransactPackages.Count - 1].computeCRC());
-            return mTransactPackages;
+            packages[packages.Count - 1].setType(TransactionPackage.SESSION_LABEL_END_TYPE);
+            packages[packages.Count - 1].setCrc(packages[packages.Count - 1].computeCRC());
+            return packages;
         }
 
 
@@ -174,17 +173,17 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
             byte seq;
             byte[] tempCommandFormat = filterCommandByte(commandFormat);
 
-            List<SessionPrintTransactionPackage> mTransactPackages = new List<SessionPrintTransactionPackage>();
+            List<SessionPrintTransactionPackage> packages = new List<SessionPrintTransactionPackage>();
             do
             {
                 end = Math.Min(start + oneFormatSize, tempCommandFormat.Length);
                 byte[] format = tempCommandFormat.ToList().GetRange(start, end - start).ToArray();
                 seq = nextSeq();
-                mTransactPackages.Add(new SessionPrintTransactionPackage(DST, SRC, TransactionPackage.SESSION_PRINT_TYPE, seq, format, true));
+                packages.Add(new SessionPrintTransactionPackage(DST, SRC, TransactionPackage.SESSION_PRINT_TYPE, seq, format, true));
                 start = end;
             } while (start < tempCommandFormat.Length);
             
-            return mTransactPackages;
+            return packages;
         }
 
         /// <summary>
@@ -196,9 +195,9 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
             for (int i = 0; i < commandFormat.Length; i++)
             {
                 // Byte 26 itself is passed through unescaped.
-                if ((int)(commandFormat[i]) >= 0 && (int)(commandFormat[i]) <= 25)
+                if (commandFormat[i] >= 0 && commandFormat[i] <= 25)
                 {
-                    tempList.Add((byte)26);
+                    tempList.Add(26);
                     tempList.Add((byte)(64 + commandFormat[i]));
                 }
                 else
@@ -213,7 +212,7 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
         {
             // With MAX_SEQ '9' (57), (57+1)%58 = 0, which is then turned into '0'.
             int next = (packageSeq + 1) % (TransactionPackage.MAX_SEQ + 1);
-            byte[] bytes = BitConverter.GetBytes(next != 0 ? next : (int)('0'));
+            byte[] bytes = BitConverter.GetBytes(next != 0 ? next : '0');
             packageSeq = bytes[0];
             return packageSeq;
         }

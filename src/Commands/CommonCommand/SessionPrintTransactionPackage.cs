@@ -21,26 +21,26 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
             this.type = type;
             this.seq = seq;
             // This constructor always escapes the format data.
-            this.format = camouflageFormat(format);
+            this.format = escapeFormat(format);
             this.crc = computeCRC();
         }
 
-        public SessionPrintTransactionPackage(byte[] dst, byte[] src, byte type, byte seq, byte[] format, bool isFaked)
+        public SessionPrintTransactionPackage(byte[] dst, byte[] src, byte type, byte seq, byte[] format, bool isEscaped)
         {
             this.dst = dst;
             this.src = src;
             this.type = type;
             this.seq = seq;
-            if (isFaked)
+            if (isEscaped)
             {
-                // When isFaked is true, the caller must pass data that is already escaped; only
+                // When isEscaped is true, the caller must pass data that is already escaped; only
                 // its length is checked.
                 checkFormat(format);
                 this.format = format;
             }
             else
             {
-                this.format = camouflageFormat(format);
+                this.format = escapeFormat(format);
             }
             this.crc = computeCRC();
         }
@@ -48,20 +48,20 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
         /**
          * 用于发送图片的数据包
          */
-        public SessionPrintTransactionPackage(byte[] dst, byte[] src, byte seq, byte[] format, bool isFaked)
+        public SessionPrintTransactionPackage(byte[] dst, byte[] src, byte seq, byte[] format, bool isEscaped)
         {
             this.dst = dst;
             this.src = src;
             this.type = TransactionPackage.SESSION_PRINT_TYPE;
             this.seq = seq;
-            if (isFaked)
+            if (isEscaped)
             {
                 checkFormat(format);
                 this.format = format;
             }
             else
             {
-                this.format = camouflageFormat(format);
+                this.format = escapeFormat(format);
             }
             this.crc = computeCRC();
         }
@@ -69,7 +69,7 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
         /// <summary>
         /// Returns null for null input; the 2048-byte limit applies after expansion.
         /// </summary>
-        private byte[] camouflageFormat(byte[] format)
+        private byte[] escapeFormat(byte[] format)
         {
             if (format == null )
             {
@@ -78,10 +78,10 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
             List<byte> list = new List<byte>();
             for (int i = 0; i < format.Length; i++)
             {
-                if ((int)(format[i]) >= 0 && (int)(format[i]) <= 25)
+                if (format[i] >= 0 && format[i] <= 25)
                 {
-                    list.Add((byte)26);
-                    list.Add((byte)(64 + (int)format[i]));
+                    list.Add(26);
+                    list.Add((byte)(64 + format[i]));
                 }
                 else
                 {

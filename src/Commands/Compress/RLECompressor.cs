@@ -43,8 +43,8 @@ namespace XT3000PrinterLibrary.Commands.Compress
             }
             while (index < Width * Height)
             {
-                var t = DataTransferHelper.SubArray(intData, index, index + Width);
-                var segments = ConstructSegments(t);
+                var column = DataTransferHelper.SubArray(intData, index, index + Width);
+                var segments = ConstructSegments(column);
                 byte[] lastCol = null;
                 if (index > 0)
                 {
@@ -53,7 +53,7 @@ namespace XT3000PrinterLibrary.Commands.Compress
 
                 // A row identical to the one above is sent as just the two-byte copy prefix. The
                 // first row is never a copy.
-                if (IsColumnEqual(lastCol, t))
+                if (IsColumnEqual(lastCol, column))
                 {
                     list.AddRange(CopyPrefix);
                 }

@@ -27,14 +27,14 @@ namespace XT3000PrinterLibrary.Commands.ParameterData
 
         public int LeftColumnsLastSG { get; set; }
 
-        public SGParameterData(byte[] x, byte[] y, byte[] w, byte[] h, byte tYPE, byte[] dATA)
+        public SGParameterData(byte[] x, byte[] y, byte[] w, byte[] h, byte type, byte[] data)
         {
             X = x;
             Y = y;
             W = w;
             H = h;
-            TYPE = tYPE;
-            DATA = dATA;
+            TYPE = type;
+            DATA = data;
             Name = "SG";
             // Value is built once here, so later changes to the properties are not reflected in
             // it.
@@ -93,9 +93,9 @@ namespace XT3000PrinterLibrary.Commands.ParameterData
         /// <summary>
         /// The compressor takes W and H as an int width and height parsed from their ASCII digits.
         /// </summary>
-        private byte[] Compress(byte[] dATA)
+        private byte[] Compress(byte[] data)
         {
-            Logger.Info("SG Data size before compress:" + dATA.Length + "bytes");
+            Logger.Info("SG Data size before compress:" + data.Length + "bytes");
             XT3000PrinterLibrary.Commands.Compress.RLECompressor compressor = new XT3000PrinterLibrary.Commands.Compress.RLECompressor(
                                         System.Int32.Parse(System.Text.Encoding.ASCII.GetString(W)),
                                         System.Int32.Parse(System.Text.Encoding.ASCII.GetString(H)),

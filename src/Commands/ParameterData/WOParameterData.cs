@@ -7,10 +7,10 @@ namespace XT3000PrinterLibrary.Commands.ParameterData
     {
         public byte APP_REVH { get; set; }
         public byte APP_REVL { get; set; }
-        public WOParameterData(byte lH, byte lL)
+        public WOParameterData(byte appRevH, byte appRevL)
         {
-            APP_REVH = lH;
-            APP_REVL = lL;
+            APP_REVH = appRevH;
+            APP_REVL = appRevL;
             Name = "WO";
             Value = Utils.DataTransferHelper.MergeByteArray(new byte[] { APP_REVH }, System.Text.Encoding.ASCII.GetBytes(","), new byte[] { APP_REVL });
         }
