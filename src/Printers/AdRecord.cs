@@ -101,7 +101,7 @@ namespace XT3000PrinterLibrary.Printers
         }
 
         /// <summary>
-        /// Converts the AD type to string directily
+        /// Converts the AD type to string directly
         /// </summary>
         /// <returns></returns>
         public override string ToString()

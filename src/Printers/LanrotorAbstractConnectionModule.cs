@@ -213,7 +213,7 @@ namespace XT3000PrinterLibrary.Printers
                     // the rows left over from the previous SG.
                     int.TryParse(hDigit, out h);
 
-                    int leftColumnsLastSG = (parameterCmd.ParameterData as Commands.ParameterData.SGParameterData).LeftColumnsLastSG;
+                    int leftColumnsLastSG = (parameterCmd.ParameterData as SGParameterData).LeftColumnsLastSG;
                     Logger.Info("Left Columns Last SG:" + leftColumnsLastSG + ", Current Columns:" + h);
 
                     // This allows one second for each 56 rows, that is 8 times 7, rounded up, and
@@ -298,7 +298,7 @@ namespace XT3000PrinterLibrary.Printers
                     int h = 0;
                     int.TryParse(hDigit, out h);
 
-                    int leftColumnsLastSG = (parameterCmd.ParameterData as Commands.ParameterData.SGParameterData).LeftColumnsLastSG;
+                    int leftColumnsLastSG = (parameterCmd.ParameterData as SGParameterData).LeftColumnsLastSG;
                     Logger.Info("Left Columns Last SG:" + leftColumnsLastSG + ", Current Columns:" + h);
 
                     // This uses the same rule as for USB: one second per 56 rows including the

@@ -63,9 +63,9 @@ namespace XT3000PrinterLibrary.Printers.LowLevel
             {
                 // Only a valid error block is applied. Each notification is marked removed when
                 // its error bit is clear.
-                Status.MarkNotificationIsRemoved("notifications.tray_is_open", !errorStatus.CabinOpen);
-                Status.MarkNotificationIsRemoved("notifications.material_invalid", !errorStatus.InvalidMaterial);
-                Status.MarkNotificationIsRemoved("notifications.scissor_error", !errorStatus.ScissorsError);
+                Status.MarkNotificationIsRemoved(LanrotorAbstractStatus.IdNotifications + "." + LanrotorAbstractStatus.IdErrorTrayIsOpen, !errorStatus.CabinOpen);
+                Status.MarkNotificationIsRemoved(LanrotorAbstractStatus.IdNotifications + "." + LanrotorAbstractStatus.IdErrorMaterialInvalid, !errorStatus.InvalidMaterial);
+                Status.MarkNotificationIsRemoved(LanrotorAbstractStatus.IdNotifications + "." + LanrotorAbstractStatus.IdErrorScissor, !errorStatus.ScissorsError);
             }
         }
     }

@@ -10,8 +10,7 @@ namespace XT3000PrinterLibrary.Printers.Responses
         /// </summary>
         public string GetFactoryTime()
         {
-            // The extra semicolon is an empty statement and has no effect.
-            return Year + Month + Day; ;
+            return Year + Month + Day;
         }
 
         public override string ToString()

@@ -31,9 +31,9 @@ namespace XT3000PrinterLibrary.Printers.BleAd.model
             if (customData != null && customData.Length != 0)
             {
                 StatusValid = true;
-                ScissorsError = DataTransferHelper.GetBit(customData[0], 0) == 1 ? true : false;
-                CabinOpen = DataTransferHelper.GetBit(customData[0], 1) == 1 ? true : false;
-                InvalidMaterial = DataTransferHelper.GetBit(customData[0], 2) == 1 ? true : false;
+                ScissorsError = DataTransferHelper.GetBit(customData[0], 0) == 1;
+                CabinOpen = DataTransferHelper.GetBit(customData[0], 1) == 1;
+                InvalidMaterial = DataTransferHelper.GetBit(customData[0], 2) == 1;
             }
             else
             {

@@ -39,11 +39,11 @@ namespace XT3000PrinterLibrary.Printers.BleAd.model
             if (customData != null && customData.Length > 2)
             {
                 StatusValid = true;
-                AdapterInUse = DataTransferHelper.GetBit(customData[1], 0) == 1 ? true : false;
-                LiBatteryInUse = DataTransferHelper.GetBit(customData[1], 1) == 1 ? true : false;
-                DryBatteryInUse = DataTransferHelper.GetBit(customData[1], 2) == 1 ? true : false;
+                AdapterInUse = DataTransferHelper.GetBit(customData[1], 0) == 1;
+                LiBatteryInUse = DataTransferHelper.GetBit(customData[1], 1) == 1;
+                DryBatteryInUse = DataTransferHelper.GetBit(customData[1], 2) == 1;
                 // Inverted: bit 6 set means not connectable.
-                IsConnectable = DataTransferHelper.GetBit(customData[1], 6) == 1 ? false : true;
+                IsConnectable = DataTransferHelper.GetBit(customData[1], 6) != 1;
                 BatteryCapacity = customData[2];
             }
             else
