@@ -452,35 +452,35 @@ namespace XT3000PrinterLibrary.Printers
 
         public DCResponse DCResponseParse()
         {
-            var reponse = new DCResponse();
+            var response = new DCResponse();
             if (IsResponseBytesLengthValid(15))
             {
                 // Length and time are two four-digit ASCII fields with a separator between them.
-                reponse.Length = int.Parse(Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 4, 8)));
-                reponse.Time = int.Parse(Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 9, 13)));
+                response.Length = int.Parse(Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 4, 8)));
+                response.Time = int.Parse(Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 9, 13)));
             }
 
-            return reponse;
+            return response;
         }
 
         public DSResponse DSResponseParse()
         {
-            var reponse = new DSResponse();
+            var response = new DSResponse();
             if (IsResponseBytesLengthValid(18))
             {
                 // Bytes 4, 6, 8, 13, 14, 16 and 17 are raw binary values, not ASCII, unlike most
                 // other replies.
-                reponse.Type = GetDSType(ResponseByte[4]);
-                reponse.Status = GetDSStatusV2(ResponseByte[6]);
-                reponse.Length = GetDSLength(ResponseByte);
-                reponse.ColumnLeft = GetColumnLeft(ResponseByte[13], ResponseByte[14]);
+                response.Type = GetDSType(ResponseByte[4]);
+                response.Status = GetDSStatusV2(ResponseByte[6]);
+                response.Length = GetDSLength(ResponseByte);
+                response.ColumnLeft = GetColumnLeft(ResponseByte[13], ResponseByte[14]);
                 // The type byte is passed so a zero width can fall back to the width looked up for
                 // that type.
-                reponse.Width = GetWidth(ResponseByte[16], ResponseByte[17], ResponseByte[4]);
-                reponse.SGSerial = GetSGSerial(ResponseByte);
+                response.Width = GetWidth(ResponseByte[16], ResponseByte[17], ResponseByte[4]);
+                response.SGSerial = GetSGSerial(ResponseByte);
             }
 
-            return reponse;
+            return response;
         }
 
         private byte GetSGSerial(byte[] responseByte)
@@ -496,13 +496,13 @@ namespace XT3000PrinterLibrary.Printers
         {
             var status = new MaterialStatus()
             {
-                ScissorsError = ((v & 0x01) == 0x01) ? true : false,
-                CabinOpen = ((v & 0x02) == 0x02) ? true : false,
-                NoMaterial = ((v & 0x04) == 0x04) ? true : false,
-                CancelPrint = ((v & 0x08) == 0x08) ? true : false,
-                InvalidMaterial = ((v & 0x10) == 0x10) ? true : false,
-                LowBattery = ((v & 0x20) == 0x20) ? true : false,
-                ValidationError = ((v & 0x40) == 0x40) ? true : false,
+                ScissorsError = (v & 0x01) == 0x01,
+                CabinOpen = (v & 0x02) == 0x02,
+                NoMaterial = (v & 0x04) == 0x04,
+                CancelPrint = (v & 0x08) == 0x08,
+                InvalidMaterial = (v & 0x10) == 0x10,
+                LowBattery = (v & 0x20) == 0x20,
+                ValidationError = (v & 0x40) == 0x40,
             };
             return status;
         }
@@ -539,7 +539,7 @@ namespace XT3000PrinterLibrary.Printers
             {
                 response.LabelType = GetLabelType(ResponseByte);
                 response.PaperColor = GetPaperColor(ResponseByte);
-                response.RibbColor = GetRibbColor(ResponseByte);
+                response.RibbColor = GetRibbonColor(ResponseByte);
                 response.TotalLabel = GetTotalLabel(ResponseByte);
             }
             return response;
@@ -781,7 +781,7 @@ namespace XT3000PrinterLibrary.Printers
             return DataTransferHelper.ConvertFourASCIIBytesToDecimal(DataTransferHelper.SubArray(responseByte, 4, 8));
         }
 
-        private MaterialColorEnum GetRibbColor(byte[] responseByte)
+        private MaterialColorEnum GetRibbonColor(byte[] responseByte)
         {
             var bytes = DataTransferHelper.SubArray(responseByte, 12, 14);
             var colorCode = Encoding.ASCII.GetString(bytes);
@@ -915,14 +915,12 @@ namespace XT3000PrinterLibrary.Printers
         /// </summary>
         private bool IsResponseBytesLengthValid(int minLength)
         {
-            bool isValid = true;
             if (ResponseByte.Length < minLength)
             {
-                isValid = false;
                 Logger.Info("Response length is:" + ResponseByte.Length);
                 throw new LanrotorException("Response byte length returned from printer error");
             }
-            return isValid;
+            return true;
         }
 
         public PIResponse PIResponseParse()
@@ -943,7 +941,7 @@ namespace XT3000PrinterLibrary.Printers
             if (IsResponseBytesLengthValid(12))
             {
                 // End offset 11 takes seven ASCII characters from offset 4.
-                string articleNumber = Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 4, (5 + 6)));
+                string articleNumber = Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 4, 11));
                 response.ArticleNumber = articleNumber;
             }
 

@@ -176,9 +176,7 @@ namespace XT3000PrinterLibrary.Printers
             }
             else
             {
-                // Only the incremented value matters for the recursive call. The assignment to the
-                // parameter has no effect after this point.
-                return executeDOCommand(calibrationValue, times = times + 1);
+                return executeDOCommand(calibrationValue, times + 1);
             }
         }
 
@@ -281,18 +279,18 @@ namespace XT3000PrinterLibrary.Printers
                 for (int i = 0; i < strList.Count; i++)
                 {
                     String file = strList[i];
-                    SessionPrintTransactionPackage pkgFileDate = null;
+                    SessionPrintTransactionPackage pkgFileData = null;
                     // Only the final chunk is wrapped as SESSION_LABEL_END_TYPE, and every earlier
                     // chunk uses SESSION_PRINT_TYPE. With one chunk, that chunk is the end
                     // package.
                     if (i == (strList.Count - 1))
                     {
-                        pkgFileDate = sessionManager.createOnePackageNoDisguise(file, TransactionPackage.SESSION_LABEL_END_TYPE);
+                        pkgFileData = sessionManager.createOnePackageNoDisguise(file, TransactionPackage.SESSION_LABEL_END_TYPE);
                     }
                     else {
-                        pkgFileDate = sessionManager.createOnePackageNoDisguise(file, TransactionPackage.SESSION_PRINT_TYPE);
+                        pkgFileData = sessionManager.createOnePackageNoDisguise(file, TransactionPackage.SESSION_PRINT_TYPE);
                     }
-                    GeneralXTCommand gCommandData = new GeneralXTCommand("DOWNLOADTRUETYPE", pkgFileDate.getBytes());
+                    GeneralXTCommand gCommandData = new GeneralXTCommand("DOWNLOADTRUETYPE", pkgFileData.getBytes());
                     cqueue.Enqueue(gCommandData);
                 }
 
@@ -310,12 +308,12 @@ namespace XT3000PrinterLibrary.Printers
         public async Task GetFirmwareVersion()
         {
             ConcurrentQueue<AbstractCommand> cqueue = new ConcurrentQueue<AbstractCommand>();
-            CommandUD cmdDu = new CommandUD("R");
+            CommandUD cmdUd = new CommandUD("R");
             GeneralXTCommand gCommand = new GeneralXTCommand("STARTSESSION", sessionManager.getStartTransactionPackage());
             cqueue.Enqueue(gCommand);
             // Here the single UD command is itself the label-end package, because no data follows
             // it.
-            SessionPrintTransactionPackage spTPackage = sessionManager.createOnePackage(cmdDu.getCommandValue(), TransactionPackage.SESSION_LABEL_END_TYPE);
+            SessionPrintTransactionPackage spTPackage = sessionManager.createOnePackage(cmdUd.getCommandValue(), TransactionPackage.SESSION_LABEL_END_TYPE);
             GeneralXTCommand gCommand1 = new GeneralXTCommand("ZPL_UDR", spTPackage.getBytes());
             cqueue.Enqueue(gCommand1);
             GeneralXTCommand gCommand2 = new GeneralXTCommand("ZPLUDRENDSESSION", sessionManager.getOverTransactionPackage());
@@ -331,10 +329,10 @@ namespace XT3000PrinterLibrary.Printers
         public async Task CheckFirmwareUpgrade()
         {
             ConcurrentQueue<AbstractCommand> cqueue = new ConcurrentQueue<AbstractCommand>();
-            CommandUD cmdDu = new CommandUD("I");
+            CommandUD cmdUd = new CommandUD("I");
             GeneralXTCommand gCommand = new GeneralXTCommand("STARTSESSION", sessionManager.getStartTransactionPackage());
             cqueue.Enqueue(gCommand);
-            SessionPrintTransactionPackage spTPackage = sessionManager.createOnePackage(cmdDu.getCommandValue(), TransactionPackage.SESSION_LABEL_END_TYPE);
+            SessionPrintTransactionPackage spTPackage = sessionManager.createOnePackage(cmdUd.getCommandValue(), TransactionPackage.SESSION_LABEL_END_TYPE);
             GeneralXTCommand gCommand1 = new GeneralXTCommand("ZPL_UDI", spTPackage.getBytes());
             cqueue.Enqueue(gCommand1);
             GeneralXTCommand gCommand2 = new GeneralXTCommand("ZPLUDIENDSESSION", sessionManager.getOverTransactionPackage());
@@ -345,8 +343,8 @@ namespace XT3000PrinterLibrary.Printers
         public async Task SendFirmwareData(string filePath)
         {
             ConcurrentQueue<AbstractCommand> cqueue = new ConcurrentQueue<AbstractCommand>();
-            CommandUD cmdDu = new CommandUD("D", filePath);
-            List<String> strList = cmdDu.transformFileDataToPackages(sessionManager.getOneFormatSize());
+            CommandUD cmdUd = new CommandUD("D", filePath);
+            List<String> strList = cmdUd.transformFileDataToPackages(sessionManager.getOneFormatSize());
 
             // An empty or null chunk list sends nothing. Otherwise the order is: start session, UD
             // D header, data chunks with the last one marked as label end, then end session.
@@ -355,25 +353,25 @@ namespace XT3000PrinterLibrary.Printers
                 GeneralXTCommand gCommand = new GeneralXTCommand("STARTSESSION", sessionManager.getStartTransactionPackage());
                 cqueue.Enqueue(gCommand);
 
-                SessionPrintTransactionPackage spTPackage = sessionManager.createOnePackage(cmdDu.getCommandValue(), TransactionPackage.SESSION_PRINT_TYPE);
+                SessionPrintTransactionPackage spTPackage = sessionManager.createOnePackage(cmdUd.getCommandValue(), TransactionPackage.SESSION_PRINT_TYPE);
                 GeneralXTCommand gCommand1 = new GeneralXTCommand("ZPL_UDD", spTPackage.getBytes());
                 cqueue.Enqueue(gCommand1);
 
                 for (int i = 0; i < strList.Count; i++)
                 {
                     String file = strList[i];
-                    SessionPrintTransactionPackage pkgFileDate = null;
+                    SessionPrintTransactionPackage pkgFileData = null;
                     // The last firmware chunk is marked SESSION_LABEL_END_TYPE and all others
                     // SESSION_PRINT_TYPE. This matches the font download path.
                     if (i == (strList.Count - 1))
                     {
-                        pkgFileDate = sessionManager.createOnePackageNoDisguise(file, TransactionPackage.SESSION_LABEL_END_TYPE);
+                        pkgFileData = sessionManager.createOnePackageNoDisguise(file, TransactionPackage.SESSION_LABEL_END_TYPE);
                     }
                     else
                     {
-                        pkgFileDate = sessionManager.createOnePackageNoDisguise(file, TransactionPackage.SESSION_PRINT_TYPE);
+                        pkgFileData = sessionManager.createOnePackageNoDisguise(file, TransactionPackage.SESSION_PRINT_TYPE);
                     }
-                    GeneralXTCommand gCommandData = new GeneralXTCommand("ZPL_UDD_DATA", pkgFileDate.getBytes());
+                    GeneralXTCommand gCommandData = new GeneralXTCommand("ZPL_UDD_DATA", pkgFileData.getBytes());
                     cqueue.Enqueue(gCommandData);
                 }
 
@@ -386,10 +384,10 @@ namespace XT3000PrinterLibrary.Printers
         public async Task RestartFirmware()
         {
             ConcurrentQueue<AbstractCommand> cqueue = new ConcurrentQueue<AbstractCommand>();
-            CommandUD cmdDu = new CommandUD("S");
+            CommandUD cmdUd = new CommandUD("S");
             GeneralXTCommand gCommand = new GeneralXTCommand("STARTSESSION", sessionManager.getStartTransactionPackage());
             cqueue.Enqueue(gCommand);
-            SessionPrintTransactionPackage spTPackage = sessionManager.createOnePackage(cmdDu.getCommandValue(), TransactionPackage.SESSION_LABEL_END_TYPE);
+            SessionPrintTransactionPackage spTPackage = sessionManager.createOnePackage(cmdUd.getCommandValue(), TransactionPackage.SESSION_LABEL_END_TYPE);
             GeneralXTCommand gCommand1 = new GeneralXTCommand("ZPL_UDS", spTPackage.getBytes());
             cqueue.Enqueue(gCommand1);
             GeneralXTCommand gCommand2 = new GeneralXTCommand("ZPLUDSENDSESSION", sessionManager.getOverTransactionPackage());

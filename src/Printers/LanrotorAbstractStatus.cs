@@ -134,8 +134,8 @@ namespace XT3000PrinterLibrary.Printers
             // Priorities run 8, 9 and 10 and codes run 123, 124 and 125 across the three
             // notifications, so a new one must take the next free pair.
             int priority_tray_is_open = 0x08, code_tray_is_open = 123;        //run time message priority 8 , error code 123, please update this number if you are going to insert error
-            int priority_meterial_invalid = 0x09, code_material_invalid = 124; //run time message priority 9 , error code 124, please update this number if you are going to insert error
-            int scissor_error = 0x0A, code_scissor_error = 125;                //run time message priority 10 , error code 125, please update this number if you are going to insert error
+            int priority_material_invalid = 0x09, code_material_invalid = 124; //run time message priority 9 , error code 124, please update this number if you are going to insert error
+            int priority_scissor_error = 0x0A, code_scissor_error = 125;                //run time message priority 10 , error code 125, please update this number if you are going to insert error
 
             (trayIsOpen = new StatusFieldBuilder<bool?>(Join(IdNotifications, IdErrorTrayIsOpen), true))
                 .AddProperty("priority", priority_tray_is_open)
@@ -147,14 +147,14 @@ namespace XT3000PrinterLibrary.Printers
             // called with false.
             trayIsOpen.SetRemoved(true);
             (materialInvalid = new StatusFieldBuilder<bool?>(Join(IdNotifications, IdErrorMaterialInvalid), true))
-                .AddProperty("priority", priority_meterial_invalid)
+                .AddProperty("priority", priority_material_invalid)
                 .AddProperty("message_code", code_material_invalid)
                 .AddProperty("message", "Material is invalid, insert material and close tray to continue printing")
                 .AddProperty("message_res","lanraria.status.notifications.material_invalid");
             notifications.AddNode(materialInvalid);
             materialInvalid.SetRemoved(true);
             (scissorError = new StatusFieldBuilder<bool?>(Join(IdNotifications, IdErrorScissor), true))
-                .AddProperty("priority", scissor_error)
+                .AddProperty("priority", priority_scissor_error)
                 .AddProperty("message_code", code_scissor_error)
                 .AddProperty("message", "Scissor is error")
                 .AddProperty("message_res","lanraria.status.notifications.scissor_error");
@@ -305,7 +305,7 @@ namespace XT3000PrinterLibrary.Printers
             }
         }
 
-        private void OnReqestUpdateError(Exception e)
+        private void OnRequestUpdateError(Exception e)
         {
             // The handler is copied to a local first, so an unsubscribe between the null check and
             // Invoke cannot cause a null call.
@@ -343,17 +343,16 @@ namespace XT3000PrinterLibrary.Printers
             catch (Exception e)
             {
                 Logger.Error(e.ToString());
-                OnReqestUpdateError(e);
+                OnRequestUpdateError(e);
             }
         }
 
         public bool RequestUpdate(string id)
         {
-            System.Threading.Thread writeThread;
-            writeThread = new System.Threading.Thread(new System.Threading.ParameterizedThreadStart(WorkThreadForRequestUpdate));
+            System.Threading.Thread workThread = new System.Threading.Thread(new System.Threading.ParameterizedThreadStart(WorkThreadForRequestUpdate));
             // The method returns true at once and does not wait. Failures are raised later through
             // RequestUpdateError, on the worker thread.
-            writeThread.Start(id);
+            workThread.Start(id);
             return true;
         }
 

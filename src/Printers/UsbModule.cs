@@ -16,11 +16,11 @@ namespace XT3000PrinterLibrary.Printers
         private readonly UsbManagedCPlusPlusDriver _driver;
         private readonly string _address;
         private LanroTorResponse _response;
-        private bool _connectedSate;
+        private bool _connectedState;
 
 
         public UsbPrinter Printer { get; set; }
-        public override bool IsConnected => _connectedSate;
+        public override bool IsConnected => _connectedState;
 
         /// <summary>
         /// Throws whenever it is read, so callers must not query it on this module.
@@ -94,8 +94,8 @@ namespace XT3000PrinterLibrary.Printers
             }
 
             // Set after the callbacks run, so handlers still see the previous IsConnected value.
-            _connectedSate = ReturnIsOK(r);
-            if (_connectedSate)
+            _connectedState = ReturnIsOK(r);
+            if (_connectedState)
             {
                 OnConnected(new LanrotorConnectedEventArgs());
             }
@@ -109,7 +109,7 @@ namespace XT3000PrinterLibrary.Printers
             {
                 DisconnectedCallback?.Invoke(null, Printer);
                 InnerDisconnectedCallback?.Invoke(null, null);
-                _connectedSate = false;
+                _connectedState = false;
                 OnDisConnected(new LanrotorConnectedEventArgs());
             }
         }
@@ -125,19 +125,19 @@ namespace XT3000PrinterLibrary.Printers
             int res;
             UInt32 lpErrCode;
             res = _driver.WriteData(CommandBytes, 3000, out lpErrCode);
-            int flag = 0; int external_data = 0; int offset_number = 0;
+            int hiQuery = 0; int hiReadResult = 0; int offset = 0;
             // Index 7 is read before the length test, so Data must have at least 8 bytes.
             if (CommandBytes[7] == 0x45 && CommandBytes.Length > 16)
             {
                 // Looks for '^' or '~' followed by "HI"; stopping 4 bytes before the end keeps
                 // offset+2 inside the array.
-                for (offset_number = 8; offset_number < CommandBytes.Length - 4; offset_number++)
+                for (offset = 8; offset < CommandBytes.Length - 4; offset++)
                 {
-                    if (CommandBytes[offset_number] == 0x5E || CommandBytes[offset_number] == 0x7E)
+                    if (CommandBytes[offset] == 0x5E || CommandBytes[offset] == 0x7E)
                     {
-                        if (CommandBytes[offset_number + 1] == 'H' && CommandBytes[offset_number + 2] == 'I')
+                        if (CommandBytes[offset + 1] == 'H' && CommandBytes[offset + 2] == 'I')
                         {
-                            flag = 1;
+                            hiQuery = 1;
                         }
                     }
                 }
@@ -167,22 +167,22 @@ namespace XT3000PrinterLibrary.Printers
 
 
 
-                if (flag == 1)
+                if (hiQuery == 1)
                 {
                     byte[] lpInbuff = new byte[200];
                     byte[] lpOutbuff = new byte[200];
                     uint readErrCode = 0;
 
                     // Second reply to an "HI" query, read after the normal reply has been handled.
-                    external_data = _driver.ReadData(ref lpInbuff, 5000, ref readErrCode);
-                    if (ReturnIsOK(external_data))
+                    hiReadResult = _driver.ReadData(ref lpInbuff, 5000, ref readErrCode);
+                    if (ReturnIsOK(hiReadResult))
                     {
                         // Payload is taken from byte 10 up to the first 0x03 or byte 189, so at
                         // most 180 bytes reach lpOutbuff.
-                        for (offset_number = 10; offset_number < 190; offset_number++)
+                        for (offset = 10; offset < 190; offset++)
                         {
-                            if (lpInbuff[offset_number] == 0x03) break;
-                            lpOutbuff[offset_number - 10] = lpInbuff[offset_number];
+                            if (lpInbuff[offset] == 0x03) break;
+                            lpOutbuff[offset - 10] = lpInbuff[offset];
                         }
                         ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi("*****" + System.Text.Encoding.ASCII.GetString(lpOutbuff));
                         SendMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);

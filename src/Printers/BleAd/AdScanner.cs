@@ -30,13 +30,13 @@ namespace XT3000PrinterLibrary.Printers.BleAd
             if (notify)
             {
                 // "root" means every notifiable leaf.
-                if (id == "root")
+                if (id == LanrotorAbstractStatus.IdRoot)
                 {
-                    foreach (StatusNodeBuilder rootNode in status.LeafNodes)
+                    foreach (StatusNodeBuilder leaf in status.LeafNodes)
                     {
-                        if (rootNode.isNotifiable == true)
+                        if (leaf.isNotifiable == true)
                         {
-                            notifyNodes.TryAdd(rootNode.id, rootNode);
+                            notifyNodes.TryAdd(leaf.id, leaf);
                         }
                     }
                 }
@@ -45,14 +45,14 @@ namespace XT3000PrinterLibrary.Printers.BleAd
                     // Map and array nodes are expanded to the leaves whose id lies under theirs.
                     if (node.GetType() == typeof(StatusMapBuilder) || node.GetType() == typeof(StatusArrayBuilder))
                     {
-                        foreach (StatusNodeBuilder tmp in status.LeafNodes)
+                        foreach (StatusNodeBuilder leaf in status.LeafNodes)
                         {
-                            if (tmp.id.StartsWith(node.id + "."))
+                            if (leaf.id.StartsWith(node.id + "."))
                             {
                                 // Nodes that are not notifiable are skipped without any error.
-                                if (tmp.isNotifiable == true)
+                                if (leaf.isNotifiable == true)
                                 {
-                                    notifyNodes.TryAdd(tmp.id, tmp);
+                                    notifyNodes.TryAdd(leaf.id, leaf);
                                 }
                             }
                         }
@@ -68,7 +68,7 @@ namespace XT3000PrinterLibrary.Printers.BleAd
             }
             else
             {
-                if (id == "root")
+                if (id == LanrotorAbstractStatus.IdRoot)
                 {
                     // Turning off root removes every node, including ones added one at a time.
                     notifyNodes.Clear();
@@ -77,20 +77,18 @@ namespace XT3000PrinterLibrary.Printers.BleAd
                 {
                     if (node.GetType() == typeof(StatusMapBuilder) || node.GetType() == typeof(StatusArrayBuilder))
                     {
-                        foreach (StatusNodeBuilder tmp in status.LeafNodes)
+                        foreach (StatusNodeBuilder leaf in status.LeafNodes)
                         {
-                            if (tmp.id.StartsWith(node.id + "."))
+                            if (leaf.id.StartsWith(node.id + "."))
                             {
-                                StatusNodeBuilder statusNodeBuilder = tmp;
-                                notifyNodes.TryRemove(tmp.id, out statusNodeBuilder);
+                                notifyNodes.TryRemove(leaf.id, out _);
                             }
                         }
                     }
                     else
                     {
-                        StatusNodeBuilder statusNodeBuilder = node;
                         // Removal uses the given id, whereas adding used node.id.
-                        notifyNodes.TryRemove(id, out statusNodeBuilder);
+                        notifyNodes.TryRemove(id, out _);
 
                     }
                 }

@@ -87,11 +87,11 @@ namespace XT3000PrinterLibrary.Printers.LowLevel
                 {
                     for (int y = 0; y < result.Height; y++)
                     {
-                        Color xBitmap = this.bitmap.GetPixel(x, y);
-                        Color jBitMap = this.bitmap.GetPixel(j, y);
+                        Color xColor = this.bitmap.GetPixel(x, y);
+                        Color jColor = this.bitmap.GetPixel(j, y);
 
-                        result.SetPixel(x, y, jBitMap);
-                        result.SetPixel(j, y, xBitmap);
+                        result.SetPixel(x, y, jColor);
+                        result.SetPixel(j, y, xColor);
                     }
                 }
             }
@@ -109,14 +109,14 @@ namespace XT3000PrinterLibrary.Printers.LowLevel
             {
 
                 int newWidth = this.Width + lanrotorWindowsBitmap.Width;
-                Bitmap newBitMap = new Bitmap(newWidth, this.Height, PixelFormat.Format32bppArgb);
+                Bitmap newBitmap = new Bitmap(newWidth, this.Height, PixelFormat.Format32bppArgb);
 
-                Graphics g = Graphics.FromImage(newBitMap);
+                Graphics g = Graphics.FromImage(newBitmap);
                 g.Clear(Color.White);
                 g.DrawImage(this.bitmap, 0, 0);
                 g.DrawImage(lanrotorWindowsBitmap.bitmap, this.Width, 0);
                 g.Dispose();
-                this.bitmap = newBitMap;
+                this.bitmap = newBitmap;
                 this.Width = newWidth;
             }
         }
@@ -143,8 +143,6 @@ namespace XT3000PrinterLibrary.Printers.LowLevel
                 addBitmap.Dispose();
                 this.bitmap = newBitmap;
 
-                // Cannot be reached, because the outer check requires xoffset > 0.
-                if (xoffset == 0) return;
 
                 //防小于8bit
                 if (xoffset > 0 && xoffset < 8)

@@ -25,12 +25,12 @@ namespace XT3000PrinterLibrary.Printers.BleAd.model
                 StatusValid = true;
                 // Top two bits of byte 7, written most significant first. Any value other than
                 // "10" or "11" leaves IsDieCuttingLabel false.
-                var eighthByte10and11 = "" + DataTransferHelper.GetBit(customData[7], 7) + DataTransferHelper.GetBit(customData[7], 6);
-                if (eighthByte10and11 == "10")
+                var labelKindBits = "" + DataTransferHelper.GetBit(customData[7], 7) + DataTransferHelper.GetBit(customData[7], 6);
+                if (labelKindBits == "10")
                 {
                     this.IsDieCuttingLabel = false;
                 }
-                else if (eighthByte10and11 == "11")
+                else if (labelKindBits == "11")
                 {
                     this.IsDieCuttingLabel = true;
                 }
