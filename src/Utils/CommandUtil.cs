@@ -109,88 +109,87 @@ namespace XT3000PrinterLibrary.Utils
         /// </summary>
         public static byte GetAverageColor(byte[,] vSource, int x, int y, int w, int h)
         {
-            byte pixel_0_0 = vSource[x, y];
-            int pixel_0_1;
+            byte center = vSource[x, y];
+            int left;
             if (x != 0)
             {
-                pixel_0_1 = vSource[x - 1, y];
+                left = vSource[x - 1, y];
             }
             else
             {
-                pixel_0_1 = 255;
+                left = 255;
             }
-            int pixel_0_0_0_1 = pixel_0_0 + pixel_0_1;
-            int pixel_0_1_1_0;
+            int sum = center + left;
+            int upperLeft;
             if ((x != 0) && (y != 0))
             {
-                pixel_0_1_1_0 = vSource[x - 1, y - 1];
+                upperLeft = vSource[x - 1, y - 1];
             }
             else
             {
-                pixel_0_1_1_0 = 255;
+                upperLeft = 255;
             }
-            int pixel_0_0_0_1_1_0 = pixel_0_0_0_1 + pixel_0_1_1_0;
-            int pixel_0_1_1_1;
+            sum += upperLeft;
+            int lowerLeft;
             if ((x != 0) && (y != h - 1))
             {
-                pixel_0_1_1_1 = vSource[x - 1, y + 1];
+                lowerLeft = vSource[x - 1, y + 1];
             }
             else
             {
-                pixel_0_1_1_1 = 255;
+                lowerLeft = 255;
             }
-            int pixel_0_0_0_1_1_0_1_1 = pixel_0_0_0_1_1_0 + pixel_0_1_1_1;
-            int pixel_0_1_0_0;
+            sum += lowerLeft;
+            int above;
             if (y != 0)
             {
-                pixel_0_1_0_0 = vSource[x, y - 1];
+                above = vSource[x, y - 1];
             }
             else
             {
-                pixel_0_1_0_0 = 255;
+                above = 255;
             }
-            int pixel_0_0_0_1_1_0_1_1_0_1 = pixel_0_0_0_1_1_0_1_1 + pixel_0_1_0_0;
-            int pixel_0_1_0_1;
+            sum += above;
+            int below;
             if (y != h - 1)
             {
-                pixel_0_1_0_1 = vSource[x, y + 1];
+                below = vSource[x, y + 1];
             }
             else
             {
-                pixel_0_1_0_1 = 255;
+                below = 255;
             }
-            int pixel_0_0_0_1_1_0_1_1_0_1_0_1 = pixel_0_0_0_1_1_0_1_1_0_1 + pixel_0_1_0_1;
-            int pixel_0_1_1_0_1;
+            sum += below;
+            int right;
             if (x != w - 1)
             {
-                pixel_0_1_1_0_1 = vSource[x + 1, y];
+                right = vSource[x + 1, y];
             }
             else
             {
-                pixel_0_1_1_0_1 = 255;
+                right = 255;
             }
-            int pixel_0_0_0_1_1_0_1_1_0_1_0_1_1_0_1 = pixel_0_0_0_1_1_0_1_1_0_1_0_1 + pixel_0_1_1_0_1;
-            int pixel_0_1_1_0_1_1_0;
+            sum += right;
+            int upperRight;
             if ((x != w - 1) && (y != 0))
             {
-                pixel_0_1_1_0_1_1_0 = vSource[x + 1, y - 1];
+                upperRight = vSource[x + 1, y - 1];
             }
             else
             {
-                pixel_0_1_1_0_1_1_0 = 255;
+                upperRight = 255;
             }
-            int pixel_0_0_0_1_1_0_1_1_0_1_0_1_1_0_1_1_0 = pixel_0_0_0_1_1_0_1_1_0_1_0_1_1_0_1 + pixel_0_1_1_0_1_1_0;
-            int pixel_0_1_1_0_1_1_0_1_1;
+            sum += upperRight;
+            int lowerRight;
             if ((x != w - 1) && (y != h - 1))
             {
-                pixel_0_1_1_0_1_1_0_1_1 = vSource[x + 1, y + 1];
+                lowerRight = vSource[x + 1, y + 1];
             }
             else
             {
-                pixel_0_1_1_0_1_1_0_1_1 = 255;
+                lowerRight = 255;
             }
-            byte pixel_0_0_0_1_1_0_1_1_0_1_0_1_1_0_1_1_0_1_1 = (byte)((pixel_0_0_0_1_1_0_1_1_0_1_0_1_1_0_1_1_0 + pixel_0_1_1_0_1_1_0_1_1) / 9);
-            return pixel_0_0_0_1_1_0_1_1_0_1_0_1_1_0_1_1_0_1_1;
+            return (byte)((sum + lowerRight) / 9);
         }
 
         /// <summary>
