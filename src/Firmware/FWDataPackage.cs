@@ -59,7 +59,7 @@ namespace XT3000PrinterLibrary.Firmware
             if (ucSourceData != null)
             {
                 ucFrameLength = new byte[]{ (byte)((ucSourceData.Length >> 8) & 0xFF),
-                    (byte)(ucSourceData.Length & 0xFF) }; ;
+                    (byte)(ucSourceData.Length & 0xFF) };
             }
             Logger.Info("FW: Construct DataPackage ucSourceData is null?" + (ucSourceData == null));
         }

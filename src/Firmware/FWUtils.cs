@@ -15,9 +15,7 @@ namespace XT3000PrinterLibrary.Firmware
             byte[][] allchunk = new byte[len / dataOneTime + (len % dataOneTime == 0 ? 0 : 1)][];
             for (i = 0; i < len; i += dataOneTime)
             {//循环分组
-                var temp= DataTransferHelper.SubArray(data, i, (i + dataOneTime));
-                allchunk[i / dataOneTime] = new byte[temp.Length];
-                temp.CopyTo(allchunk[i / dataOneTime], 0);
+                allchunk[i / dataOneTime] = DataTransferHelper.SubArray(data, i, i + dataOneTime);
             }
             return allchunk;
         }

@@ -17,7 +17,7 @@ namespace XT3000PrinterLibrary.Utils
 
             for (int i = 0; i < bytes.Length; i++)
             {
-                CRC ^= (int)(bytes[i] & 0xff);
+                CRC ^= bytes[i] & 0xff;
                 for (int j = 0; j < 8; j++)
                 {
                     if ((CRC & 0x0001) != 0)
@@ -31,8 +31,7 @@ namespace XT3000PrinterLibrary.Utils
                     }
                 }
             }
-            byte[] b = new Byte[]{ (byte)((CRC >> 8) & 0xFF), (byte)(CRC & 0xFF) };
-            return b;
+            return new Byte[]{ (byte)((CRC >> 8) & 0xFF), (byte)(CRC & 0xFF) };
         }
 
         /// <summary>

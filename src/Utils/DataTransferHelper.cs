@@ -22,28 +22,28 @@ namespace XT3000PrinterLibrary.Utils
         /// <summary>
         /// 将一个10进制数转换为4个字节的Byte[]
         /// </summary>
-        public static byte[] ConvertDecimalToFourASCIIBytes(int Decimal)
+        public static byte[] ConvertDecimalToFourASCIIBytes(int number)
         {
-            char[] ChArray = Decimal.ToString().ToCharArray();
+            char[] chars = number.ToString().ToCharArray();
 
-            byte[] Temp = new Byte[ChArray.Length];
+            byte[] digits = new Byte[chars.Length];
 
-            for (int i = 0; i < Temp.Length; i++)
+            for (int i = 0; i < digits.Length; i++)
             {
-                Temp[i] = Convert.ToByte(ChArray[i]);
+                digits[i] = Convert.ToByte(chars[i]);
             }
 
-            byte[] ByteArray = new byte[4];
+            byte[] result = new byte[4];
 
-            for (int i = 3, j = Temp.Length - 1; i >= 0; i--, j--)
+            for (int i = 3, j = digits.Length - 1; i >= 0; i--, j--)
             {
-                ByteArray[i] = 0x30;
+                result[i] = 0x30;
                 if (j >= 0)
                 {
-                    ByteArray[i] = Temp[j];
+                    result[i] = digits[j];
                 }
             }
-            return ByteArray;
+            return result;
         }
 
         /// <summary>
@@ -188,19 +188,17 @@ namespace XT3000PrinterLibrary.Utils
         /// </summary>
         public static AbstractBitmap MergeBitmaps(AbstractBitmap[] bitmaps)
         {
-            AbstractBitmap result = null;
             if (bitmaps == null || bitmaps.Length == 0)
             {
-                return result;
+                return null;
             }
 
-            AbstractBitmap temp = bitmaps[0];
+            AbstractBitmap result = bitmaps[0];
             for (int i = 1; i < bitmaps.Length; i++)
             {
-                temp.Merge(bitmaps[i]);
+                result.Merge(bitmaps[i]);
 
             }
-            result = temp;
             return result;
         }
 
@@ -226,8 +224,7 @@ namespace XT3000PrinterLibrary.Utils
             float length = 0;
             if (commandQueue == null)
             {
-                length = -1;
-                return length;
+                return -1;
             }
 
             foreach (AbstractCommand command in commandQueue)
@@ -244,10 +241,10 @@ namespace XT3000PrinterLibrary.Utils
                                 AbstractParameterData mp = parameterizedCommand.ParameterData;
                                 if (mp is MPParameterData)
                                 {
-                                    MPParameterData mp1 = mp as MPParameterData;
-                                    if (mp1 != null)
+                                    MPParameterData mpData = mp as MPParameterData;
+                                    if (mpData != null)
                                     {
-                                        length +=mp1.GetHumanLength();
+                                        length += mpData.GetHumanLength();
                                     }
                                 }
                             }
@@ -259,13 +256,13 @@ namespace XT3000PrinterLibrary.Utils
                             ParameterizedCommand parameterizedCommand = command as ParameterizedCommand;
                             if (parameterizedCommand != null)
                             {
-                                AbstractParameterData mp = parameterizedCommand.ParameterData;
-                                if (mp is SGParameterData)
+                                AbstractParameterData sg = parameterizedCommand.ParameterData;
+                                if (sg is SGParameterData)
                                 {
-                                    SGParameterData mp1 = mp as SGParameterData;
-                                    if (mp1 != null)
+                                    SGParameterData sgData = sg as SGParameterData;
+                                    if (sgData != null)
                                     {
-                                        length += mp1.GetHumanLength();
+                                        length += sgData.GetHumanLength();
                                     }
                                 }
                             }
@@ -284,16 +281,16 @@ namespace XT3000PrinterLibrary.Utils
         /// x offset is added as white at the bottom and y offset as white at the left; zero or
         /// negative offsets add nothing.
         /// </summary>
-        public static void AddOffset(AbstractBitmap AbstractBmp, int xoffset, int yoffset)
+        public static void AddOffset(AbstractBitmap abstractBmp, int xoffset, int yoffset)
         {
             if (xoffset > 0)
             {
-                AbstractBmp.AddWhiteFromBottom(xoffset);
+                abstractBmp.AddWhiteFromBottom(xoffset);
             }
 
             if (yoffset > 0)
             {
-                AbstractBmp.AddWhiteFromLeft(yoffset);
+                abstractBmp.AddWhiteFromLeft(yoffset);
             }
         }
 
