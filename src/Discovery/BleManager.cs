@@ -85,7 +85,7 @@ namespace XT3000PrinterLibrary.Discovery
         public LanroTorResponse SendParameterCommand(AbstractCommand command)
         {
             response = null;
-            byte[][] list = ((ParameterizedCommand)(object)command).SplitToChunks(bleModule);
+            byte[][] list = ((ParameterizedCommand)command).SplitToChunks(bleModule);
             // Reset happens before the first chunk, so a notification left over from an earlier
             // command cannot end this wait early.
             eventWaitHandle.Reset();
@@ -105,9 +105,9 @@ namespace XT3000PrinterLibrary.Discovery
                 }
                 Logger.Info("[" + command.Name + "] LanrotorAndroidBleModule.SendData: " + i);
                 SetValue(list[i]);
-                // A 30 ms gap between chunk writes. For example, 10 chunks add about 300 ms before
+                // A BLE_DATA_SEND_INTERVAL (30 ms) gap between chunk writes. For example, 10 chunks add about 300 ms before
                 // the reply wait starts.
-                Task.Delay(30).Wait();
+                Task.Delay(Global.BLE_DATA_SEND_INTERVAL).Wait();
             }
 
             long startTime = DataTransferHelper.GetTimeStampMills();
@@ -131,8 +131,7 @@ namespace XT3000PrinterLibrary.Discovery
         /// </summary>
         private void SetValue(byte[] val)
         {
-            wclGattCharacteristic chr = writeCharacteristic;
-            int Error = Client.WriteCharacteristicValue(chr, val);
+            int Error = Client.WriteCharacteristicValue(writeCharacteristic, val);
             if (Error == 0)
             {
                 Logger.Info("WriteCharacteristicValue OK, bytes count:" + val?.Length);
@@ -266,7 +265,7 @@ namespace XT3000PrinterLibrary.Discovery
                     Logger.Error("Connect Error: 0x" + Error.ToString("X8"));
                     if (bleModule.ConnectFailed != null)
                     {
-                        bleModule.ConnectFailed(null, bleModule.Printer as LanrotorAbstractPrinter);
+                        bleModule.ConnectFailed(null, bleModule.Printer);
                     }
                 }
             }
@@ -295,9 +294,9 @@ namespace XT3000PrinterLibrary.Discovery
             if (br != null)
             {
                 this.bleDiscovery = bleDiscovery;
-                // 10 is the discovery duration passed to the radio. Results arrive through
+                // The discovery duration is passed to the radio. Results arrive through
                 // OnDeviceFound and OnDiscoveringCompleted.
-                int Error = br.Discover(10, wclBluetoothDiscoverKind.dkBle);
+                int Error = br.Discover(Global.BLE_DISCOVERY_TIMEOUT, wclBluetoothDiscoverKind.dkBle);
                 if (Error != 0)
                 {
                     Logger.Error("Error starting discovering: 0x" + Error.ToString("X8"));
@@ -318,7 +317,7 @@ namespace XT3000PrinterLibrary.Discovery
         private void Client_OnDisconnect(object Sender, int Reason)
         {
             bleModule.ConnectedSate = false;
-            bleModule.DisconnectedCallback?.Invoke(null, bleModule.Printer as LanrotorAbstractPrinter);
+            bleModule.DisconnectedCallback?.Invoke(null, bleModule.Printer);
             bleModule.OnDisConnected(new LanrotorConnectedEventArgs());
             bleModule.InnerDisconnectedCallback?.Invoke(null, null);
             Logger.Info("Disconnect from " + ((wclGattClient)Sender).Address + "Reason", "0x" + Reason.ToString("X8"));
@@ -339,7 +338,7 @@ namespace XT3000PrinterLibrary.Discovery
             else
             {
                 Logger.Info("Connected to " + ((wclGattClient)Sender).Address + " Error", "0x" + Error.ToString("X8"));
-                bleModule.ConnectFailed?.Invoke(null, bleModule.Printer as LanrotorAbstractPrinter);
+                bleModule.ConnectFailed?.Invoke(null, bleModule.Printer);
             }
         }
 
@@ -502,7 +501,7 @@ namespace XT3000PrinterLibrary.Discovery
         }
 
         /// <summary>
-        /// On the first failure, ConnectFailedTodo reports the failure and disconnects. Only
+        /// On the first failure, ReportConnectFailed reports the failure and disconnects. Only
         /// success reaches ConnectedCallback, from Subscribe.
         /// </summary>
         private void GetServices()
@@ -512,37 +511,36 @@ namespace XT3000PrinterLibrary.Discovery
             if (Error != 0)
             {
                 Logger.Error("Get Services Error: 0x" + Error.ToString("X8"));
-                ConnectFailedTodo();
+                ReportConnectFailed();
                 return;
             }
 
             if (FServices == null)
             {
-                ConnectFailedTodo();
+                ReportConnectFailed();
                 return;
             }
 
             foreach (wclGattService service in FServices)
             {
-                wclGattService service1 = service;
                 string UUID;
-                if (service1.Uuid.IsShortUuid)
+                if (service.Uuid.IsShortUuid)
                 {
-                    ushort shortUuid = service1.Uuid.ShortUuid;
+                    ushort shortUuid = service.Uuid.ShortUuid;
                     UUID = shortUuid.ToString("X4");
                 }
                 else
                 {
-                    Guid longUuid = service1.Uuid.LongUuid;
-                    // Guid.ToString gives lowercase digits with hyphens, matching the literal
+                    Guid longUuid = service.Uuid.LongUuid;
+                    // Guid.ToString gives lowercase digits with hyphens, matching the constant
                     // below.
                     UUID = longUuid.ToString();
                 }
                 Logger.Info("Found Service:" + UUID);
-                if (UUID.Equals("569a1101-b87f-490c-92cb-11ba5ea5167c"))
+                if (UUID.Equals(BluetoothModuleConstant.PoVX_SERVICE_UUID))
                 {
                     Logger.Info("Found Lanraria Service");
-                    this.service = service1;
+                    this.service = service;
                     Task.Delay(500).Wait();
                     // A failed read has already reported the failure and disconnected.
                     if (!GetCharacteristics())
@@ -556,7 +554,7 @@ namespace XT3000PrinterLibrary.Discovery
             }
 
             Logger.Info("Not Found Lanraria Valid Service");
-            ConnectFailedTodo();
+            ReportConnectFailed();
         }
 
         private wclGattOperationFlag OpFlag()
@@ -567,18 +565,17 @@ namespace XT3000PrinterLibrary.Discovery
         private bool GetCharacteristics()
         {
             FCharacteristics = null;
-            wclGattService srvc = service;
-            int Error = Client.ReadCharacteristics(srvc, OpFlag(), out FCharacteristics);
+            int Error = Client.ReadCharacteristics(service, OpFlag(), out FCharacteristics);
             if (Error != 0)
             {
                 Logger.Error("Get Characteristics Error: 0x" + Error.ToString("X8"));
-                ConnectFailedTodo();
+                ReportConnectFailed();
                 return false;
             }
 
             if (FCharacteristics == null)
             {
-                ConnectFailedTodo();
+                ReportConnectFailed();
                 return false;
             }
 
@@ -587,30 +584,29 @@ namespace XT3000PrinterLibrary.Discovery
             bool found = false;
             foreach (wclGattCharacteristic characteristic in FCharacteristics)
             {
-                wclGattCharacteristic characteristic1 = characteristic;
                 string UUID;
-                if (characteristic1.Uuid.IsShortUuid)
+                if (characteristic.Uuid.IsShortUuid)
                 {
-                    ushort shortUuid = characteristic1.Uuid.ShortUuid;
+                    ushort shortUuid = characteristic.Uuid.ShortUuid;
                     UUID = shortUuid.ToString("X4");
                 }
                 else
                 {
-                    Guid longUuid = characteristic1.Uuid.LongUuid;
+                    Guid longUuid = characteristic.Uuid.LongUuid;
                     UUID = longUuid.ToString();
                 }
 
                 Logger.Info("Found Character:" + UUID);
-                if (UUID.Equals("569a2000-b87f-490c-92cb-11ba5ea5167c"))
+                if (UUID.Equals(BluetoothModuleConstant.PoVX_CHARACTERISTIC_NOTIFY_UUID))
                 {
                     Logger.Info("Found Notify Character");
-                    notifyCharacteristic = characteristic1;
+                    notifyCharacteristic = characteristic;
                     found = true;
                 }
-                else if (UUID.Equals("569a2001-b87f-490c-92cb-11ba5ea5167c"))
+                else if (UUID.Equals(BluetoothModuleConstant.PoVX_CHARACTERISTIC_WRITE_UUID))
                 {
                     Logger.Info("Found Write Character");
-                    writeCharacteristic = characteristic1;
+                    writeCharacteristic = characteristic;
                     found = true;
                 }
             }
@@ -618,7 +614,7 @@ namespace XT3000PrinterLibrary.Discovery
             if (!found)
             {
                 Logger.Info("Not Found Lanraria Valid Character");
-                ConnectFailedTodo();
+                ReportConnectFailed();
             }
             return found;
         }
@@ -626,9 +622,9 @@ namespace XT3000PrinterLibrary.Discovery
         /// <summary>
         /// Callers return immediately after this, so at most one failure callback fires per step.
         /// </summary>
-        private void ConnectFailedTodo()
+        private void ReportConnectFailed()
         {
-            bleModule.ConnectFailed?.Invoke(null, bleModule.Printer as LanrotorAbstractPrinter);
+            bleModule.ConnectFailed?.Invoke(null, bleModule.Printer);
             DisConnect();
         }
 
@@ -641,30 +637,29 @@ namespace XT3000PrinterLibrary.Discovery
 
         private void Subscribe()
         {
-            wclGattCharacteristic character = notifyCharacteristic;
-            int Error = Client.Subscribe(character);
+            int Error = Client.Subscribe(notifyCharacteristic);
             if (Error != 0)
             {
                 Logger.Error("Subscribe Error: 0x" + Error.ToString("X8"));
-                ConnectFailedTodo();
+                ReportConnectFailed();
                 return;
             }
 
             // Enables notifications on the device. Without it no replies arrive and every send
             // times out.
-            Error = Client.WriteClientConfiguration(character, true, OpFlag());
+            Error = Client.WriteClientConfiguration(notifyCharacteristic, true, OpFlag());
             if (Error != 0)
             {
                 Logger.Error("WriteClientConfiguration Error: 0x" + Error.ToString("X8"));
-                ConnectFailedTodo();
+                ReportConnectFailed();
                 return;
             }
 
-            bleModule.ConnectedCallback?.Invoke(null, bleModule.Printer as LanrotorAbstractPrinter);
+            bleModule.ConnectedCallback?.Invoke(null, bleModule.Printer);
             bleModule.OnConnected(new LanrotorConnectedEventArgs());
             // MTU is set only after ConnectedCallback has run, so code inside that callback still
             // sees the old value.
-            bleModule.MTU = 185;
+            bleModule.MTU = BluetoothModuleConstant.MTU_BLE_WINDOWS;
         }
 
         public void StartMonitor()
@@ -748,7 +743,6 @@ namespace XT3000PrinterLibrary.Discovery
                 AdCustomData adCustomData = new AdCustomData();
                 adCustomData.SetStatus(bytes);
                 adCustomData.SetIsConnectable(adCustomData.PowerStatus.IsConnectable);
-                var allLeafs = LEScanner.Status.LeafNodes;
                 // Only nodes in NotifyNodes are updated. PublishChanges then runs once for the
                 // whole frame.
                 foreach (var statusNode in LEScanner.NotifyNodes.Values)

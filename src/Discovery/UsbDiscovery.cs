@@ -5,6 +5,7 @@ using System.Threading;
 using XT3000PrinterLibrary.Printers;
 using XT3000PrinterLibrary.Printers.LowLevel;
 using UsbPrinterCLRLibrary;
+using XT3000PrinterLibrary.Utils;
 
 namespace XT3000PrinterLibrary.Discovery
 {
@@ -89,9 +90,9 @@ namespace XT3000PrinterLibrary.Discovery
         {
             string deviceName = "";
             string deviceNamePrefix = "";
-            if ("vid_1b93" == vid && pid == "pid_101a")
+            if (Global.LANROTOR_VID == vid && pid == Global.TMGO_PID)
             {
-                deviceNamePrefix = "TMGO";
+                deviceNamePrefix = Global.DEVICE_NAME_TMGO;
             }
 
             // Uses the last 4 serial characters. For example, serial "AB123456" gives "TMGO_3456".
@@ -107,7 +108,7 @@ namespace XT3000PrinterLibrary.Discovery
         private DevieTypeEnum GetDeviceType(string vid, string pid)
         {
             DevieTypeEnum deviceType = DevieTypeEnum.INVALID;
-            if ("vid_1b93" == vid && pid == "pid_101a")
+            if (Global.LANROTOR_VID == vid && pid == Global.TMGO_PID)
             {
                 deviceType = DevieTypeEnum.TMGO;
             }

@@ -67,14 +67,14 @@ namespace XT3000PrinterLibrary.Discovery
 
             // Same 8-character rule as GetPID, giving e.g. "vid_1a2b"; the result is lower case
             // because the path is lowered first.
-            var pidStart = devicePathLower.IndexOf("vid");
-            if (pidStart < 0)
+            var vidStart = devicePathLower.IndexOf("vid");
+            if (vidStart < 0)
             {
                 return null;
             }
             else
             {
-                return devicePathLower.Substring(pidStart, 8);
+                return devicePathLower.Substring(vidStart, 8);
             }
         }
 

@@ -153,11 +153,11 @@ namespace XT3000PrinterLibrary.Firmware
         {
             if (updateData != null)
             {
-                var splitedArray = FWUtils.ChunkArray(updateData, 2048);
+                var chunks = FWUtils.ChunkArray(updateData, FWCommandConstant.BLE_UPDATE_PACKAGE_SIZE);
                 packageQueue = new ConcurrentQueue<FWDataPackage>();
-                for (int i = 0; i < splitedArray.Length; i++)
+                for (int i = 0; i < chunks.Length; i++)
                 {
-                    var package = new FWDataPackage(FWCommandConstant.BootUpdate_CMD, splitedArray[i]);
+                    var package = new FWDataPackage(FWCommandConstant.BootUpdate_CMD, chunks[i]);
                     packageQueue.Enqueue(package);
                 }
                 updatePackageSentOK = 0;
@@ -274,15 +274,15 @@ namespace XT3000PrinterLibrary.Firmware
                                         //*************** FINISH AND EXIT
 
                                         Logger.Info("FW: * SwitchAppMode.");
-                                        var resAppModel = FWSwitchAppMode();
-                                        if (resAppModel == null)
+                                        var resAppMode = FWSwitchAppMode();
+                                        if (resAppMode == null)
                                         {
                                             Logger.Info("FW: FWSwitchAppMode timeout failed.");
                                             if (null != UpdateFailedHandler)
                                                 UpdateFailedHandler(null, this);
                                             return;
                                         }
-                                        if (FWCommandConstant.BootApplyAPPOK_CMD == resAppModel.ucCMD)
+                                        if (FWCommandConstant.BootApplyAPPOK_CMD == resAppMode.ucCMD)
                                         {
                                             if (null != SwitchAppModeSuccessHandler)
                                                 SwitchAppModeSuccessHandler(null, this);
@@ -292,7 +292,7 @@ namespace XT3000PrinterLibrary.Firmware
                                         {
                                             if (null != UpdateFailedHandler)
                                                 UpdateFailedHandler(null, this);
-                                            Logger.Info("FW: SwitchAppMode command failed. return code is " + resAppModel.ucCMD);
+                                            Logger.Info("FW: SwitchAppMode command failed. return code is " + resAppMode.ucCMD);
                                         }
                                     }
                                     else
@@ -401,7 +401,7 @@ namespace XT3000PrinterLibrary.Firmware
         {
             {
                 Logger.Info("FW: burn package sent ,but printer wants the driver to retry...");
-                if (5 == sendCount)
+                if (Global.BLE_FW_MAX_SEND_COUNT == sendCount)
                 {
                     Logger.Info("FW: reach the max sendCount, burn faild, sendCount is " + sendCount);
                     burnFirmwareSuccess = false;

@@ -59,7 +59,7 @@ namespace XT3000PrinterLibrary.Lables
         }
 
         /// <summary>
-        /// According to the SG limit: each SG should contains bytes lessthan 1920, and then split to SGs.
+        /// According to the SG limit: each SG should contain fewer than 1920 bytes, and then split to SGs.
         /// </summary>
         /// <returns></returns>
         public ParameterizedCommand[] SplitToSGCommands()
@@ -73,7 +73,7 @@ namespace XT3000PrinterLibrary.Lables
             // Each row takes Width / 8 bytes, so this is how many rows fit in 1920 bytes; for
             // example Width 384 gives 48 bytes per row and 40 rows per SG command. Width must be
             // at least 8, or the division by zero throws.
-            int sgColumn = 1920 / (Width / 8);
+            int sgColumn = Global.BLE_MAX_SG_DATA_LENGTH / (Width / 8);
             int[] heightArray = GetHArray(sgColumn);
             int offsetOfData = 0;
             ParameterizedCommand[] parameterizedCommands = new ParameterizedCommand[heightArray.Length];
@@ -171,13 +171,13 @@ namespace XT3000PrinterLibrary.Lables
         /// </summary>
         public void GuaranteeMinimumLength()
         {
-            if (this.Height < 56)
+            if (this.Height < Global.MIN_LABEL_LENGTH)
             {
                 Logger.Info($"The label length with margin is less than min length:{7}mm");
                 // The shortfall is split into equal blank margins above and below, rounded up. For
                 // example Height 51 needs 5 more rows, so 3 rows go on each side and the new
                 // Height is 57.
-                int height = 56 - this.Height;
+                int height = Global.MIN_LABEL_LENGTH - this.Height;
                 int heightAdd = 0;
                 if (height % 2 == 0)
                 {
@@ -208,35 +208,34 @@ namespace XT3000PrinterLibrary.Lables
         /// <returns></returns>
         internal AbstractLabel[] SplitTwoLabels(int physicalMargin)
         {
-            AbstractLabel[] secondatyLables = new SingleLabel[2];
-            AbstractLabel[] splitLables = secondatyLables;
+            AbstractLabel[] splitLabels = new SingleLabel[2];
             // The first part covers physicalMargin rows and the second part covers the rest. Data
             // must hold at least Width / 8 * Height bytes, or the copy loop runs past the second
             // buffer.
-            int byteNumberOfFisrtPart = this.Width / 8 * physicalMargin;
+            int byteNumberOfFirstPart = this.Width / 8 * physicalMargin;
             int byteNumberOfSecondPart = this.Width / 8 * (this.Height - physicalMargin);
-            byte[] firstPart = new byte[byteNumberOfFisrtPart];
+            byte[] firstPart = new byte[byteNumberOfFirstPart];
             byte[] secondPart = new byte[byteNumberOfSecondPart];
             for (int i = 0; i < this.Data.Length; i++)
             {
-                if (i < byteNumberOfFisrtPart)
+                if (i < byteNumberOfFirstPart)
                 {
                     firstPart[i] = this.Data[i];
                     continue;
                 }
-                secondPart[i - byteNumberOfFisrtPart] = this.Data[i];
+                secondPart[i - byteNumberOfFirstPart] = this.Data[i];
             }
             // A zero-row part is left null in the returned array, so callers must check each entry
             // for null.
             if (physicalMargin != 0)
             {
-                splitLables[0] = new SingleLabel(this.Xoffset, this.Yoffset, this.Width, physicalMargin, firstPart);
+                splitLabels[0] = new SingleLabel(this.Xoffset, this.Yoffset, this.Width, physicalMargin, firstPart);
             }
             if ((this.Height - physicalMargin) != 0)
             {
-                splitLables[1] = new SingleLabel(this.Xoffset, this.Yoffset, this.Width, this.Height - physicalMargin, secondPart);
+                splitLabels[1] = new SingleLabel(this.Xoffset, this.Yoffset, this.Width, this.Height - physicalMargin, secondPart);
             }
-            return splitLables;
+            return splitLabels;
         }
     }
 }

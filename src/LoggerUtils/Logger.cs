@@ -64,8 +64,8 @@ namespace XT3000PrinterLibrary.LoggerUtils
 
         private static void Output(bool logOpen, string tag, string message)
         {
-            string fileNameDateFormat = "MM/dd/yyyy HH:mm:ss:fff";
-            string content = DateTime.Now.ToString(fileNameDateFormat) + " " + tag + ": " + message + "\r\n";
+            string timeFormat = "MM/dd/yyyy HH:mm:ss:fff";
+            string content = DateTime.Now.ToString(timeFormat) + " " + tag + ": " + message + "\r\n";
             if (config != null && config.ConfigObject != null && config.OutputLogFlag && logOpen)
             {
                 if (FileUtils.GetFileSizeBytes(config.ConfigObject.OutputFilePath) >= config.ConfigObject.FileMaxSize)
