@@ -57,7 +57,7 @@ namespace XT3000PrinterLibrary.Commands
         {
             if (name == null)
             {
-                throw new LanrotorException("Invalid command name");
+                throw new LanrotorException(LanrotorException.INVALID_COMMAND_NAME);
             }
 
             return Construct(name, parameterData);

@@ -19,11 +19,11 @@ namespace XT3000PrinterLibrary.Commands
         {
             if (length > 1249 || length < 0)
             {
-                throw new LanrotorException("Over flow max feed paper length");
+                throw new LanrotorException(LanrotorException.OVERFLOW_MAX_FEED_LENGTH);
             }
             // The four bytes are split into halves. Bytes 0-1 are passed as the first argument and
             // bytes 2-3 as the second, and MPParameterData writes its first argument first.
-            byte[] lengthBytes = DataTransferHelper.ConvertDecimalToFourASCIIBytes(length * 8);
+            byte[] lengthBytes = DataTransferHelper.ConvertDecimalToFourASCIIBytes(length * Global.MM_DOT_UNIT);
             byte[] lengthLH = { lengthBytes[0], lengthBytes[1] };
             byte[] lengthLL = { lengthBytes[2], lengthBytes[3] };
             AbstractParameterData data = new MPParameterData(lengthLH, lengthLL);
@@ -46,7 +46,7 @@ namespace XT3000PrinterLibrary.Commands
 
                 // Type 6 makes SGParameterData run-length compress the data.
                 AbstractParameterData paramData = new SGParameterData(xbytes, ybytes, wbytes, hbytes,
-                            6, data);
+                            Global.TYPE_COMPRESS, data);
 
                 return new ParameterizedCommand("SG", paramData);
             }
@@ -172,17 +172,17 @@ namespace XT3000PrinterLibrary.Commands
         /// </summary>
         public static ParameterizedCommand DCCommandBuilder(double length, int time)
         {
-            if (length * 8 > 9999 || length < 0)
+            if (length * Global.MM_DOT_UNIT > Global.MAX_FEED_PAPER_LENGTH || length < 0)
             {
-                throw new LanrotorException("Over flow max feed paper length");
+                throw new LanrotorException(LanrotorException.OVERFLOW_MAX_FEED_LENGTH);
             }
-            if (time > 9999 || time < 0)
+            if (time > Global.MAX_TIME || time < 0)
             {
-                throw new LanrotorException("Over flow max time");
+                throw new LanrotorException(LanrotorException.OVERFLOW_MAX_TIME);
             }
             // The cast truncates the scaled length. For example, 12.3 * 8 = 98.4, which is sent as
             // 98.
-            byte[] lengthBytes = DataTransferHelper.ConvertDecimalToFourASCIIBytes((int)(length * 8));
+            byte[] lengthBytes = DataTransferHelper.ConvertDecimalToFourASCIIBytes((int)(length * Global.MM_DOT_UNIT));
             byte[] waitTimeBytes = DataTransferHelper.ConvertDecimalToFourASCIIBytes(time);
             AbstractParameterData paramData = new DCParameterData(lengthBytes, waitTimeBytes);
 
@@ -194,12 +194,12 @@ namespace XT3000PrinterLibrary.Commands
         /// </summary>
         public static ParameterizedCommand SZCommandBuilder(double length)
         {
-            if (length * 8 > 9999 || length < 0)
+            if (length * Global.MM_DOT_UNIT > Global.MAX_FEED_PAPER_LENGTH || length < 0)
             {
-                throw new LanrotorException("Over flow max feed paper length");
+                throw new LanrotorException(LanrotorException.OVERFLOW_MAX_FEED_LENGTH);
             }
 
-            byte[] lengthBytes = DataTransferHelper.ConvertDecimalToFourASCIIBytes((int)(length * 8));
+            byte[] lengthBytes = DataTransferHelper.ConvertDecimalToFourASCIIBytes((int)(length * Global.MM_DOT_UNIT));
             AbstractParameterData paramData = new SZParameterData(lengthBytes);
 
             return new ParameterizedCommand("SZ", paramData);
@@ -210,9 +210,9 @@ namespace XT3000PrinterLibrary.Commands
         /// </summary>
         public static ParameterizedCommand STCommandBuilder(int time)
         {
-            if (time > 9999 || time < 0)
+            if (time > Global.MAX_TIME || time < 0)
             {
-                throw new LanrotorException("Over flow max time");
+                throw new LanrotorException(LanrotorException.OVERFLOW_MAX_TIME);
             }
             byte[] waitTimeBytes = DataTransferHelper.ConvertDecimalToFourASCIIBytes(time);
             AbstractParameterData paramData = new STParameterData(waitTimeBytes);

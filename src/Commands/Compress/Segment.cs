@@ -30,7 +30,7 @@ namespace XT3000PrinterLibrary.Commands.Compress
             // Only 0/1 pixel values can be encoded.
             if (Value != 0 && Value != 1)
             {
-                throw new LanrotorException("Data error, not permit values except 0 and 1");
+                throw new LanrotorException(LanrotorException.COMPRESS_DATA_SOURCE_FORMAT_ERROR);
             }
             int length = End - Start;
             List<byte> result = new List<byte>();

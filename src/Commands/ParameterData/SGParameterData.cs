@@ -38,7 +38,7 @@ namespace XT3000PrinterLibrary.Commands.ParameterData
             Name = "SG";
             // Value is built once here, so later changes to the properties are not reflected in
             // it.
-            CompressData(TYPE == 6);
+            CompressData(TYPE == Utils.Global.TYPE_COMPRESS);
         }
 
         /// <summary>
