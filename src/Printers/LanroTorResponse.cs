@@ -918,7 +918,7 @@ namespace XT3000PrinterLibrary.Printers
             if (ResponseByte.Length < minLength)
             {
                 Logger.Info("Response length is:" + ResponseByte.Length);
-                throw new LanrotorException("Response byte length returned from printer error");
+                throw new LanrotorException(LanrotorException.RESPONSE_BYTES_LENGTH_ERROR);
             }
             return true;
         }

@@ -187,7 +187,7 @@ namespace XT3000PrinterLibrary.Printers
         public int GetTimeoutValueOfUSB(AbstractCommand command)
         {
             // Any command name not listed below uses this 3000 ms default.
-            int timeout = 3000;
+            int timeout = Global.USB_COMMAND_TIMEOUT_SPAN;
             switch (command.Name)
             {
                 case "XT":
@@ -232,28 +232,28 @@ namespace XT3000PrinterLibrary.Printers
                     Logger.Info("Timeout is " + timeout + "ms");
                     break;
                 case "STARTSESSION":
-                    timeout = 3000;
+                    timeout = Global.USB_COMMAND_TIMEOUT_SPAN;
                     break;
                 case "ZPLCOMMAND":
-                    timeout = 3000;
+                    timeout = Global.USB_COMMAND_TIMEOUT_SPAN;
                     break;
                 case "DOWNLOADTRUETYPE":
-                    timeout = 3000;
+                    timeout = Global.USB_COMMAND_TIMEOUT_SPAN;
                     break;
                 case "ZPL_DU":
-                    timeout = 3000;
+                    timeout = Global.USB_COMMAND_TIMEOUT_SPAN;
                     break;
                 case "ZPL_UDR":
-                    timeout = 3000;
+                    timeout = Global.USB_COMMAND_TIMEOUT_SPAN;
                     break;
                 case "ZPL_UDI":
-                    timeout = 3000;
+                    timeout = Global.USB_COMMAND_TIMEOUT_SPAN;
                     break;
                 case "ZPL_UDD":
-                    timeout = 3000;
+                    timeout = Global.USB_COMMAND_TIMEOUT_SPAN;
                     break;
                 case "ZPL_UDS":
-                    timeout = 3000;
+                    timeout = Global.USB_COMMAND_TIMEOUT_SPAN;
                     break;
             }
             return timeout;
@@ -268,7 +268,7 @@ namespace XT3000PrinterLibrary.Printers
         {
             // For non-USB connections the default is 10000 ms. Only the commands listed below
             // change it.
-            int timeout = 10000;
+            int timeout = Global.BLE_COMMAND_TIMEOUT_SPAN;
             switch (command.Name)
             {
                 case "DS":
@@ -278,7 +278,7 @@ namespace XT3000PrinterLibrary.Printers
                     // material they keep the 10000 ms default.
                     if (command.LabelTypeUsed == MaterialTypeEnum.Consecutive)
                     {
-                        timeout = 500;
+                        timeout = Global.BLE_COMMAND_TIMEOUT_SPAN_SHORT;
                         Logger.Info("Short timeout :" + timeout + "ms,Command name is:" + command.Name);
                     }
                     break;
@@ -287,7 +287,7 @@ namespace XT3000PrinterLibrary.Printers
                     // not the 5000 ms used for USB.
                     if (command.GetType().Name.Equals(typeof(ManualXTCommand).Name))
                     {
-                        timeout = 15000;
+                        timeout = Global.BLE_MANUAL_CUT_TIMEOUT;
                         Logger.Info("Manual Cut timeout :" + timeout + "ms,Command name is:" + command.Name);
                     }
                     break;
@@ -303,7 +303,7 @@ namespace XT3000PrinterLibrary.Printers
 
                     // This uses the same rule as for USB: one second per 56 rows including the
                     // leftover rows, with a floor of 2000 ms.
-                    timeout = (int)Math.Ceiling(1.0 * (h + leftColumnsLastSG) / 8 / 7);
+                    timeout = (int)Math.Ceiling(1.0 * (h + leftColumnsLastSG) / Global.MM_DOT_UNIT / Global.BLE_PRINT_SPEED);
                     if (timeout == 0)
                     {
                         timeout = 1;

@@ -521,7 +521,7 @@ namespace XT3000PrinterLibrary.Printers
             // A null result is never treated as invalid and is written as the value.
             if (requestResult != null && requestResult.Equals(invalidResult))
             {
-                throw new LanrotorException("Request update failed");
+                throw new LanrotorException(LanrotorException.REQUEST_FAILED);
             }
             else
             {

@@ -53,7 +53,7 @@ namespace XT3000PrinterLibrary.Printers
             _driver = driver;
             _address = address;
             // Chunk size used by WriteSyncFW when splitting firmware data.
-            MTU = 2000;
+            MTU = Global.USB_MTU;
             if (hWnd == IntPtr.Zero)
             {
                 this.hWnd = FindWindow(null, "XT3000_USB_TestTool");
@@ -124,7 +124,7 @@ namespace XT3000PrinterLibrary.Printers
             byte[] CommandBytes = command.Data;
             int res;
             UInt32 lpErrCode;
-            res = _driver.WriteData(CommandBytes, 3000, out lpErrCode);
+            res = _driver.WriteData(CommandBytes, Global.USB_WRITE_TIMEOUT, out lpErrCode);
             int hiQuery = 0; int hiReadResult = 0; int offset = 0;
             // Index 7 is read before the length test, so Data must have at least 8 bytes.
             if (CommandBytes[7] == 0x45 && CommandBytes.Length > 16)
@@ -245,7 +245,7 @@ namespace XT3000PrinterLibrary.Printers
             byte[] CommandBytes = command.Data;
             int res;
             UInt32 lpErrCode;
-            res = _driver.WriteData(CommandBytes, 3000, out lpErrCode);
+            res = _driver.WriteData(CommandBytes, Global.USB_WRITE_TIMEOUT, out lpErrCode);
             if (ReturnIsOK(res))
             {
                 IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateTime.Now.ToString(timeFormat) + " [" + command.Name + "] Write Data OK, bytes written:" + CommandBytes.Length);
@@ -293,14 +293,14 @@ namespace XT3000PrinterLibrary.Printers
 
             int res;
             UInt32 lpErrCode;
-            res = _driver.WriteData(CommandBytes, 3000, out lpErrCode);
+            res = _driver.WriteData(CommandBytes, Global.USB_WRITE_TIMEOUT, out lpErrCode);
             if (ReturnIsOK(res))
             {
                 IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateTime.Now.ToString(timeFormat) + " [" + command.Name + "] Write Data OK, bytes written:" + CommandBytes.Length);
                 SendMessage((int)hWnd, WM_TXT, IntPtr.Zero, ip);
                 System.Runtime.InteropServices.Marshal.FreeHGlobal(ip);
                 LoggerUtils.Logger.Info($"[" + command.Name + "] " + $"Read timeout time: 30 ms");
-                System.Threading.Tasks.Task.Delay(30).Wait();
+                System.Threading.Tasks.Task.Delay(Global.USB_DATA_NO_READ_INTERVAL).Wait();
             }
             else
             {
@@ -337,18 +337,18 @@ namespace XT3000PrinterLibrary.Printers
                             Token.ThrowIfCancellationRequested();
                         }
                     }
-                    var res = _driver.WriteData(chunks[j], 3000, out uint lpErrCode);
+                    var res = _driver.WriteData(chunks[j], Global.USB_WRITE_TIMEOUT, out uint lpErrCode);
                     LoggerUtils.Logger.Info($"[{command.Name}] Write Data Times:{j + 1}");
                     if (ReturnTimeout(res))
                     {
                         var timeoutTimes = 1;
                         // One extra attempt at most: the break runs as soon as the counter reaches
                         // 2.
-                        while (ReturnTimeout(res = _driver.WriteData(chunks[j], 3000, out lpErrCode)))
+                        while (ReturnTimeout(res = _driver.WriteData(chunks[j], Global.USB_WRITE_TIMEOUT, out lpErrCode)))
                         {
                             LoggerUtils.Logger.Error($"[{command.Name}] write timeout, retry {timeoutTimes}");
                             timeoutTimes++;
-                            if (timeoutTimes > 1)
+                            if (timeoutTimes > Global.USB_READ_WRITE_TIMEOUT_RETRY)
                                 break;
                         }
                     }
@@ -391,7 +391,7 @@ namespace XT3000PrinterLibrary.Printers
 
             LoggerUtils.Logger.Info($"[" + command.Name + "] " + $"Read timeout time: {timeout}ms");
             // Short pause so the printer can start replying before the read begins.
-            System.Threading.Tasks.Task.Delay(10).Wait();
+            System.Threading.Tasks.Task.Delay(Global.USB_DATA_READ_INTERVAL).Wait();
             byte[] data = new byte[2048];
             uint lpErrCode = 0;
             var res = _driver.ReadData(ref data, timeout, ref lpErrCode);
@@ -402,7 +402,7 @@ namespace XT3000PrinterLibrary.Printers
                 {
                     LoggerUtils.Logger.Error($"[{command.Name}] read timeout, retry {timeoutTimes}");
                     timeoutTimes++;
-                    if (timeoutTimes > 1)
+                    if (timeoutTimes > Global.USB_READ_WRITE_TIMEOUT_RETRY)
                         break;
                 }
             }
@@ -427,7 +427,7 @@ namespace XT3000PrinterLibrary.Printers
                         // On a non-'A' reply the command is written once more, in the same chunks
                         // as before, and the reply to that write is returned.
                         if (!resent && (command is ParameterizedCommand ? WriteSync(command) : command is FWDataPackage ? WriteSyncFW(command)
-                            : ReturnIsOK(_driver.WriteData(command.Data, 3000, out lpErrCode))))
+                            : ReturnIsOK(_driver.WriteData(command.Data, Global.USB_WRITE_TIMEOUT, out lpErrCode))))
                         {
                             return ReadSync(command, true);
                         }
@@ -476,7 +476,7 @@ namespace XT3000PrinterLibrary.Printers
 
 
             LoggerUtils.Logger.Info($"[" + command.Name + "] " + $"Read timeout time: {timeout}ms");
-            System.Threading.Tasks.Task.Delay(10).Wait();
+            System.Threading.Tasks.Task.Delay(Global.USB_DATA_READ_INTERVAL).Wait();
             byte[] data = new byte[2048];
             byte[] readDataS = null;
             uint lpErrCode = 0;
@@ -499,7 +499,7 @@ namespace XT3000PrinterLibrary.Printers
                         System.Runtime.InteropServices.Marshal.FreeHGlobal(ip);
                         // The command is written once more and the 'S' package answering it is
                         // returned; a second refusal leaves readDataS null.
-                        if (!resent && ReturnIsOK(_driver.WriteData(command.Data, 3000, out lpErrCode)))
+                        if (!resent && ReturnIsOK(_driver.WriteData(command.Data, Global.USB_WRITE_TIMEOUT, out lpErrCode)))
                         {
                             readDataS = ReadSyncForUpgradeFirmware(command, true);
                         }
@@ -625,7 +625,7 @@ namespace XT3000PrinterLibrary.Printers
             {
                 for (int j = 0; j < chunks.Length; j++)
                 {
-                    var res = _driver.WriteData(chunks[j], 3000, out uint lpErrCode);
+                    var res = _driver.WriteData(chunks[j], Global.USB_WRITE_TIMEOUT, out uint lpErrCode);
                     LoggerUtils.Logger.Info($"[{command.Name}] Write Data Times:{j + 1}");
                     if (ReturnIsOK(res))
                     {
