@@ -1,3 +1,5 @@
+using XT3000PrinterLibrary.Utils.Constants;
+
 namespace XT3000PrinterLibrary.Commands
 {
     /// <summary>
@@ -9,7 +11,7 @@ namespace XT3000PrinterLibrary.Commands
         public CommandAbstract()
         {
             // The default of 12 is set here and again by the field initializer.
-            this.dpiPoint = 12;
+            this.dpiPoint = CommandConstant.XT_DPI300_POINT;
         }
 
         public CommandAbstract(int dpi)
@@ -20,15 +22,15 @@ namespace XT3000PrinterLibrary.Commands
         /// <summary>
         /// 指令开始命令前缀为^
         /// </summary>
-        public string commandPrefix = "^";
+        public string commandPrefix = CommandConstant.XT_COMMAND_PREFIX;
 
-        public string commandSeparator = ",";
+        public string commandSeparator = CommandConstant.XT_COMMAND_SEPARATOR;
 
         /// <summary>
         /// 默认生效的Dpi属性为12，不管12还是24打印机都是相同的，此属性基本不用处理
         /// 此属性会应用于获取cm尺寸，如果你是在cm单位尺寸下使用时可以通过设置此属性获取更准确的尺寸。
         /// </summary>
-        public int dpiPoint = 12;
+        public int dpiPoint = CommandConstant.XT_DPI300_POINT;
 
         protected string commandValue;
 

@@ -1,4 +1,5 @@
 using XT3000PrinterLibrary.Utils;
+using XT3000PrinterLibrary.Utils.Constants;
 
 namespace XT3000PrinterLibrary.Commands
 {
@@ -7,7 +8,7 @@ namespace XT3000PrinterLibrary.Commands
     /// </summary>
     public class CommandLL : CommandAbstract
     {
-        private const string commandType = "LL";
+        private const string commandType = CommandConstant.XT_COMMAND_LL;
         private int yMIN = 1;
         private int yMAX = 32000;
         private int yValue;

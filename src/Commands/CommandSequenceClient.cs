@@ -8,6 +8,7 @@ using XT3000PrinterLibrary.LoggerUtils;
 using XT3000PrinterLibrary.Printers;
 using XT3000PrinterLibrary.Utils;
 using ThreadState = System.Threading.ThreadState;
+using XT3000PrinterLibrary.Utils.Constants;
 
 namespace XT3000PrinterLibrary.Commands
 {
@@ -357,7 +358,7 @@ namespace XT3000PrinterLibrary.Commands
                             LanroTorResponse ret = null;
                             // Only the version-read and check commands need the upgrade read path;
                             // every other command, package data included, uses the normal execute.
-                            if (currentCmd.Name == "ZPL_UDR" || currentCmd.Name == "ZPL_UDI")
+                            if (currentCmd.Name == CommandConstant.XT_COMMAND_UP_FIRMWARE_UDR || currentCmd.Name == CommandConstant.XT_COMMAND_UP_FIRMWARE_UDI)
                             {
                                 ret = currentCmd.executeForUpgradeFirmware(lanrotorAbstractConnectionModule);
 
@@ -380,8 +381,8 @@ namespace XT3000PrinterLibrary.Commands
                             }
                             switch (currentCmd.Name)
                             {
-                                case "ZPL_UDR":
-                                case "ZPL_UDI":
+                                case CommandConstant.XT_COMMAND_UP_FIRMWARE_UDR:
+                                case CommandConstant.XT_COMMAND_UP_FIRMWARE_UDI:
                                     string cmdType = ret.GetFirmwareUpgradeResponseCmdType();
                                     if (!string.IsNullOrEmpty(cmdType))
                                     {
@@ -396,12 +397,12 @@ namespace XT3000PrinterLibrary.Commands
                                         }
                                     }
                                     break;
-                                case "ZPL_UDS":
+                                case CommandConstant.XT_COMMAND_UP_FIRMWARE_UDS:
                                     lanrotorAbstractPrinter.PrinterCallback?.firmwareUpgradeRestartExecute(true, ret);
                                     break;
                                 // The end of the package session is matched by this exact command
                                 // name; a different name skips the package callback.
-                                case "ZPLUDDENDSESSION":
+                                case CommandConstant.XT_COMMAND_UP_FIRMWARE_UDD_PRINT_END:
                                     lanrotorAbstractPrinter.PrinterCallback?.firmwareUpgradePackageExecute(true, ret);
                                     break;
                             }

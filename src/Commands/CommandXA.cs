@@ -1,3 +1,5 @@
+using XT3000PrinterLibrary.Utils.Constants;
+
 namespace XT3000PrinterLibrary.Commands
 {
     /// <summary>
@@ -5,7 +7,7 @@ namespace XT3000PrinterLibrary.Commands
     /// </summary>
     public class CommandXA : CommandAbstract
     {
-        private const string commandType = "XA";
+        private const string commandType = CommandConstant.XT_COMMAND_XA;
         public CommandXA()
         {
             this.createCommand();

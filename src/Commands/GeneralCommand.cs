@@ -1,6 +1,7 @@
 using XT3000PrinterLibrary;
 using XT3000PrinterLibrary.Utils;
 using System.Text;
+using XT3000PrinterLibrary.Utils.Constants;
 
 namespace XT3000PrinterLibrary.Commands
 {
@@ -22,7 +23,7 @@ namespace XT3000PrinterLibrary.Commands
                 throw new LanrotorException(LanrotorException.INVALID_COMMAND_NAME);
             }
 
-            return DataTransferHelper.MergeByteArray(Encoding.ASCII.GetBytes("{" + name + "|}"));
+            return DataTransferHelper.MergeByteArray(Encoding.ASCII.GetBytes(CommandConstant.COMMAND_PREFIX + name + CommandConstant.COMMAND_POSTFIX));
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using XT3000PrinterLibrary.Printers;
 using XT3000PrinterLibrary.Utils;
+using XT3000PrinterLibrary.Utils.Constants;
 
 namespace XT3000PrinterLibrary.Commands
 {
@@ -38,12 +39,12 @@ namespace XT3000PrinterLibrary.Commands
 
             switch (name)
             {
-                case "STARTSESSION":
+                case CommandConstant.XT_COMMAND_PRINT_START:
 
                     result = new byte[]
                     {0x01, 0x30, 0x30, 0x31, 0x39, 0x32, 0x31, 0x49, 0x30, 0x02, 0x03, 0x66, 0x35, 0x34, 0x63, 0x04};
                     break;
-                case "RECTANGLE":
+                case CommandConstant.XT_COMMAND_PRINT_RECTANGLE:
                     var frameHeader = new byte[10];
                     frameHeader[0] = 0x01;
                     frameHeader[1] = 0x30;
@@ -68,10 +69,10 @@ namespace XT3000PrinterLibrary.Commands
                     Array.Copy(commandBytes, 0, result, frameHeader.Length, commandBytes.Length);
                     Array.Copy(frameTrailer, 0, result, frameHeader.Length + commandBytes.Length, frameTrailer.Length);
                     break;
-                case "ENDSESSION":
+                case CommandConstant.XT_COMMAND_PRINT_END:
                     result = new byte[] {0x01, 0x30, 0x30, 0x31, 0x39, 0x32, 0x31, 0x4F, 0x32, 0x02, 0x03, 0x30, 0x62, 0x36, 0x65, 0x04};
                     break;
-                case "ZPLCOMMAND":
+                case CommandConstant.XT_COMMAND_PRINT_ZPL_COMMAND:
                     break;
                 default:
                     break;

@@ -3,6 +3,7 @@ using System;
 using XT3000PrinterLibrary.Printers;
 using XT3000PrinterLibrary.Utils;
 using LanroTorResponse = XT3000PrinterLibrary.Printers.LanroTorResponse;
+using XT3000PrinterLibrary.Utils.Constants;
 
 namespace XT3000PrinterLibrary.Commands
 {
@@ -64,8 +65,8 @@ namespace XT3000PrinterLibrary.Commands
         }
         private byte[] Construct(string name, AbstractParameterData parameterData)
         {
-            byte[] start = System.Text.Encoding.ASCII.GetBytes("{" + name + ";");
-            byte[] end = System.Text.Encoding.ASCII.GetBytes("|}");
+            byte[] start = System.Text.Encoding.ASCII.GetBytes(CommandConstant.COMMAND_PREFIX + name + CommandConstant.COMMAND_SEMI_COLON);
+            byte[] end = System.Text.Encoding.ASCII.GetBytes(CommandConstant.COMMAND_POSTFIX);
 
             return DataTransferHelper.MergeByteArray(start, parameterData.Value, end);
         }

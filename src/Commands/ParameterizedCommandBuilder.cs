@@ -2,6 +2,7 @@ using System.Text;
 using XT3000PrinterLibrary.Commands.ParameterData;
 using XT3000PrinterLibrary.Printers.Responses;
 using XT3000PrinterLibrary.Utils;
+using XT3000PrinterLibrary.Utils.Constants;
 
 namespace XT3000PrinterLibrary.Commands
 {
@@ -27,7 +28,7 @@ namespace XT3000PrinterLibrary.Commands
             byte[] lengthLH = { lengthBytes[0], lengthBytes[1] };
             byte[] lengthLL = { lengthBytes[2], lengthBytes[3] };
             AbstractParameterData data = new MPParameterData(lengthLH, lengthLL);
-            return new ParameterizedCommand("MP", data);
+            return new ParameterizedCommand(CommandConstant.COMMAND_MP, data);
         }
 
         /// <summary>
@@ -48,7 +49,7 @@ namespace XT3000PrinterLibrary.Commands
                 AbstractParameterData paramData = new SGParameterData(xbytes, ybytes, wbytes, hbytes,
                             Global.TYPE_COMPRESS, data);
 
-                return new ParameterizedCommand("SG", paramData);
+                return new ParameterizedCommand(CommandConstant.COMMAND_SG, paramData);
             }
             return null;
         }
@@ -81,7 +82,7 @@ namespace XT3000PrinterLibrary.Commands
             byte[] testBytes = System.Text.Encoding.ASCII.GetBytes(type);
             AbstractParameterData paramData = new PDParameterData(testBytes);
 
-            return new ParameterizedCommand("PD", paramData);
+            return new ParameterizedCommand(CommandConstant.COMMAND_PD, paramData);
         }
 
         /// <summary>
@@ -163,7 +164,7 @@ namespace XT3000PrinterLibrary.Commands
             byte[] languageBytes = System.Text.Encoding.ASCII.GetBytes(type);
             AbstractParameterData paramData = new DEParameterData(languageBytes);
 
-            return new ParameterizedCommand("DE", paramData);
+            return new ParameterizedCommand(CommandConstant.COMMAND_DE, paramData);
         }
 
         /// <summary>
@@ -186,7 +187,7 @@ namespace XT3000PrinterLibrary.Commands
             byte[] waitTimeBytes = DataTransferHelper.ConvertDecimalToFourASCIIBytes(time);
             AbstractParameterData paramData = new DCParameterData(lengthBytes, waitTimeBytes);
 
-            return new ParameterizedCommand("DC", paramData);
+            return new ParameterizedCommand(CommandConstant.COMMAND_DC, paramData);
         }
 
         /// <summary>
@@ -202,7 +203,7 @@ namespace XT3000PrinterLibrary.Commands
             byte[] lengthBytes = DataTransferHelper.ConvertDecimalToFourASCIIBytes((int)(length * Global.MM_DOT_UNIT));
             AbstractParameterData paramData = new SZParameterData(lengthBytes);
 
-            return new ParameterizedCommand("SZ", paramData);
+            return new ParameterizedCommand(CommandConstant.COMMAND_SZ, paramData);
         }
 
         /// <summary>
@@ -217,7 +218,7 @@ namespace XT3000PrinterLibrary.Commands
             byte[] waitTimeBytes = DataTransferHelper.ConvertDecimalToFourASCIIBytes(time);
             AbstractParameterData paramData = new STParameterData(waitTimeBytes);
 
-            return new ParameterizedCommand("ST", paramData);
+            return new ParameterizedCommand(CommandConstant.COMMAND_ST, paramData);
         }
 
         /// <summary>
@@ -225,12 +226,12 @@ namespace XT3000PrinterLibrary.Commands
         /// </summary>
         public static ParameterizedCommand PACommandBuilder(string index)
         {
-            if (index == "00" || index == "01")
+            if (index == CommandConstant.COMMAND_PA_INDEX_00 || index == CommandConstant.COMMAND_PA_INDEX_01)
             {
                 byte[] indexBytes = Encoding.ASCII.GetBytes(index);
                 AbstractParameterData paramData = new PAParameterData(indexBytes);
 
-                return new ParameterizedCommand("PA", paramData);
+                return new ParameterizedCommand(CommandConstant.COMMAND_PA, paramData);
             }
             return null;
         }
@@ -240,15 +241,15 @@ namespace XT3000PrinterLibrary.Commands
         /// </summary>
         public static ParameterizedCommand PTCommandBuilder(string index)
         {
-            if (index == "00" 
-                || index == "01"
-                || index == "02"
-                || index == "03")
+            if (index == CommandConstant.COMMAND_PT_INDEX_00
+                || index == CommandConstant.COMMAND_PT_INDEX_01
+                || index == CommandConstant.COMMAND_PT_INDEX_02
+                || index == CommandConstant.COMMAND_PT_INDEX_03)
             {
                 byte[] indexBytes = Encoding.ASCII.GetBytes(index);
                 AbstractParameterData paramData = new PTParameterData(indexBytes);
 
-                return new ParameterizedCommand("PT", paramData);
+                return new ParameterizedCommand(CommandConstant.COMMAND_PT, paramData);
             }
             return null;
         }
@@ -259,22 +260,22 @@ namespace XT3000PrinterLibrary.Commands
         /// </summary>
         public static ParameterizedCommand PSCommandBuilder(byte index)
         {
-            if (index == 0 
-                || index == 1 
-                || index == 2 
-                || index == 3 
-                || index == 4 
-                || index == 5 
-                || index == 6 
-                || index == 7 
-                || index == 8 
-                || index == 9 
-                || index == 10 
-                || index == 11)
+            if (index == CommandConstant.COMMAND_PS_INDEX_00
+                || index == CommandConstant.COMMAND_PS_INDEX_01
+                || index == CommandConstant.COMMAND_PS_INDEX_02
+                || index == CommandConstant.COMMAND_PS_INDEX_03
+                || index == CommandConstant.COMMAND_PS_INDEX_04
+                || index == CommandConstant.COMMAND_PS_INDEX_05
+                || index == CommandConstant.COMMAND_PS_INDEX_06
+                || index == CommandConstant.COMMAND_PS_INDEX_07
+                || index == CommandConstant.COMMAND_PS_INDEX_08
+                || index == CommandConstant.COMMAND_PS_INDEX_09
+                || index == CommandConstant.COMMAND_PS_INDEX_10
+                || index == CommandConstant.COMMAND_PS_INDEX_11)
             {
                 AbstractParameterData paramData = new PSParameterData(new byte[] { index });
 
-                return new ParameterizedCommand("PS", paramData);
+                return new ParameterizedCommand(CommandConstant.COMMAND_PS, paramData);
             }
             return null;
         }
@@ -287,7 +288,7 @@ namespace XT3000PrinterLibrary.Commands
             byte[] addressBytes = Encoding.ASCII.GetBytes(address);
             AbstractParameterData paramData = new PIParameterData(addressBytes);
 
-            return new ParameterizedCommand("PI", paramData);
+            return new ParameterizedCommand(CommandConstant.COMMAND_PI, paramData);
         }
 
         /// <summary>
@@ -300,7 +301,7 @@ namespace XT3000PrinterLibrary.Commands
             byte[] lowBytes = { lengthBytes[2], lengthBytes[3] };
             AbstractParameterData paramData = new DOParameterData(lowBytes);
 
-            return new ParameterizedCommand("DO", paramData);
+            return new ParameterizedCommand(CommandConstant.COMMAND_DO, paramData);
         }
     }
 }

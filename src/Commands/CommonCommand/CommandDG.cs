@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Drawing;
 using XT3000PrinterLibrary.Commands.Exceptions;
+using XT3000PrinterLibrary.Utils.Constants;
 
 namespace XT3000PrinterLibrary.Commands.CommonCommand
 {
@@ -73,7 +74,7 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
         /// <param name="filePath">图片文件路径</param>
         public CommandDG(string d, string o, string x, string filePath)
         {
-            this.commandPrefix = "~";
+            this.commandPrefix = CommandConstant.COMMAND_PREFIX_S;
             this.valueD = d;
             // A null or empty name falls back to UNKNOWN, and so does a name that is empty after
             // the replacement.

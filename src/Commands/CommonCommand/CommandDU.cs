@@ -4,6 +4,7 @@ using System.Text;
 using System.IO;
 using System.Linq;
 using XT3000PrinterLibrary.Commands.Exceptions;
+using XT3000PrinterLibrary.Utils.Constants;
 
 namespace XT3000PrinterLibrary.Commands.CommonCommand
 {
@@ -25,7 +26,7 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
         public CommandDU(string d, string o, string x, string filePath)
         {
             // This command uses "~" as its prefix, replacing the inherited one.
-            commandPrefix = "~";
+            commandPrefix = CommandConstant.COMMAND_PREFIX_S;
 
             //自动补全参数
             valueD = d;

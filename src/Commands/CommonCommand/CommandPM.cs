@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using XT3000PrinterLibrary.Utils.Constants;
 
 namespace XT3000PrinterLibrary.Commands.CommonCommand
 {
@@ -8,7 +9,7 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
     /// </summary>
     public class CommandPM : CommandAbstract
     {
-        private const string commandType = "PM";//当前命令类型
+        private const string commandType = CommandConstant.XT_COMMAND_PM;//当前命令类型
         private Boolean isMirrored;
 
         public CommandPM(Boolean isMirrored)

@@ -1,4 +1,5 @@
 using System.Text;
+using XT3000PrinterLibrary.Utils.Constants;
 
 namespace XT3000PrinterLibrary.Commands.CommonCommand
 {
@@ -7,7 +8,7 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
     /// </summary>
     public class CommandPW : CommandAbstract
     {
-        private const string commandType = "PW";//当前命令类型
+        private const string commandType = CommandConstant.XT_COMMAND_PW;//当前命令类型
         private int xValue;//入参值
         private int xMIN = 2;//值限制-最小值=2
 

@@ -1,3 +1,5 @@
+using XT3000PrinterLibrary.Utils.Constants;
+
 namespace XT3000PrinterLibrary.Commands.CommonCommand
 {
     /// <summary>
@@ -5,7 +7,7 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
     /// </summary>
     public class CommandXZ : CommandAbstract
     {
-        private const string commandType = "XZ";//当前命令类型
+        private const string commandType = CommandConstant.XT_COMMAND_XZ;//当前命令类型
 
         public CommandXZ()
         {

@@ -1,3 +1,5 @@
+using XT3000PrinterLibrary.Utils.Constants;
+
 namespace XT3000PrinterLibrary.Commands.ParameterData
 {
     /// <summary>
@@ -11,7 +13,7 @@ namespace XT3000PrinterLibrary.Commands.ParameterData
         {
             LengthBytes = lengthBytes;
             TimeBytes = timeBytes;
-            Name = "DC";
+            Name = CommandConstant.COMMAND_DC;
             Value = Utils.DataTransferHelper.MergeByteArray(LengthBytes, System.Text.Encoding.ASCII.GetBytes(","), TimeBytes);
         }
     }

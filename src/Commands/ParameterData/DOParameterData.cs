@@ -1,3 +1,5 @@
+using XT3000PrinterLibrary.Utils.Constants;
+
 namespace XT3000PrinterLibrary.Commands.ParameterData
 {
     /// <summary>
@@ -9,7 +11,7 @@ namespace XT3000PrinterLibrary.Commands.ParameterData
         public DOParameterData(byte[] data)
         {
             this.data = data;
-            Name = "DO";
+            Name = CommandConstant.COMMAND_DO;
             Value = data;
         }
     }

@@ -1,3 +1,5 @@
+using XT3000PrinterLibrary.Utils.Constants;
+
 namespace XT3000PrinterLibrary.Commands.ParameterData
 {
     /// <summary>
@@ -11,7 +13,7 @@ namespace XT3000PrinterLibrary.Commands.ParameterData
         {
             LH = lH;
             LL = lL;
-            Name = "MP";
+            Name = CommandConstant.COMMAND_MP;
             Value = Utils.DataTransferHelper.MergeByteArray(LH, System.Text.Encoding.ASCII.GetBytes(","), LL);
         }
 

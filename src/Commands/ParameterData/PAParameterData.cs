@@ -1,3 +1,5 @@
+using XT3000PrinterLibrary.Utils.Constants;
+
 namespace XT3000PrinterLibrary.Commands.ParameterData
 {
     /// <summary>
@@ -10,7 +12,7 @@ namespace XT3000PrinterLibrary.Commands.ParameterData
         public PAParameterData(byte[] indexCode)
         {
             IndexCode = indexCode;
-            Name = "PA";
+            Name = CommandConstant.COMMAND_PA;
             Value = IndexCode;
         }
     }

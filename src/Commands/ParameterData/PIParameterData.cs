@@ -1,3 +1,5 @@
+using XT3000PrinterLibrary.Utils.Constants;
+
 namespace XT3000PrinterLibrary.Commands.ParameterData
 {
     /// <summary>
@@ -9,7 +11,7 @@ namespace XT3000PrinterLibrary.Commands.ParameterData
         public PIParameterData(byte[] address)
         {
             Address = address;
-            Name = "PI";
+            Name = CommandConstant.COMMAND_PI;
             Value = Address;
         }
     }

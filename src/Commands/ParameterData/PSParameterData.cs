@@ -1,3 +1,5 @@
+using XT3000PrinterLibrary.Utils.Constants;
+
 namespace XT3000PrinterLibrary.Commands.ParameterData
 {
     /// <summary>
@@ -9,7 +11,7 @@ namespace XT3000PrinterLibrary.Commands.ParameterData
         public PSParameterData(byte[] indexCode)
         {
             IndexCode = indexCode;
-            Name = "PS";
+            Name = CommandConstant.COMMAND_PS;
             Value = IndexCode;
         }
     }

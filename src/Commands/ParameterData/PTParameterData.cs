@@ -1,3 +1,5 @@
+using XT3000PrinterLibrary.Utils.Constants;
+
 namespace XT3000PrinterLibrary.Commands.ParameterData
 {
     /// <summary>
@@ -9,7 +11,7 @@ namespace XT3000PrinterLibrary.Commands.ParameterData
         public PTParameterData(byte[] indexCode)
         {
             IndexCode = indexCode;
-            Name = "PT";
+            Name = CommandConstant.COMMAND_PT;
             Value = IndexCode;
         }
     }

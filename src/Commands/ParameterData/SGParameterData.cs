@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using XT3000PrinterLibrary.LoggerUtils;
+using XT3000PrinterLibrary.Utils.Constants;
 
 
 namespace XT3000PrinterLibrary.Commands.ParameterData
@@ -35,7 +36,7 @@ namespace XT3000PrinterLibrary.Commands.ParameterData
             H = h;
             TYPE = type;
             DATA = data;
-            Name = "SG";
+            Name = CommandConstant.COMMAND_SG;
             // Value is built once here, so later changes to the properties are not reflected in
             // it.
             CompressData(TYPE == Utils.Global.TYPE_COMPRESS);

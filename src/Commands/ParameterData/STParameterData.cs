@@ -1,3 +1,5 @@
+using XT3000PrinterLibrary.Utils.Constants;
+
 namespace XT3000PrinterLibrary.Commands.ParameterData
 {
     /// <summary>
@@ -9,7 +11,7 @@ namespace XT3000PrinterLibrary.Commands.ParameterData
         public STParameterData(byte[] lengthBytes)
         {
             TimeBytes = lengthBytes;
-            Name = "ST";
+            Name = CommandConstant.COMMAND_ST;
             Value = TimeBytes;
         }
     }
