@@ -4,6 +4,7 @@ using System.Text;
 using XT3000PrinterLibrary.LoggerUtils;
 using XT3000PrinterLibrary.Printers.Responses;
 using XT3000PrinterLibrary.Utils;
+using XT3000PrinterLibrary.Utils.Constants;
 
 namespace XT3000PrinterLibrary.Printers
 {
@@ -105,7 +106,7 @@ namespace XT3000PrinterLibrary.Printers
         public PCResponse PCResponseParse()
         {
             var response = new PCResponse();
-            if (IsResponseBytesLengthValid(16))
+            if (IsResponseBytesLengthValid(CommandConstant.RESPONSE_PC_MIN_LENGTH))
             {
                 // Fields sit after the four-byte "{PC;" prefix, with one separator between each:
                 // year at 4..7, month at 9..10, day at 12..13.
@@ -120,7 +121,7 @@ namespace XT3000PrinterLibrary.Printers
         public PBResponse PBResponseParse()
         {
             var response = new PBResponse();
-            if (IsResponseBytesLengthValid(15))
+            if (IsResponseBytesLengthValid(CommandConstant.RESPONSE_PB_MIN_LENGTH))
             {
                 // Reads two four-character groups split by a separator; the first character of the
                 // first group is dropped, so "A123|4567" gives "1234567".
@@ -135,7 +136,7 @@ namespace XT3000PrinterLibrary.Printers
         public PAResponse PAResponseParse()
         {
             var response = new PAResponse();
-            if (IsResponseBytesLengthValid(19))
+            if (IsResponseBytesLengthValid(CommandConstant.RESPONSE_PA_MIN_LENGTH))
             {
                 string indexCode = Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 4, 6));
                 string modelNameSection = Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 7, 17));
@@ -150,7 +151,7 @@ namespace XT3000PrinterLibrary.Printers
         public PTResponse PTResponseParse()
         {
             var response = new PTResponse();
-            if (IsResponseBytesLengthValid(17))
+            if (IsResponseBytesLengthValid(CommandConstant.RESPONSE_PT_MIN_LENGTH))
             {
                 // int.Parse throws FormatException when a field is not all digits; nothing here
                 // catches it.
@@ -168,7 +169,7 @@ namespace XT3000PrinterLibrary.Printers
         public PSResponse PSResponseParse()
         {
             var response = new PSResponse();
-            if (IsResponseBytesLengthValid(19))
+            if (IsResponseBytesLengthValid(CommandConstant.RESPONSE_PS_MIN_LENGTH))
             {
                 // DD is the raw byte, not an ASCII digit, so the switch compares against numbers 0
                 // to 11.
@@ -185,7 +186,7 @@ namespace XT3000PrinterLibrary.Printers
                 int ddValue = response.DD;
                 switch (ddValue)
                 {
-                    case 10:
+                    case CommandConstant.COMMAND_PS_INDEX_10:
                         {
                             int XX = int.Parse(Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 8, 10)));
                             int YYYY = int.Parse(Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 13, 15)));
@@ -200,7 +201,7 @@ namespace XT3000PrinterLibrary.Printers
                         }
                         break;
 
-                    case 11:
+                    case CommandConstant.COMMAND_PS_INDEX_11:
                         {
                             int XX = int.Parse(Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 8, 10)));
                             int YYYY = int.Parse(Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 13, 15)));
@@ -214,7 +215,7 @@ namespace XT3000PrinterLibrary.Printers
                         break;
                     default:
                         {
-                            if(ddValue==0)
+                            if(ddValue == CommandConstant.COMMAND_PS_INDEX_00)
                             {
                                 int XXXX = int.Parse(Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 6, 10)));
                                 int YYYY = int.Parse(Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 11, 15)));
@@ -222,7 +223,7 @@ namespace XT3000PrinterLibrary.Printers
                                 // 123456.
                                 response.TotalLength = XXXX * 10000 + YYYY;
                             }
-                            else if (ddValue == 1)
+                            else if (ddValue == CommandConstant.COMMAND_PS_INDEX_01)
                             {
                                 // For DD 1 to 5 the upper group starts at offset 8, so only its
                                 // last two digits count: "0012" and "3456" give 123456.
@@ -230,48 +231,48 @@ namespace XT3000PrinterLibrary.Printers
                                 int YYYY = int.Parse(Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 11, 15)));
                                 response.PrintPages = XXX * 10000 + YYYY;
                             }
-                            else if (ddValue == 2)
+                            else if (ddValue == CommandConstant.COMMAND_PS_INDEX_02)
                             {
                                 int XXX = int.Parse(Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 8, 10)));
                                 int YYYY = int.Parse(Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 11, 15)));
                                 response.ColdStarts = XXX * 10000 + YYYY;
                             }
-                            else if (ddValue == 3)
+                            else if (ddValue == CommandConstant.COMMAND_PS_INDEX_03)
                             {
                                 int XXX = int.Parse(Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 8, 10)));
                                 int YYYY = int.Parse(Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 11, 15)));
                                 response.CutTimes = XXX * 10000 + YYYY;
                             }
-                            else if (ddValue == 4)
+                            else if (ddValue == CommandConstant.COMMAND_PS_INDEX_04)
                             {
                                 int XXX = int.Parse(Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 8, 10)));
                                 int YYYY = int.Parse(Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 11, 15)));
                                 response.DoorTimes = XXX * 10000 + YYYY;
                             }
-                            else if (ddValue == 5)
+                            else if (ddValue == CommandConstant.COMMAND_PS_INDEX_05)
                             {
                                 int XXX = int.Parse(Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 8, 10)));
                                 int YYYY = int.Parse(Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 11, 15)));
                                 response.OptTimes = XXX * 10000 + YYYY;
                             }
-                            else if (ddValue == 6)
+                            else if (ddValue == CommandConstant.COMMAND_PS_INDEX_06)
                             {
                                 // Reuses the four-byte slice stored above rather than reading it
                                 // again.
                                 int XXXX = int.Parse(Encoding.ASCII.GetString(response.XXXX));
                                 response.CutErrorTimes = XXXX;
                             }
-                            else if (ddValue == 7)
+                            else if (ddValue == CommandConstant.COMMAND_PS_INDEX_07)
                             {
                                 int XXXX = int.Parse(Encoding.ASCII.GetString(response.XXXX));
                                 response.AABatTimes = XXXX;
                             }
-                            else if (ddValue == 8)
+                            else if (ddValue == CommandConstant.COMMAND_PS_INDEX_08)
                             {
                                 int XXXX = int.Parse(Encoding.ASCII.GetString(response.XXXX));
                                 response.LiBatTimes = XXXX;
                             }
-                            else if (ddValue == 9)
+                            else if (ddValue == CommandConstant.COMMAND_PS_INDEX_09)
                             {
                                 int XX = int.Parse(Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 8, 10)));
                                 int YYYY = int.Parse(Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 13, 15)));
@@ -305,7 +306,7 @@ namespace XT3000PrinterLibrary.Printers
         public PNResponse PNResponseParse()
         {
             var response = new PNResponse();
-            if (IsResponseBytesLengthValid(20))
+            if (IsResponseBytesLengthValid(CommandConstant.RESPONSE_PN_MIN_LENGTH))
             {
                 string indexCode = Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 4, 8));
                 string modelNameSection = Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 9, 13));
@@ -321,7 +322,7 @@ namespace XT3000PrinterLibrary.Printers
         public GZResponse GZResponseParse()
         {
             var response = new GZResponse();
-            if (IsResponseBytesLengthValid(8))
+            if (IsResponseBytesLengthValid(CommandConstant.RESPONSE_GZ_MIN_LENGTH))
             {
                 // Four ASCII digits after the prefix; a non-digit makes int.Parse throw.
                 response.Length = int.Parse(Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 4, 8)));
@@ -333,7 +334,7 @@ namespace XT3000PrinterLibrary.Printers
         public GTResponse GTResponseParse()
         {
             var response = new GTResponse();
-            if (IsResponseBytesLengthValid(8))
+            if (IsResponseBytesLengthValid(CommandConstant.RESPONSE_GT_MIN_LENGTH))
             {
                 response.Time = int.Parse(Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 4, 8)));
             }
@@ -344,7 +345,7 @@ namespace XT3000PrinterLibrary.Printers
         public GLResponse GLResponseParse()
         {
             var response = new GLResponse();
-            if (IsResponseBytesLengthValid(6))
+            if (IsResponseBytesLengthValid(CommandConstant.RESPONSE_GL_MIN_LENGTH))
             {
                 // Two ASCII digits picked from a fixed table.
                 response.Language = GetLanguage(DataTransferHelper.SubArray(ResponseByte, 4, 6));
@@ -453,7 +454,7 @@ namespace XT3000PrinterLibrary.Printers
         public DCResponse DCResponseParse()
         {
             var response = new DCResponse();
-            if (IsResponseBytesLengthValid(15))
+            if (IsResponseBytesLengthValid(CommandConstant.RESPONSE_DC_MIN_LENGTH))
             {
                 // Length and time are two four-digit ASCII fields with a separator between them.
                 response.Length = int.Parse(Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 4, 8)));
@@ -466,7 +467,7 @@ namespace XT3000PrinterLibrary.Printers
         public DSResponse DSResponseParse()
         {
             var response = new DSResponse();
-            if (IsResponseBytesLengthValid(18))
+            if (IsResponseBytesLengthValid(CommandConstant.RESPONSE_DS_MIN_LENGTH))
             {
                 // Bytes 4, 6, 8, 13, 14, 16 and 17 are raw binary values, not ASCII, unlike most
                 // other replies.
@@ -535,7 +536,7 @@ namespace XT3000PrinterLibrary.Printers
         public DTResponse DTResponseParse()
         {
             var response = new DTResponse();
-            if (IsResponseBytesLengthValid(18))
+            if (IsResponseBytesLengthValid(CommandConstant.RESPONSE_DT_MIN_LENGTH))
             {
                 response.LabelType = GetLabelType(ResponseByte);
                 response.PaperColor = GetPaperColor(ResponseByte);
@@ -548,7 +549,7 @@ namespace XT3000PrinterLibrary.Printers
         public DPResponse DPResponseParse()
         {
             var response = new DPResponse();
-            if (IsResponseBytesLengthValid(7))
+            if (IsResponseBytesLengthValid(CommandConstant.RESPONSE_DP_MIN_LENGTH))
             {
                 // The material name is the text between the first ';' and the first '|'. If '|'
                 // comes before ';', Substring throws.
@@ -603,7 +604,7 @@ namespace XT3000PrinterLibrary.Printers
             // -1 marks an unknown cache size and stays the result for any byte that is not an
             // ASCII digit 1 to 9.
             response.Cache = -1;
-            if (IsResponseBytesLengthValid(7))
+            if (IsResponseBytesLengthValid(CommandConstant.RESPONSE_DH_MIN_LENGTH))
             {
                 switch (ResponseByte[4])
                 {
@@ -635,7 +636,7 @@ namespace XT3000PrinterLibrary.Printers
         public DBResponse DBResponseParse()
         {
             var response = new DBResponse();
-            if (IsResponseBytesLengthValid(8))
+            if (IsResponseBytesLengthValid(CommandConstant.RESPONSE_DB_MIN_LENGTH))
             {
                 // Version from bytes 4 and 6 as a big-endian pair; 0x01 and 0x02 give "258".
                 response.FirmwareVersion = Convert.ToString((ResponseByte[4] << 8) + ResponseByte[6]);
@@ -712,59 +713,59 @@ namespace XT3000PrinterLibrary.Printers
             int result = -2;
             switch (value)
             {
-                case 0x00:
+                case CartridgeConstant.TYPE_MM_6:
                     result = 6;
                     break;
 
-                case 0x01:
+                case CartridgeConstant.TYPE_MM_10:
                     result = 10;
                     break;
 
-                case 0x02:
+                case CartridgeConstant.TYPE_MM_12:
                     result = 12;
                     break;
 
-                case 0x03:
+                case CartridgeConstant.TYPE_MM_14:
                     result = 14;
                     break;
 
-                case 0x0D:
+                case CartridgeConstant.TYPE_MM_16:
                     result = 16;
                     break;
 
-                case 0x04:
+                case CartridgeConstant.TYPE_MM_18:
                     result = 18;
                     break;
 
-                case 0x05:
+                case CartridgeConstant.TYPE_MM_22:
                     result = 22;
                     break;
 
-                case 0x06:
+                case CartridgeConstant.TYPE_MM_24:
                     result = 24;
                     break;
 
-                case 0x08:
+                case CartridgeConstant.TYPE_MM_26:
                     result = 26;
                     break;
 
-                case 0x09:
+                case CartridgeConstant.TYPE_MM_28:
                     result = 28;
                     break;
 
-                case 0x0A:
+                case CartridgeConstant.TYPE_MM_32:
                     result = 32;
                     break;
 
-                case 0x0B:
+                case CartridgeConstant.TYPE_MM_36:
                     result = 36;
                     break;
 
-                case 0x0C:
+                case CartridgeConstant.TYPE_MM_40:
                     result = 40;
                     break;
 
-                case 0x07:
+                case CartridgeConstant.TYPE_MM_EXCEPTION:
                     result = -1;
                     break;
 
@@ -800,69 +801,69 @@ namespace XT3000PrinterLibrary.Printers
             MaterialColorEnum result = MaterialColorEnum.Invalid;
             switch (colorCode)
             {
-                case "00":
+                case LabelConstant.COLOR_BLACK:
                     result = MaterialColorEnum.Black;
                     break;
 
-                case "01":
+                case LabelConstant.COLOR_WHITE:
                     result = MaterialColorEnum.White;
                     break;
 
-                case "02":
+                case LabelConstant.COLOR_YELLOW:
                     result = MaterialColorEnum.Yellow;
                     break;
 
-                case "03":
+                case LabelConstant.COLOR_RED:
                     result = MaterialColorEnum.Red;
                     break;
 
-                case "04":
+                case LabelConstant.COLOR_BLUE:
                     result = MaterialColorEnum.Blue;
                     break;
 
-                case "05":
+                case LabelConstant.COLOR_GREEN:
                     result = MaterialColorEnum.Green;
                     break;
 
-                case "06":
+                case LabelConstant.COLOR_ORANGE:
                     result = MaterialColorEnum.Orange;
                     break;
 
-                case "07":
+                case LabelConstant.COLOR_SILVERY:
                     result = MaterialColorEnum.Silvery;
                     break;
 
-                case "08":
+                case LabelConstant.COLOR_TRANSPARENT:
                     result = MaterialColorEnum.Transparent;
                     break;
 
-                case "09":
+                case LabelConstant.COLOR_VIOLET:
                     result = MaterialColorEnum.Violet;
                     break;
 
-                case "10":
+                case LabelConstant.COLOR_BROWN:
                     result = MaterialColorEnum.Brown;
                     break;
 
-                case "11":
+                case LabelConstant.COLOR_GOLD:
                     result = MaterialColorEnum.Gold;
                     break;
 
-                case "12":
+                case LabelConstant.COLOR_PINK:
                     result = MaterialColorEnum.Pink;
                     break;
 
-                case "13":
+                case LabelConstant.COLOR_LIGHT_BLUE:
                     result = MaterialColorEnum.LightBlue;
                     break;
 
-                case "14":
+                case LabelConstant.COLOR_LIGHT_GREEN:
                     result = MaterialColorEnum.LightGreen;
                     break;
 
                 // "99" means the printer sent an undefined colour, which is different from an
                 // unparseable code, which gives Invalid.
-                case "99":
+                case LabelConstant.COLOR_UNDEFINE:
                     result = MaterialColorEnum.Undefined;
                     break;
 
@@ -877,27 +878,27 @@ namespace XT3000PrinterLibrary.Printers
         private MaterialTypeEnum GetLabelType(byte[] responseByte)
         {
             var materialType = MaterialTypeEnum.Invalid;
-            // Byte 15 is an ASCII digit parsed to an int, so the hex case labels only ever match
+            // Byte 15 is an ASCII digit parsed to an int, so the case labels only ever match
             // the values 0 to 4. A non-digit throws FormatException.
             switch (Int32.Parse(Encoding.ASCII.GetString(new byte[] { responseByte[15] })))
             {
-                case 0x00:
+                case LabelConstant.LABEL_TYPE_CONTINUOUS:
                     materialType = MaterialTypeEnum.Consecutive;
                     break;
 
-                case 0x04:
+                case LabelConstant.LABEL_TYPE_CONTINUOUS_CABLE:
                     materialType = MaterialTypeEnum.Wrap;
                     break;
 
-                case 0x02:
+                case LabelConstant.LABEL_TYPE_DIE_CUT_CABLE:
                     materialType = MaterialTypeEnum.PreCut;
                     break;
 
-                case 0x03:
+                case LabelConstant.LABEL_TYPE_F:
                     materialType = MaterialTypeEnum.FType;
                     break;
 
-                case 0x01:
+                case LabelConstant.LABEL_TYPE_GENERAL_DIE_CUTTING:
                     materialType = MaterialTypeEnum.GeneralDieCutting;
                     break;
 
@@ -926,7 +927,7 @@ namespace XT3000PrinterLibrary.Printers
         public PIResponse PIResponseParse()
         {
             var response = new PIResponse();
-            if (IsResponseBytesLengthValid(10))
+            if (IsResponseBytesLengthValid(CommandConstant.RESPONSE_PI_MIN_LENGTH))
             {
                 string info = Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 4, 8));
                 response.Info = info;
@@ -938,7 +939,7 @@ namespace XT3000PrinterLibrary.Printers
         public GAResponse GAResponseParse()
         {
             var response = new GAResponse();
-            if (IsResponseBytesLengthValid(12))
+            if (IsResponseBytesLengthValid(CommandConstant.RESPONSE_GA_MIN_LENGTH))
             {
                 // End offset 11 takes seven ASCII characters from offset 4.
                 string articleNumber = Encoding.ASCII.GetString(DataTransferHelper.SubArray(ResponseByte, 4, 11));
@@ -952,7 +953,7 @@ namespace XT3000PrinterLibrary.Printers
         public GOResponse GOResponseParse()
         {
             var response = new GOResponse();
-            if (IsResponseBytesLengthValid(6))
+            if (IsResponseBytesLengthValid(CommandConstant.RESPONSE_GO_MIN_LENGTH))
             {
                 // Two raw bytes decoded as ASCII text and kept as text, not parsed as a number.
                 string optocouplerCalibrationValue = Encoding.ASCII.GetString(new byte[] { ResponseByte[4], ResponseByte[5] });

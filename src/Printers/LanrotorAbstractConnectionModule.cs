@@ -8,6 +8,7 @@ using XT3000PrinterLibrary.Lables;
 using XT3000PrinterLibrary.LoggerUtils;
 using XT3000PrinterLibrary.Printers.Responses;
 using XT3000PrinterLibrary.Utils;
+using XT3000PrinterLibrary.Utils.Constants;
 
 namespace XT3000PrinterLibrary.Printers
 {
@@ -190,7 +191,7 @@ namespace XT3000PrinterLibrary.Printers
             int timeout = Global.USB_COMMAND_TIMEOUT_SPAN;
             switch (command.Name)
             {
-                case "XT":
+                case CommandConstant.COMMAND_XT:
                     // The type is matched by its simple name, so only a ManualXTCommand, or
                     // another type with the same name, gets the 15000 ms limit. Any other XT
                     // command gets 5000 ms.
@@ -204,7 +205,7 @@ namespace XT3000PrinterLibrary.Printers
                         timeout = 5000;
                     }
                     break;
-                case "SG":
+                case CommandConstant.COMMAND_SG:
                     ParameterizedCommand parameterCmd = (ParameterizedCommand)command;
                     byte[] H = (parameterCmd.ParameterData as SGParameterData).H;
                     string hDigit = System.Text.Encoding.UTF8.GetString(H);
@@ -231,28 +232,28 @@ namespace XT3000PrinterLibrary.Printers
                     }
                     Logger.Info("Timeout is " + timeout + "ms");
                     break;
-                case "STARTSESSION":
+                case CommandConstant.XT_COMMAND_PRINT_START:
                     timeout = Global.USB_COMMAND_TIMEOUT_SPAN;
                     break;
-                case "ZPLCOMMAND":
+                case CommandConstant.XT_COMMAND_PRINT_ZPL_COMMAND:
                     timeout = Global.USB_COMMAND_TIMEOUT_SPAN;
                     break;
-                case "DOWNLOADTRUETYPE":
+                case CommandConstant.XT_COMMAND_DOWNLOAD_TRUETYPE:
                     timeout = Global.USB_COMMAND_TIMEOUT_SPAN;
                     break;
-                case "ZPL_DU":
+                case CommandConstant.XT_COMMAND_DOWNLOAD_DU:
                     timeout = Global.USB_COMMAND_TIMEOUT_SPAN;
                     break;
-                case "ZPL_UDR":
+                case CommandConstant.XT_COMMAND_UP_FIRMWARE_UDR:
                     timeout = Global.USB_COMMAND_TIMEOUT_SPAN;
                     break;
-                case "ZPL_UDI":
+                case CommandConstant.XT_COMMAND_UP_FIRMWARE_UDI:
                     timeout = Global.USB_COMMAND_TIMEOUT_SPAN;
                     break;
-                case "ZPL_UDD":
+                case CommandConstant.XT_COMMAND_UP_FIRMWARE_UDD:
                     timeout = Global.USB_COMMAND_TIMEOUT_SPAN;
                     break;
-                case "ZPL_UDS":
+                case CommandConstant.XT_COMMAND_UP_FIRMWARE_UDS:
                     timeout = Global.USB_COMMAND_TIMEOUT_SPAN;
                     break;
             }
@@ -271,9 +272,9 @@ namespace XT3000PrinterLibrary.Printers
             int timeout = Global.BLE_COMMAND_TIMEOUT_SPAN;
             switch (command.Name)
             {
-                case "DS":
-                case "DH":
-                case "C":
+                case CommandConstant.COMMAND_DS:
+                case CommandConstant.COMMAND_DH:
+                case CommandConstant.COMMAND_C:
                     // DS, DH and C get a short 500 ms limit only on consecutive material. On other
                     // material they keep the 10000 ms default.
                     if (command.LabelTypeUsed == MaterialTypeEnum.Consecutive)
@@ -282,7 +283,7 @@ namespace XT3000PrinterLibrary.Printers
                         Logger.Info("Short timeout :" + timeout + "ms,Command name is:" + command.Name);
                     }
                     break;
-                case "XT":
+                case CommandConstant.COMMAND_XT:
                     // On this path an XT command that is not manual keeps the 10000 ms default,
                     // not the 5000 ms used for USB.
                     if (command.GetType().Name.Equals(typeof(ManualXTCommand).Name))
@@ -291,7 +292,7 @@ namespace XT3000PrinterLibrary.Printers
                         Logger.Info("Manual Cut timeout :" + timeout + "ms,Command name is:" + command.Name);
                     }
                     break;
-                case "SG":
+                case CommandConstant.COMMAND_SG:
                     ParameterizedCommand parameterCmd = (ParameterizedCommand)command;
                     byte[] H = (parameterCmd.ParameterData as SGParameterData).H;
                     string hDigit = System.Text.Encoding.UTF8.GetString(H);

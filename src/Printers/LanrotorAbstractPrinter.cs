@@ -9,6 +9,7 @@ using XT3000PrinterLibrary.Printers.Responses;
 using XT3000PrinterLibrary.Status;
 using XT3000PrinterLibrary.Utils;
 using System.Runtime.InteropServices;
+using XT3000PrinterLibrary.Utils.Constants;
 
 namespace XT3000PrinterLibrary.Printers
 {
@@ -196,7 +197,7 @@ namespace XT3000PrinterLibrary.Printers
         public async Task StartSession()
         {
             ConcurrentQueue<AbstractCommand> cqueue = new ConcurrentQueue<AbstractCommand>();
-            GeneralXTCommand gCommand = new GeneralXTCommand("STARTSESSION", sessionManager.getStartTransactionPackage());
+            GeneralXTCommand gCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START, sessionManager.getStartTransactionPackage());
             cqueue.Enqueue(gCommand);
             await CommandSequenceClient.GetCommandSequenceClient(this).AddCommandQueue(cqueue).Execute(_connectionModule);
         }
@@ -207,7 +208,7 @@ namespace XT3000PrinterLibrary.Printers
         public async Task EndSession()
         {
             ConcurrentQueue<AbstractCommand> cqueue = new ConcurrentQueue<AbstractCommand>();
-            GeneralXTCommand gCommand = new GeneralXTCommand("ENDSESSION", sessionManager.getOverTransactionPackage());
+            GeneralXTCommand gCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_END, sessionManager.getOverTransactionPackage());
             cqueue.Enqueue(gCommand);
             await CommandSequenceClient.GetCommandSequenceClient(this).AddCommandQueue(cqueue).Execute(_connectionModule);
         }
@@ -220,9 +221,9 @@ namespace XT3000PrinterLibrary.Printers
             // Unlike the other session methods, these commands carry no package bytes from the
             // session manager.
             ConcurrentQueue<AbstractCommand> cqueue = new ConcurrentQueue<AbstractCommand>();
-            GeneralXTCommand gCommand = new GeneralXTCommand("STARTSESSION");
-            GeneralXTCommand gCommand1 = new GeneralXTCommand("RECTANGLE");
-            GeneralXTCommand gCommand2 = new GeneralXTCommand("ENDSESSION");
+            GeneralXTCommand gCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START);
+            GeneralXTCommand gCommand1 = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_RECTANGLE);
+            GeneralXTCommand gCommand2 = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_END);
             cqueue.Enqueue(gCommand);
             cqueue.Enqueue(gCommand1);
             cqueue.Enqueue(gCommand2);
@@ -235,7 +236,7 @@ namespace XT3000PrinterLibrary.Printers
         public async Task XTPrintZPLCommand(string commandStr)
         {
             ConcurrentQueue<AbstractCommand> cqueue = new ConcurrentQueue<AbstractCommand>();
-            GeneralXTCommand gCommand = new GeneralXTCommand("STARTSESSION", sessionManager.getStartTransactionPackage());
+            GeneralXTCommand gCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START, sessionManager.getStartTransactionPackage());
             cqueue.Enqueue(gCommand);
 
             // If the list is null or empty, only the start and end session packages are sent.
@@ -245,12 +246,12 @@ namespace XT3000PrinterLibrary.Printers
             {
                 foreach (SessionPrintTransactionPackage pkg in pkgList)
                 {
-                    GeneralXTCommand gCommand1 = new GeneralXTCommand("ZPLCOMMAND", pkg.getBytes());
+                    GeneralXTCommand gCommand1 = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_ZPL_COMMAND, pkg.getBytes());
                     cqueue.Enqueue(gCommand1);
                 }
             }
 
-            GeneralXTCommand gCommand2 = new GeneralXTCommand("ENDSESSION", sessionManager.getOverTransactionPackage());
+            GeneralXTCommand gCommand2 = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_END, sessionManager.getOverTransactionPackage());
             cqueue.Enqueue(gCommand2);    
             await CommandSequenceClient.GetCommandSequenceClient(this).AddCommandQueue(cqueue).Execute(_connectionModule);
         }
@@ -266,14 +267,14 @@ namespace XT3000PrinterLibrary.Printers
             // ENDSESSION.
             if (strList != null && strList.Count > 0)
             {
-                GeneralXTCommand gCommand = new GeneralXTCommand("STARTSESSION", sessionManager.getStartTransactionPackage());
+                GeneralXTCommand gCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START, sessionManager.getStartTransactionPackage());
                 cqueue.Enqueue(gCommand);
 
                 // The DU command header goes out as a normal print package before any file data.
                 // The data chunks are then built with createOnePackageNoDisguise, unlike the
                 // header.
                 SessionPrintTransactionPackage spTPackage = sessionManager.createOnePackage(cmdDu.getCommandValue(), TransactionPackage.SESSION_PRINT_TYPE);
-                GeneralXTCommand gCommand1 = new GeneralXTCommand("ZPL_DU", spTPackage.getBytes());
+                GeneralXTCommand gCommand1 = new GeneralXTCommand(CommandConstant.XT_COMMAND_DOWNLOAD_DU, spTPackage.getBytes());
                 cqueue.Enqueue(gCommand1);
 
                 for (int i = 0; i < strList.Count; i++)
@@ -290,11 +291,11 @@ namespace XT3000PrinterLibrary.Printers
                     else {
                         pkgFileData = sessionManager.createOnePackageNoDisguise(file, TransactionPackage.SESSION_PRINT_TYPE);
                     }
-                    GeneralXTCommand gCommandData = new GeneralXTCommand("DOWNLOADTRUETYPE", pkgFileData.getBytes());
+                    GeneralXTCommand gCommandData = new GeneralXTCommand(CommandConstant.XT_COMMAND_DOWNLOAD_TRUETYPE, pkgFileData.getBytes());
                     cqueue.Enqueue(gCommandData);
                 }
 
-                GeneralXTCommand gCommand2 = new GeneralXTCommand("ENDSESSION", sessionManager.getOverTransactionPackage());
+                GeneralXTCommand gCommand2 = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_END, sessionManager.getOverTransactionPackage());
                 cqueue.Enqueue(gCommand2);
                 // This path uses ExecuteForNoRead, so no replies are read for the font download
                 // sequence. The other session methods use Execute or ExecuteForUpgradeFirmware.
@@ -309,14 +310,14 @@ namespace XT3000PrinterLibrary.Printers
         {
             ConcurrentQueue<AbstractCommand> cqueue = new ConcurrentQueue<AbstractCommand>();
             CommandUD cmdUd = new CommandUD("R");
-            GeneralXTCommand gCommand = new GeneralXTCommand("STARTSESSION", sessionManager.getStartTransactionPackage());
+            GeneralXTCommand gCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START, sessionManager.getStartTransactionPackage());
             cqueue.Enqueue(gCommand);
             // Here the single UD command is itself the label-end package, because no data follows
             // it.
             SessionPrintTransactionPackage spTPackage = sessionManager.createOnePackage(cmdUd.getCommandValue(), TransactionPackage.SESSION_LABEL_END_TYPE);
-            GeneralXTCommand gCommand1 = new GeneralXTCommand("ZPL_UDR", spTPackage.getBytes());
+            GeneralXTCommand gCommand1 = new GeneralXTCommand(CommandConstant.XT_COMMAND_UP_FIRMWARE_UDR, spTPackage.getBytes());
             cqueue.Enqueue(gCommand1);
-            GeneralXTCommand gCommand2 = new GeneralXTCommand("ZPLUDRENDSESSION", sessionManager.getOverTransactionPackage());
+            GeneralXTCommand gCommand2 = new GeneralXTCommand(CommandConstant.XT_COMMAND_UP_FIRMWARE_UDR_PRINT_END, sessionManager.getOverTransactionPackage());
             cqueue.Enqueue(gCommand2);
             // Reading the version, checking the upgrade and restarting all go through
             // ExecuteForUpgradeFirmware, not Execute.
@@ -330,12 +331,12 @@ namespace XT3000PrinterLibrary.Printers
         {
             ConcurrentQueue<AbstractCommand> cqueue = new ConcurrentQueue<AbstractCommand>();
             CommandUD cmdUd = new CommandUD("I");
-            GeneralXTCommand gCommand = new GeneralXTCommand("STARTSESSION", sessionManager.getStartTransactionPackage());
+            GeneralXTCommand gCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START, sessionManager.getStartTransactionPackage());
             cqueue.Enqueue(gCommand);
             SessionPrintTransactionPackage spTPackage = sessionManager.createOnePackage(cmdUd.getCommandValue(), TransactionPackage.SESSION_LABEL_END_TYPE);
-            GeneralXTCommand gCommand1 = new GeneralXTCommand("ZPL_UDI", spTPackage.getBytes());
+            GeneralXTCommand gCommand1 = new GeneralXTCommand(CommandConstant.XT_COMMAND_UP_FIRMWARE_UDI, spTPackage.getBytes());
             cqueue.Enqueue(gCommand1);
-            GeneralXTCommand gCommand2 = new GeneralXTCommand("ZPLUDIENDSESSION", sessionManager.getOverTransactionPackage());
+            GeneralXTCommand gCommand2 = new GeneralXTCommand(CommandConstant.XT_COMMAND_UP_FIRMWARE_UDI_PRINT_END, sessionManager.getOverTransactionPackage());
             cqueue.Enqueue(gCommand2);
             await CommandSequenceClient.GetCommandSequenceClient(this).AddCommandQueue(cqueue).ExecuteForUpgradeFirmware(_connectionModule);
         }
@@ -350,11 +351,11 @@ namespace XT3000PrinterLibrary.Printers
             // D header, data chunks with the last one marked as label end, then end session.
             if (strList != null && strList.Count > 0)
             {
-                GeneralXTCommand gCommand = new GeneralXTCommand("STARTSESSION", sessionManager.getStartTransactionPackage());
+                GeneralXTCommand gCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START, sessionManager.getStartTransactionPackage());
                 cqueue.Enqueue(gCommand);
 
                 SessionPrintTransactionPackage spTPackage = sessionManager.createOnePackage(cmdUd.getCommandValue(), TransactionPackage.SESSION_PRINT_TYPE);
-                GeneralXTCommand gCommand1 = new GeneralXTCommand("ZPL_UDD", spTPackage.getBytes());
+                GeneralXTCommand gCommand1 = new GeneralXTCommand(CommandConstant.XT_COMMAND_UP_FIRMWARE_UDD, spTPackage.getBytes());
                 cqueue.Enqueue(gCommand1);
 
                 for (int i = 0; i < strList.Count; i++)
@@ -371,11 +372,11 @@ namespace XT3000PrinterLibrary.Printers
                     {
                         pkgFileData = sessionManager.createOnePackageNoDisguise(file, TransactionPackage.SESSION_PRINT_TYPE);
                     }
-                    GeneralXTCommand gCommandData = new GeneralXTCommand("ZPL_UDD_DATA", pkgFileData.getBytes());
+                    GeneralXTCommand gCommandData = new GeneralXTCommand(CommandConstant.XT_COMMAND_UP_FIRMWARE_UDD_DATA, pkgFileData.getBytes());
                     cqueue.Enqueue(gCommandData);
                 }
 
-                GeneralXTCommand gCommand2 = new GeneralXTCommand("ZPLUDDENDSESSION", sessionManager.getOverTransactionPackage());
+                GeneralXTCommand gCommand2 = new GeneralXTCommand(CommandConstant.XT_COMMAND_UP_FIRMWARE_UDD_PRINT_END, sessionManager.getOverTransactionPackage());
                 cqueue.Enqueue(gCommand2);
                 await CommandSequenceClient.GetCommandSequenceClient(this).AddCommandQueue(cqueue).ExecuteForUpgradeFirmware(_connectionModule);
             }
@@ -385,12 +386,12 @@ namespace XT3000PrinterLibrary.Printers
         {
             ConcurrentQueue<AbstractCommand> cqueue = new ConcurrentQueue<AbstractCommand>();
             CommandUD cmdUd = new CommandUD("S");
-            GeneralXTCommand gCommand = new GeneralXTCommand("STARTSESSION", sessionManager.getStartTransactionPackage());
+            GeneralXTCommand gCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START, sessionManager.getStartTransactionPackage());
             cqueue.Enqueue(gCommand);
             SessionPrintTransactionPackage spTPackage = sessionManager.createOnePackage(cmdUd.getCommandValue(), TransactionPackage.SESSION_LABEL_END_TYPE);
-            GeneralXTCommand gCommand1 = new GeneralXTCommand("ZPL_UDS", spTPackage.getBytes());
+            GeneralXTCommand gCommand1 = new GeneralXTCommand(CommandConstant.XT_COMMAND_UP_FIRMWARE_UDS, spTPackage.getBytes());
             cqueue.Enqueue(gCommand1);
-            GeneralXTCommand gCommand2 = new GeneralXTCommand("ZPLUDSENDSESSION", sessionManager.getOverTransactionPackage());
+            GeneralXTCommand gCommand2 = new GeneralXTCommand(CommandConstant.XT_COMMAND_UP_FIRMWARE_UDS_PRINT_END, sessionManager.getOverTransactionPackage());
             cqueue.Enqueue(gCommand2);
             await CommandSequenceClient.GetCommandSequenceClient(this).AddCommandQueue(cqueue).ExecuteForUpgradeFirmware(_connectionModule);
         }
@@ -398,7 +399,7 @@ namespace XT3000PrinterLibrary.Printers
         public async Task PrintImage(int startX, int startY, String filePath)
         {
             ConcurrentQueue<AbstractCommand> cqueue = new ConcurrentQueue<AbstractCommand>();
-            GeneralXTCommand gCommand = new GeneralXTCommand("STARTSESSION", sessionManager.getStartTransactionPackage());
+            GeneralXTCommand gCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START, sessionManager.getStartTransactionPackage());
             cqueue.Enqueue(gCommand);
 
             CommandXA commandXA = new CommandXA();
@@ -407,7 +408,7 @@ namespace XT3000PrinterLibrary.Printers
             // 720 by 720 field.
             String tmpXAStr = String.Format("{0}^PMN^LL720^PW720", commandXA.getCommandValue());
             SessionPrintTransactionPackage spTPackage = sessionManager.createOnePackage(tmpXAStr, TransactionPackage.SESSION_PRINT_TYPE);
-            GeneralXTCommand gCommandXA = new GeneralXTCommand("ZPLCOMMAND", spTPackage.getBytes());
+            GeneralXTCommand gCommandXA = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_ZPL_COMMAND, spTPackage.getBytes());
             cqueue.Enqueue(gCommandXA);
 
             //^FO
@@ -427,7 +428,7 @@ namespace XT3000PrinterLibrary.Printers
             {
                 foreach (SessionPrintTransactionPackage pkg in pkgList)
                 {
-                    GeneralXTCommand gCommand1 = new GeneralXTCommand("ZPLCOMMAND", pkg.getBytes());
+                    GeneralXTCommand gCommand1 = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_ZPL_COMMAND, pkg.getBytes());
                     cqueue.Enqueue(gCommand1);
                 }
             }
@@ -436,10 +437,10 @@ namespace XT3000PrinterLibrary.Printers
             // ^XZ closes the label, and it alone is sent as SESSION_LABEL_END_TYPE. Every earlier
             // package in the session is a print type.
             SessionPrintTransactionPackage spTPackage1 = sessionManager.createOnePackage(commandXZ.getCommandValue(), TransactionPackage.SESSION_LABEL_END_TYPE);
-            GeneralXTCommand gCommandXZ = new GeneralXTCommand("ZPLCOMMAND", spTPackage1.getBytes());
+            GeneralXTCommand gCommandXZ = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_ZPL_COMMAND, spTPackage1.getBytes());
             cqueue.Enqueue(gCommandXZ);
 
-            GeneralXTCommand gCommand2 = new GeneralXTCommand("ENDSESSION", sessionManager.getOverTransactionPackage());
+            GeneralXTCommand gCommand2 = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_END, sessionManager.getOverTransactionPackage());
             cqueue.Enqueue(gCommand2);
             await CommandSequenceClient.GetCommandSequenceClient(this).AddCommandQueue(cqueue).Execute(_connectionModule);
         }
@@ -447,7 +448,7 @@ namespace XT3000PrinterLibrary.Printers
         public async Task PrintImage(int startX, int startY, Bitmap bitmap)
         {
             ConcurrentQueue<AbstractCommand> cqueue = new ConcurrentQueue<AbstractCommand>();
-            GeneralXTCommand gCommand = new GeneralXTCommand("STARTSESSION", sessionManager.getStartTransactionPackage());
+            GeneralXTCommand gCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START, sessionManager.getStartTransactionPackage());
             cqueue.Enqueue(gCommand);
 
             CommandXA commandXA = new CommandXA();
@@ -455,7 +456,7 @@ namespace XT3000PrinterLibrary.Printers
             // changing label size or print mode.
             String tmpXAStr = String.Format("{0}^PMN^LL720^PW720", commandXA.getCommandValue());
             SessionPrintTransactionPackage spTPackage = sessionManager.createOnePackage(tmpXAStr, TransactionPackage.SESSION_PRINT_TYPE);
-            GeneralXTCommand gCommandXA = new GeneralXTCommand("ZPLCOMMAND", spTPackage.getBytes());
+            GeneralXTCommand gCommandXA = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_ZPL_COMMAND, spTPackage.getBytes());
             cqueue.Enqueue(gCommandXA);
 
             //^FO
@@ -471,17 +472,17 @@ namespace XT3000PrinterLibrary.Printers
             {
                 foreach (SessionPrintTransactionPackage pkg in pkgList)
                 {
-                    GeneralXTCommand gCommand1 = new GeneralXTCommand("ZPLCOMMAND", pkg.getBytes());
+                    GeneralXTCommand gCommand1 = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_ZPL_COMMAND, pkg.getBytes());
                     cqueue.Enqueue(gCommand1);
                 }
             }
 
             CommandXZ commandXZ = new CommandXZ();
             SessionPrintTransactionPackage spTPackage1 = sessionManager.createOnePackage(commandXZ.getCommandValue(), TransactionPackage.SESSION_LABEL_END_TYPE);
-            GeneralXTCommand gCommandXZ = new GeneralXTCommand("ZPLCOMMAND", spTPackage1.getBytes());
+            GeneralXTCommand gCommandXZ = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_ZPL_COMMAND, spTPackage1.getBytes());
             cqueue.Enqueue(gCommandXZ);
 
-            GeneralXTCommand gCommand2 = new GeneralXTCommand("ENDSESSION", sessionManager.getOverTransactionPackage());
+            GeneralXTCommand gCommand2 = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_END, sessionManager.getOverTransactionPackage());
             cqueue.Enqueue(gCommand2);
             await CommandSequenceClient.GetCommandSequenceClient(this).AddCommandQueue(cqueue).Execute(_connectionModule);
         }

@@ -4,6 +4,7 @@ using XT3000PrinterLibrary.Commands;
 using XT3000PrinterLibrary.Firmware;
 using XT3000PrinterLibrary.Utils;
 using static XT3000PrinterLibrary.Utils.DataTransferHelper;
+using XT3000PrinterLibrary.Utils.Constants;
 
 namespace XT3000PrinterLibrary.Printers
 {
@@ -327,7 +328,7 @@ namespace XT3000PrinterLibrary.Printers
             {
                 for (int j = 0; j < chunks.Length; j++)
                 {
-                    if ("SG" == command.Name)
+                    if (CommandConstant.COMMAND_SG == command.Name)
                     {
                         // Only "SG" transfers check the token, between chunks, so cancellation
                         // never leaves a chunk half written.
