@@ -13,6 +13,7 @@ using XT3000PrinterLibrary.Printers.BleAd;
 using XT3000PrinterLibrary.Printers.LowLevel;
 using XT3000PrinterLibrary.Status;
 using XT3000PrinterLibrary.Utils;
+using XT3000PrinterLibrary.Utils.Constants;
 
 namespace XT3000PrinterLibrary.Discovery
 {
@@ -93,7 +94,7 @@ namespace XT3000PrinterLibrary.Discovery
             {
                 // Only the SG command checks cancellation between chunks. Cancelling sets the
                 // handle and throws OperationCanceledException, so later chunks are never written.
-                if ("SG" == command.Name)
+                if (CommandConstant.COMMAND_SG == command.Name)
                 {
                     if (bleModule.Token.IsCancellationRequested)
                     {
@@ -105,7 +106,7 @@ namespace XT3000PrinterLibrary.Discovery
                 }
                 Logger.Info("[" + command.Name + "] LanrotorAndroidBleModule.SendData: " + i);
                 SetValue(list[i]);
-                // A BLE_DATA_SEND_INTERVAL (30 ms) gap between chunk writes. For example, 10 chunks add about 300 ms before
+                // A 30 ms gap between chunk writes. For example, 10 chunks add about 300 ms before
                 // the reply wait starts.
                 Task.Delay(Global.BLE_DATA_SEND_INTERVAL).Wait();
             }
@@ -154,7 +155,7 @@ namespace XT3000PrinterLibrary.Discovery
             // The C command returns at once with an empty response and never waits. A late
             // notification for it can still overwrite response while a later command is in
             // progress.
-            if (command.Name == "C")
+            if (command.Name == CommandConstant.COMMAND_C)
             {
                 Logger.Info("[C] Clean Cache command not wait for response");
                 return new LanroTorResponse(null);
