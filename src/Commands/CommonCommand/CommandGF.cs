@@ -126,7 +126,7 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
             StringBuilder buffer = new StringBuilder();
             for (int y = 0; y < height; y++)
             {
-                StringBuilder blankBuff = new StringBuilder();
+                StringBuilder rowBits = new StringBuilder();
                 for (int x = 0; x < width; x++)
                 {
                     Color color = bitmap.GetPixel(x, y);
@@ -134,23 +134,23 @@ namespace XT3000PrinterLibrary.Commands.CommonCommand
                     // alpha is above 51; light or mostly transparent pixels stay 0.
                     if ((int)(color.R * 0.3f + color.G * 0.59f + color.B * 0.11f) <= 95 && color.A > 51)
                     {
-                        blankBuff.Append('1');
+                        rowBits.Append('1');
                     }
                     else
                     {
-                        blankBuff.Append('0');
+                        rowBits.Append('0');
                     }
                 }
-                blankBuff.Append(suffix);
-                string blankStr = blankBuff.ToString();
+                rowBits.Append(suffix);
+                string rowBitString = rowBits.ToString();
                 // Each row gives valueD*2 hex digits, one per 4 bits, so a 2-byte row yields 4
                 // characters.
                 int length = valueD * 2;//需要轉換為16進制字符串的數組長度
                 for (int i = 0; i < length; i++)
                 {
                     int start = i * 4;
-                    string a = blankStr.Substring(start, 4);
-                    buffer.Append(hexArray[Convert.ToInt16(a, 2)]);
+                    string nibble = rowBitString.Substring(start, 4);
+                    buffer.Append(hexArray[Convert.ToInt16(nibble, 2)]);
                 }
             }
             return buffer.ToString();
