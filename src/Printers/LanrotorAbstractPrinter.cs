@@ -197,8 +197,8 @@ namespace XT3000PrinterLibrary.Printers
         public async Task StartSession()
         {
             ConcurrentQueue<AbstractCommand> cqueue = new ConcurrentQueue<AbstractCommand>();
-            GeneralXTCommand gCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START, sessionManager.getStartTransactionPackage());
-            cqueue.Enqueue(gCommand);
+            GeneralXTCommand startCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START, sessionManager.getStartTransactionPackage());
+            cqueue.Enqueue(startCommand);
             await CommandSequenceClient.GetCommandSequenceClient(this).AddCommandQueue(cqueue).Execute(_connectionModule);
         }
 
@@ -208,8 +208,8 @@ namespace XT3000PrinterLibrary.Printers
         public async Task EndSession()
         {
             ConcurrentQueue<AbstractCommand> cqueue = new ConcurrentQueue<AbstractCommand>();
-            GeneralXTCommand gCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_END, sessionManager.getOverTransactionPackage());
-            cqueue.Enqueue(gCommand);
+            GeneralXTCommand endCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_END, sessionManager.getOverTransactionPackage());
+            cqueue.Enqueue(endCommand);
             await CommandSequenceClient.GetCommandSequenceClient(this).AddCommandQueue(cqueue).Execute(_connectionModule);
         }
 
@@ -221,12 +221,12 @@ namespace XT3000PrinterLibrary.Printers
             // Unlike the other session methods, these commands carry no package bytes from the
             // session manager.
             ConcurrentQueue<AbstractCommand> cqueue = new ConcurrentQueue<AbstractCommand>();
-            GeneralXTCommand gCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START);
-            GeneralXTCommand gCommand1 = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_RECTANGLE);
-            GeneralXTCommand gCommand2 = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_END);
-            cqueue.Enqueue(gCommand);
-            cqueue.Enqueue(gCommand1);
-            cqueue.Enqueue(gCommand2);
+            GeneralXTCommand startCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START);
+            GeneralXTCommand bodyCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_RECTANGLE);
+            GeneralXTCommand endCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_END);
+            cqueue.Enqueue(startCommand);
+            cqueue.Enqueue(bodyCommand);
+            cqueue.Enqueue(endCommand);
             await CommandSequenceClient.GetCommandSequenceClient(this).AddCommandQueue(cqueue).Execute(_connectionModule);
         }
 
@@ -236,8 +236,8 @@ namespace XT3000PrinterLibrary.Printers
         public async Task XTPrintZPLCommand(string commandStr)
         {
             ConcurrentQueue<AbstractCommand> cqueue = new ConcurrentQueue<AbstractCommand>();
-            GeneralXTCommand gCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START, sessionManager.getStartTransactionPackage());
-            cqueue.Enqueue(gCommand);
+            GeneralXTCommand startCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START, sessionManager.getStartTransactionPackage());
+            cqueue.Enqueue(startCommand);
 
             // If the list is null or empty, only the start and end session packages are sent.
             List<SessionPrintTransactionPackage> pkgList = sessionManager.createPackageList(commandStr);
@@ -246,13 +246,13 @@ namespace XT3000PrinterLibrary.Printers
             {
                 foreach (SessionPrintTransactionPackage pkg in pkgList)
                 {
-                    GeneralXTCommand gCommand1 = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_ZPL_COMMAND, pkg.getBytes());
-                    cqueue.Enqueue(gCommand1);
+                    GeneralXTCommand bodyCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_ZPL_COMMAND, pkg.getBytes());
+                    cqueue.Enqueue(bodyCommand);
                 }
             }
 
-            GeneralXTCommand gCommand2 = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_END, sessionManager.getOverTransactionPackage());
-            cqueue.Enqueue(gCommand2);    
+            GeneralXTCommand endCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_END, sessionManager.getOverTransactionPackage());
+            cqueue.Enqueue(endCommand);    
             await CommandSequenceClient.GetCommandSequenceClient(this).AddCommandQueue(cqueue).Execute(_connectionModule);
         }
         /// <summary>
@@ -267,15 +267,15 @@ namespace XT3000PrinterLibrary.Printers
             // ENDSESSION.
             if (strList != null && strList.Count > 0)
             {
-                GeneralXTCommand gCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START, sessionManager.getStartTransactionPackage());
-                cqueue.Enqueue(gCommand);
+                GeneralXTCommand startCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START, sessionManager.getStartTransactionPackage());
+                cqueue.Enqueue(startCommand);
 
                 // The DU command header goes out as a normal print package before any file data.
                 // The data chunks are then built with createOnePackageNoDisguise, unlike the
                 // header.
                 SessionPrintTransactionPackage spTPackage = sessionManager.createOnePackage(cmdDu.getCommandValue(), TransactionPackage.SESSION_PRINT_TYPE);
-                GeneralXTCommand gCommand1 = new GeneralXTCommand(CommandConstant.XT_COMMAND_DOWNLOAD_DU, spTPackage.getBytes());
-                cqueue.Enqueue(gCommand1);
+                GeneralXTCommand bodyCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_DOWNLOAD_DU, spTPackage.getBytes());
+                cqueue.Enqueue(bodyCommand);
 
                 for (int i = 0; i < strList.Count; i++)
                 {
@@ -295,8 +295,8 @@ namespace XT3000PrinterLibrary.Printers
                     cqueue.Enqueue(gCommandData);
                 }
 
-                GeneralXTCommand gCommand2 = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_END, sessionManager.getOverTransactionPackage());
-                cqueue.Enqueue(gCommand2);
+                GeneralXTCommand endCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_END, sessionManager.getOverTransactionPackage());
+                cqueue.Enqueue(endCommand);
                 // This path uses ExecuteForNoRead, so no replies are read for the font download
                 // sequence. The other session methods use Execute or ExecuteForUpgradeFirmware.
                 await CommandSequenceClient.GetCommandSequenceClient(this).AddCommandQueue(cqueue).ExecuteForNoRead(_connectionModule);
@@ -310,15 +310,15 @@ namespace XT3000PrinterLibrary.Printers
         {
             ConcurrentQueue<AbstractCommand> cqueue = new ConcurrentQueue<AbstractCommand>();
             CommandUD cmdUd = new CommandUD("R");
-            GeneralXTCommand gCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START, sessionManager.getStartTransactionPackage());
-            cqueue.Enqueue(gCommand);
+            GeneralXTCommand startCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START, sessionManager.getStartTransactionPackage());
+            cqueue.Enqueue(startCommand);
             // Here the single UD command is itself the label-end package, because no data follows
             // it.
             SessionPrintTransactionPackage spTPackage = sessionManager.createOnePackage(cmdUd.getCommandValue(), TransactionPackage.SESSION_LABEL_END_TYPE);
-            GeneralXTCommand gCommand1 = new GeneralXTCommand(CommandConstant.XT_COMMAND_UP_FIRMWARE_UDR, spTPackage.getBytes());
-            cqueue.Enqueue(gCommand1);
-            GeneralXTCommand gCommand2 = new GeneralXTCommand(CommandConstant.XT_COMMAND_UP_FIRMWARE_UDR_PRINT_END, sessionManager.getOverTransactionPackage());
-            cqueue.Enqueue(gCommand2);
+            GeneralXTCommand bodyCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_UP_FIRMWARE_UDR, spTPackage.getBytes());
+            cqueue.Enqueue(bodyCommand);
+            GeneralXTCommand endCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_UP_FIRMWARE_UDR_PRINT_END, sessionManager.getOverTransactionPackage());
+            cqueue.Enqueue(endCommand);
             // Reading the version, checking the upgrade and restarting all go through
             // ExecuteForUpgradeFirmware, not Execute.
             await CommandSequenceClient.GetCommandSequenceClient(this).AddCommandQueue(cqueue).ExecuteForUpgradeFirmware(_connectionModule);
@@ -331,13 +331,13 @@ namespace XT3000PrinterLibrary.Printers
         {
             ConcurrentQueue<AbstractCommand> cqueue = new ConcurrentQueue<AbstractCommand>();
             CommandUD cmdUd = new CommandUD("I");
-            GeneralXTCommand gCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START, sessionManager.getStartTransactionPackage());
-            cqueue.Enqueue(gCommand);
+            GeneralXTCommand startCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START, sessionManager.getStartTransactionPackage());
+            cqueue.Enqueue(startCommand);
             SessionPrintTransactionPackage spTPackage = sessionManager.createOnePackage(cmdUd.getCommandValue(), TransactionPackage.SESSION_LABEL_END_TYPE);
-            GeneralXTCommand gCommand1 = new GeneralXTCommand(CommandConstant.XT_COMMAND_UP_FIRMWARE_UDI, spTPackage.getBytes());
-            cqueue.Enqueue(gCommand1);
-            GeneralXTCommand gCommand2 = new GeneralXTCommand(CommandConstant.XT_COMMAND_UP_FIRMWARE_UDI_PRINT_END, sessionManager.getOverTransactionPackage());
-            cqueue.Enqueue(gCommand2);
+            GeneralXTCommand bodyCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_UP_FIRMWARE_UDI, spTPackage.getBytes());
+            cqueue.Enqueue(bodyCommand);
+            GeneralXTCommand endCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_UP_FIRMWARE_UDI_PRINT_END, sessionManager.getOverTransactionPackage());
+            cqueue.Enqueue(endCommand);
             await CommandSequenceClient.GetCommandSequenceClient(this).AddCommandQueue(cqueue).ExecuteForUpgradeFirmware(_connectionModule);
         }
 
@@ -351,12 +351,12 @@ namespace XT3000PrinterLibrary.Printers
             // D header, data chunks with the last one marked as label end, then end session.
             if (strList != null && strList.Count > 0)
             {
-                GeneralXTCommand gCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START, sessionManager.getStartTransactionPackage());
-                cqueue.Enqueue(gCommand);
+                GeneralXTCommand startCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START, sessionManager.getStartTransactionPackage());
+                cqueue.Enqueue(startCommand);
 
                 SessionPrintTransactionPackage spTPackage = sessionManager.createOnePackage(cmdUd.getCommandValue(), TransactionPackage.SESSION_PRINT_TYPE);
-                GeneralXTCommand gCommand1 = new GeneralXTCommand(CommandConstant.XT_COMMAND_UP_FIRMWARE_UDD, spTPackage.getBytes());
-                cqueue.Enqueue(gCommand1);
+                GeneralXTCommand bodyCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_UP_FIRMWARE_UDD, spTPackage.getBytes());
+                cqueue.Enqueue(bodyCommand);
 
                 for (int i = 0; i < strList.Count; i++)
                 {
@@ -376,8 +376,8 @@ namespace XT3000PrinterLibrary.Printers
                     cqueue.Enqueue(gCommandData);
                 }
 
-                GeneralXTCommand gCommand2 = new GeneralXTCommand(CommandConstant.XT_COMMAND_UP_FIRMWARE_UDD_PRINT_END, sessionManager.getOverTransactionPackage());
-                cqueue.Enqueue(gCommand2);
+                GeneralXTCommand endCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_UP_FIRMWARE_UDD_PRINT_END, sessionManager.getOverTransactionPackage());
+                cqueue.Enqueue(endCommand);
                 await CommandSequenceClient.GetCommandSequenceClient(this).AddCommandQueue(cqueue).ExecuteForUpgradeFirmware(_connectionModule);
             }
         }
@@ -386,21 +386,21 @@ namespace XT3000PrinterLibrary.Printers
         {
             ConcurrentQueue<AbstractCommand> cqueue = new ConcurrentQueue<AbstractCommand>();
             CommandUD cmdUd = new CommandUD("S");
-            GeneralXTCommand gCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START, sessionManager.getStartTransactionPackage());
-            cqueue.Enqueue(gCommand);
+            GeneralXTCommand startCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START, sessionManager.getStartTransactionPackage());
+            cqueue.Enqueue(startCommand);
             SessionPrintTransactionPackage spTPackage = sessionManager.createOnePackage(cmdUd.getCommandValue(), TransactionPackage.SESSION_LABEL_END_TYPE);
-            GeneralXTCommand gCommand1 = new GeneralXTCommand(CommandConstant.XT_COMMAND_UP_FIRMWARE_UDS, spTPackage.getBytes());
-            cqueue.Enqueue(gCommand1);
-            GeneralXTCommand gCommand2 = new GeneralXTCommand(CommandConstant.XT_COMMAND_UP_FIRMWARE_UDS_PRINT_END, sessionManager.getOverTransactionPackage());
-            cqueue.Enqueue(gCommand2);
+            GeneralXTCommand bodyCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_UP_FIRMWARE_UDS, spTPackage.getBytes());
+            cqueue.Enqueue(bodyCommand);
+            GeneralXTCommand endCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_UP_FIRMWARE_UDS_PRINT_END, sessionManager.getOverTransactionPackage());
+            cqueue.Enqueue(endCommand);
             await CommandSequenceClient.GetCommandSequenceClient(this).AddCommandQueue(cqueue).ExecuteForUpgradeFirmware(_connectionModule);
         }
 
         public async Task PrintImage(int startX, int startY, String filePath)
         {
             ConcurrentQueue<AbstractCommand> cqueue = new ConcurrentQueue<AbstractCommand>();
-            GeneralXTCommand gCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START, sessionManager.getStartTransactionPackage());
-            cqueue.Enqueue(gCommand);
+            GeneralXTCommand startCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START, sessionManager.getStartTransactionPackage());
+            cqueue.Enqueue(startCommand);
 
             CommandXA commandXA = new CommandXA();
             // Each label is opened with ^XA and then fixed settings: print mode ^PMN, label length
@@ -428,28 +428,28 @@ namespace XT3000PrinterLibrary.Printers
             {
                 foreach (SessionPrintTransactionPackage pkg in pkgList)
                 {
-                    GeneralXTCommand gCommand1 = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_ZPL_COMMAND, pkg.getBytes());
-                    cqueue.Enqueue(gCommand1);
+                    GeneralXTCommand bodyCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_ZPL_COMMAND, pkg.getBytes());
+                    cqueue.Enqueue(bodyCommand);
                 }
             }
 
             CommandXZ commandXZ = new CommandXZ();
             // ^XZ closes the label, and it alone is sent as SESSION_LABEL_END_TYPE. Every earlier
             // package in the session is a print type.
-            SessionPrintTransactionPackage spTPackage1 = sessionManager.createOnePackage(commandXZ.getCommandValue(), TransactionPackage.SESSION_LABEL_END_TYPE);
-            GeneralXTCommand gCommandXZ = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_ZPL_COMMAND, spTPackage1.getBytes());
+            SessionPrintTransactionPackage xzPackage = sessionManager.createOnePackage(commandXZ.getCommandValue(), TransactionPackage.SESSION_LABEL_END_TYPE);
+            GeneralXTCommand gCommandXZ = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_ZPL_COMMAND, xzPackage.getBytes());
             cqueue.Enqueue(gCommandXZ);
 
-            GeneralXTCommand gCommand2 = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_END, sessionManager.getOverTransactionPackage());
-            cqueue.Enqueue(gCommand2);
+            GeneralXTCommand endCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_END, sessionManager.getOverTransactionPackage());
+            cqueue.Enqueue(endCommand);
             await CommandSequenceClient.GetCommandSequenceClient(this).AddCommandQueue(cqueue).Execute(_connectionModule);
         }
 
         public async Task PrintImage(int startX, int startY, Bitmap bitmap)
         {
             ConcurrentQueue<AbstractCommand> cqueue = new ConcurrentQueue<AbstractCommand>();
-            GeneralXTCommand gCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START, sessionManager.getStartTransactionPackage());
-            cqueue.Enqueue(gCommand);
+            GeneralXTCommand startCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_START, sessionManager.getStartTransactionPackage());
+            cqueue.Enqueue(startCommand);
 
             CommandXA commandXA = new CommandXA();
             // This is the same label frame as the file-path overload, so keep the two in step when
@@ -472,18 +472,18 @@ namespace XT3000PrinterLibrary.Printers
             {
                 foreach (SessionPrintTransactionPackage pkg in pkgList)
                 {
-                    GeneralXTCommand gCommand1 = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_ZPL_COMMAND, pkg.getBytes());
-                    cqueue.Enqueue(gCommand1);
+                    GeneralXTCommand bodyCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_ZPL_COMMAND, pkg.getBytes());
+                    cqueue.Enqueue(bodyCommand);
                 }
             }
 
             CommandXZ commandXZ = new CommandXZ();
-            SessionPrintTransactionPackage spTPackage1 = sessionManager.createOnePackage(commandXZ.getCommandValue(), TransactionPackage.SESSION_LABEL_END_TYPE);
-            GeneralXTCommand gCommandXZ = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_ZPL_COMMAND, spTPackage1.getBytes());
+            SessionPrintTransactionPackage xzPackage = sessionManager.createOnePackage(commandXZ.getCommandValue(), TransactionPackage.SESSION_LABEL_END_TYPE);
+            GeneralXTCommand gCommandXZ = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_ZPL_COMMAND, xzPackage.getBytes());
             cqueue.Enqueue(gCommandXZ);
 
-            GeneralXTCommand gCommand2 = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_END, sessionManager.getOverTransactionPackage());
-            cqueue.Enqueue(gCommand2);
+            GeneralXTCommand endCommand = new GeneralXTCommand(CommandConstant.XT_COMMAND_PRINT_END, sessionManager.getOverTransactionPackage());
+            cqueue.Enqueue(endCommand);
             await CommandSequenceClient.GetCommandSequenceClient(this).AddCommandQueue(cqueue).Execute(_connectionModule);
         }
 
@@ -557,7 +557,7 @@ namespace XT3000PrinterLibrary.Printers
         /// </summary>
         public string GetMaterialArticleNumber()
         {
-            GeneralCommand gCommand = new GeneralCommand("GA");
+            GeneralCommand gCommand = new GeneralCommand(CommandConstant.COMMAND_GA);
             LanroTorResponse response = gCommand.execute(_connectionModule);
             if (response != null)
             {
