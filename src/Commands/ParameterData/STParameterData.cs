@@ -8,9 +8,9 @@ namespace XT3000PrinterLibrary.Commands.ParameterData
     public class STParameterData : AbstractParameterData
     {
         public byte[] TimeBytes { get; set; }
-        public STParameterData(byte[] lengthBytes)
+        public STParameterData(byte[] timeBytes)
         {
-            TimeBytes = lengthBytes;
+            TimeBytes = timeBytes;
             Name = CommandConstant.COMMAND_ST;
             Value = TimeBytes;
         }
