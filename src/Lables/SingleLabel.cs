@@ -59,7 +59,7 @@ namespace XT3000PrinterLibrary.Lables
         }
 
         /// <summary>
-        /// According to the SG limit: each SG should contain fewer than 1920 bytes, and then split to SGs.
+        /// According to the SG limit: each SG holds at most 1920 bytes, so the data is split into SGs.
         /// </summary>
         /// <returns></returns>
         public ParameterizedCommand[] SplitToSGCommands()
